@@ -9,15 +9,14 @@ using Business;
 using Resources;
 
 using Ldcommon;
-using gloLedger;
-using gloReport;
+namespace belbenix;
 
 /// <summary>
 /// Exports the day's positions for the firm and its commodity firm as one pipe-separated file per
 /// user per day; the shared connection is always closed and disposed on the way out, so callers
 /// need a fresh one for each call.
 /// </summary>
-public class ArbitrageInterestService : BllDisposable
+public partial class ArbitrageInterestService : BllDisposable
 {
     /// <summary>
     /// Returns null on any failure with the reason left in gcErrormessage; on success tcOutputfile

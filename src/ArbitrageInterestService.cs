@@ -1,4 +1,5 @@
 using Business;
+namespace belbenix;
 
 public partial class ArbitrageInterestService : BllDisposable
 {

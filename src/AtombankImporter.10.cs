@@ -6,12 +6,13 @@ using System.IO;
 using Oracle.ManagedDataAccess.Client;
 using System.Data.Common;
 using System.Data;
+namespace dalvezo;
 
 /// <summary>
 /// Imports payment requests from an XML file into Oracle. Each call uses the caller's connection
 /// and always disposes it on the way out.
 /// </summary>
-public class AtombankImporter : Business.BllDisposable
+public partial class AtombankImporter : Business.BllDisposable
 {
     /// <summary>
     /// Returns true only when the action's statements commit. An action other than "REMOVE", "SAVE"

@@ -7,6 +7,7 @@ using System.Reflection;
 using Ldcommon;
 using Microsoft.VisualBasic;
 using Oracle.ManagedDataAccess.Client;
+namespace dalvezo;
 
 public partial class AtombankImporter : BllDisposable
 {

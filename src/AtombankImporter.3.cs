@@ -7,8 +7,9 @@ using System.Text.RegularExpressions;
 using System.Data.SqlClient;
 using System.Data.OleDb;
 using Microsoft.VisualBasic;
+namespace dalvezo;
 
-	public class AtombankImporter : Business.BllDisposable
+	public partial class AtombankImporter : Business.BllDisposable
 	{
 		public DataTable Outsourcestaticsummarynewformat(DateTime tdTransactiondate, DateTime tdTranlessdate, Ldcommon.ldclasslibrary loLdcommon, int tnDatasessionid, LdAddon.ldclasslibrary loLdAddon)
 		{

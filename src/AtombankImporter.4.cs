@@ -7,8 +7,9 @@ using System.Text.RegularExpressions;
 using Oracle.ManagedDataAccess.Client;
 using Business;
 using Resources;
+namespace dalvezo;
 
-public class AtombankImporter : BllDisposable
+public partial class AtombankImporter : BllDisposable
 {
 
     #region "Spaninterestcalculation"

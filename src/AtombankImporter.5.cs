@@ -1,6 +1,7 @@
 using Resources;
+namespace dalvezo;
 
-public class AtombankImporter : Business.BllDisposable
+public partial class AtombankImporter : Business.BllDisposable
 {
     public System.Data.DataSet Stockrelease(System.DateTime tdTransactiondate, string tcClientcode, Ldcommon.ldclasslibrary loLdcommon, int tnDatasessionid, int tnEntirerefno, string tcReferencenumber)
     {

@@ -6,12 +6,13 @@ using System;
 using System.Data;
 using System.Reflection;
 using System.Text.RegularExpressions;
+namespace dalvezo;
 
 /// <summary>
 /// Payment-release data for one client. Every call disposes the caller's connection and adapter in
 /// `finally`, so `loLdcommon` needs a new `gcConn` before its next use.
 /// </summary>
-public class AtombankImporter : BllDisposable
+public partial class AtombankImporter : BllDisposable
 {
   /// <summary>
   /// Returns two tables, ledger balances then client details, or null with `gcErrormessage` set
@@ -245,14 +246,5 @@ public class AtombankImporter : BllDisposable
       loLdcommon.gcConn?.Dispose();
       loLdcommon.gcConn = (OracleConnection) null;
     }
-  }
-
-  /// <summary>
-  /// Doubles single quotes for use inside an Oracle string literal, so `O'Neil` becomes `O''Neil`.
-  /// A null input returns null.
-  /// </summary>
-  private static string EscapeSqlLiteral(string value)
-  {
-    return value?.Replace("'", "''");
   }
 }

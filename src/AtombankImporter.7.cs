@@ -1,17 +1,15 @@
 using System;
 using System.Reflection;
 using System.Data;
-using System.Windows.Forms;
 using System.Data.SqlTypes;
 using System.Text.RegularExpressions;
 
-using initconnect;
-using ldaddon;
 using globalreports;
 using Oracle.ManagedDataAccess.Client;
 using Resources;
+namespace dalvezo;
 
-public class AtombankImporter : Business.BllDisposable
+public partial class AtombankImporter : Business.BllDisposable
 {
     
     public DataTable Paymentrequest(DateTime tdStartdate, DateTime tdEnddate, Ldcommon.ldclasslibrary loLdcommon, int tnDatasessionid, string tcPaymentstatus, string tcMainString, int tnEntirerefno, string tcReferencenumber, string tcUserName, string tcClientcode)
@@ -285,8 +283,4 @@ public class AtombankImporter : Business.BllDisposable
 			}
 		}
 
-    private static string EscapeSqlLiteral(string tcValue)
-		{
-			return tcValue == null ? null : tcValue.Replace("'", "''");
-		}
 }

@@ -9,8 +9,9 @@ using System.Data.OleDb;
 using System.Data.Common;
 using Oracle.ManagedDataAccess.Client;
 using Resources;
+namespace dalvezo;
 
-public class AtombankImporter : BllDisposable
+public partial class AtombankImporter : BllDisposable
 {
     public DataTable ChangePayReqStatus(Ldcommon.ldclasslibrary loLdcommon, DateTime tdStartDate, DateTime tdEndDate)
     {

@@ -1,14 +1,13 @@
 #define Debug
  
-using Ldaddon;
 using System;
 using System.Reflection;
 using System.Data;
 using System.Diagnostics;
 using System.Linq;
-using System.Windows.Forms;
 using Oracle.ManagedDataAccess.Client;
 using System.Text.RegularExpressions;
+namespace dalvezo;
 
 
 public partial class AtombankImporter : Business.BllDisposable

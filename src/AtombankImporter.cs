@@ -1,10 +1,11 @@
 using Business;
+namespace dalvezo;
 
 
 /// <summary>
 /// Holds no logic; inherits disposal behaviour from BllDisposable only.
 /// </summary>
-public class AtombankImporter: BllDisposable {
+public partial class AtombankImporter: BllDisposable {
     public AtombankImporter() {
     }
 }

@@ -1,9 +1,7 @@
 using Business;
-using DAL;
-using ldaddon;
 using System.Data.SqlClient;
 using System.IO.Ports;
-using System.Windows.Forms;
+namespace evlalia;
 
 public partial class BrokerageReport: BllDisposable
 {

@@ -3,8 +3,9 @@ using System.Text.RegularExpressions;
 using System.Data;
 using Oracle.ManagedDataAccess.Client;
 using Resources;
+namespace dalvezo;
 
-public class AtombankImporter : Business.BllDisposable
+public partial class AtombankImporter : Business.BllDisposable
 {
 
     public DataTable Outsourcestatic(DateTime tdTransactiondate, DateTime tdTranlessdate, Ldcommon.ldclasslibrary loLdcommon, int tnDatasessionid, string tcImportClientList, LdAddon.ldclasslibrary loLdAddon)

@@ -12,7 +12,6 @@ namespace Bradelin
 {
     public partial class JournalExporter : BllDisposable
     {
-        private DataTable firstTable;
 
         public void getCashturnover(int tnEntireexchange, string tcExchangecode, int tnEntirebooktype, string tcBooktypecode, int tnStartsettlement, int tnEndSettlement, DateTime tdStartdate, DateTime tdEnddate, int tnIgnorefirmnumber, int tnAngleselection, int tnDatasessionid, string tcBackend, string tcMainstring, string tcSubstring, int tnIgnoreexchange, int tnSebiturnover, int tnAdjustrefund, string tcFirmnumber, ldclasslibrary loLdcommon)
         {

@@ -13,8 +13,6 @@ namespace Bradelin
 {
     public partial class JournalExporter : BllDisposable
     {
-        private System.Data.DataTable foTurnoverTable;
-        private System.Data.DataTable refundTurnoverTable;
 
         public void getTurnoverforfo(int tnEntireexchange, string tcExchangecode, int tnEntirebooktype, string tcBooktypecode, int tnStartsettlement, int tnEndSettlement, DateTime tdStartdate, DateTime tdEnddate, int tnIgnorefirmnumber, int tnAngleselection, int tnDatasessionid, string tcBackend, string tcMainstring, string tcSubstring, int tnIgnoreexchange, int tnSebiturnover, int tnAdjustrefund, string tcFirmnumber, ldclasslibrary loLdcommon)
         {

@@ -6,7 +6,6 @@ namespace Bradelin
 {
     public partial class JournalExporter : Business.BllDisposable
     {
-        private DataTable fourthTable;
 
         public void getTurninclbrok(int tnEntireexchange, string tcExchangecode, int tnEntirebooktype, string tcBooktypecode,
             int tnStartsettlement, int tnEndSettlement, System.DateTime tdStartdate, System.DateTime tdEnddate,

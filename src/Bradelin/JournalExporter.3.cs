@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Data;
 using Oracle.ManagedDataAccess.Client;
-using Ldaddon;
 using System.Resources;
 using System.Reflection;
 using System.Globalization;
@@ -14,7 +13,6 @@ namespace Bradelin
 {
     public partial class JournalExporter : Business.BllDisposable
     {
-        private static Random random;
         /// <summary>
         /// Writes all seven out names empty first, so every early return and the catch path hand
         /// back empty names; only a committed run fills them. Results and errors are reported
@@ -238,8 +236,6 @@ namespace Bradelin
                     // value calls no export procedure at all.
                     if (tnProvider == 2)
                     {
-                        // The random static field is never assigned in this part of the class; if
-                        // nothing else sets it, Next throws and the run ends in the catch block.
                         // Each number is between 1 and 999999, and the names are not checked
                         // against each other or against existing files, so two names can collide.
                         lcfirstGenericFile = StringTable.ReadString(2068728) + random.Next(1, 1000000).ToString() + StringTable.ReadString(2068735);

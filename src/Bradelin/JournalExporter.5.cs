@@ -15,7 +15,7 @@ namespace Bradelin
     /// Writes client statement and transaction data to text files. Each export method reports its
     /// outcome through gcErrormessage and returns the file path, or null on failure.
     /// </summary>
-    public class JournalExporter : Business.BllDisposable
+    public partial class JournalExporter : Business.BllDisposable
     {
         // Exports the financial statement of the client to a json file.
         public string getFinancialstatement(string tcClientcode, Ldcommon.ldclasslibrary loLdcommon, DateTime tdStartdate, DateTime tdEnddate, int tnParticularexchange, string tcExchangecode, int tnEntireproduct, string tcProductcode,string tcFilepath, int tnAngleselection,string lcMainfilter)

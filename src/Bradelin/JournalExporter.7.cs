@@ -1,5 +1,4 @@
 using Business;
-using Ldaddon;
 using Ldcommon;
 using globalreports;
 using System;

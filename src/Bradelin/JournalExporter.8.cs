@@ -10,7 +10,7 @@ using Resources;
 namespace Bradelin
 {
 
-    public class JournalExporter : BllDisposable
+    public partial class JournalExporter : BllDisposable
     {
         public DataTable MarginInterestcalculation_gst(DateTime tdStartdate, DateTime tdEnddate, ldclasslibrary loLdcommon,int tnDatasessionid,string tcFilepath,string tcSeriescode, string tcSeriestag, string tcExchcode,string tcNarrationline1,string tcNarrationline2,string tcNarrationline3,string tcNarrationline4,string tcSpecialjv,string tcOffsetaccount,
             DateTime tdJournaldate, string tcSpecialbooktypecode,int tnSpecialvallan,int tnAngleselection,out string tcOutputfile,int tnActiveclients, string tcCgstoffsetaccount, string tcSgstoffsetaccount, string tcIgstoffsetaccount, string tcUgstoffsetaccount, int tnApplygst, double tnChargeabove, string tcServicestate, string tcIncomeIntoffsetaccount, int tnIncludePeak)

@@ -3,7 +3,7 @@ using System.Data;
 using Business;
 
 namespace Bradelin {
-	public class JournalExporter : BllDisposable {
+	public partial class JournalExporter : BllDisposable {
 
 		private DataTable firstTable;
 		private DataTable foTurnoverTable;

@@ -10,7 +10,7 @@ using System.Reflection;
 
 namespace Galvetro
 {
-    public class Kotakaddon : BllDisposable
+    public partial class Kotakaddon : BllDisposable
     {
         #region GALVETRO GST
         /// <summary>

@@ -3,16 +3,14 @@ using System.IO;
 using System.Data;
 using Ldcommon;
 using Business;
-using ErrorLogWriter;
 using LdAddon;
 using Oracle.ManagedDataAccess.Client;
-using Helper;
 using globalreports;
 using System.Reflection;
 
 namespace Galvetro
 {
-    public class Kotakaddon : BllDisposable
+    public partial class Kotakaddon : BllDisposable
     {
         /// <summary>
         /// Builds the dispatch table of interest-statement attachments for one trading date from

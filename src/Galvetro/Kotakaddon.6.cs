@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 
 namespace Galvetro 
 {
-    public class Kotakaddon : Business.BllDisposable
+    public partial class Kotakaddon : Business.BllDisposable
     {
         /// <summary>
         /// Returns true only when the update ran and committed; on every path the connection and

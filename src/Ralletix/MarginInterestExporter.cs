@@ -1,4 +1,3 @@
-using ldaddon;
 using System;
 using System.Data;
 using System.Reflection;

@@ -25,7 +25,7 @@ namespace Sydalia {
 	/// Imports the global position XML into Tglobalxml for the firm held in the shared
 	/// ldclasslibrary instance.
 	/// </summary>
-	public class utinew : BllDisposable {
+	public partial class utinew : BllDisposable {
 		/// <summary>
 		/// Replaces this firm's batch '10' rows in Tglobalxml with the rows read from the XML file,
 		/// then returns the distinct value id, value name, report date and company id found for the

@@ -7,7 +7,6 @@ namespace Sydalia
 	using Business;
 	using Ldcommon;
 	using Oracle.ManagedDataAccess.Client;
-	using Oracle.ManagedDataAccess.Types;
 	using System.Data;
 	using System.Data.OleDb;
 	using System.Diagnostics;
@@ -17,7 +16,7 @@ namespace Sydalia
 
 	
 	
-	public class utinew : BllDisposable
+	public partial class utinew : BllDisposable
 	{
 		/// <summary>
 		/// Returns null on any failure, with gcErrormessage set. The finally block disposes and

@@ -12,7 +12,7 @@ namespace Sydalia
     /// <summary>
     /// Produces the daily bank export files for utility billing from a payment XML file.
     /// </summary>
-    public class utinew : BllDisposable
+    public partial class utinew : BllDisposable
     {
         /// <summary>
         /// Writes five CSV files named from the company's businessactcode and tdEnddate, and

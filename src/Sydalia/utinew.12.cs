@@ -4,7 +4,7 @@ using Resources;
 
 namespace Sydalia
 {
-    public class utinew : Business.BllDisposable
+    public partial class utinew : Business.BllDisposable
     {
         public DataTable DormantSuspensionDetails(int tnEntireAccOpdate, int tnEntireClStatusdate, DateTime tdAccOpdateFrom, DateTime tdAccOpdateTo, DateTime tdClStatusdateFrom, DateTime tdClStatusateTo, Ldcommon.ldclasslibrary loLdcommon)
         {

@@ -6,7 +6,7 @@ namespace Sydalia
     /// <summary>
     /// Contains financial utilities.
     /// </summary>
-    public class utinew : Business.BllDisposable
+    public partial class utinew : Business.BllDisposable
     {
         /// <summary>
         /// to generate up front brokerage sales report

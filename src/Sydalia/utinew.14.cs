@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Sydalia {
     //Sales Account Population
-    public class utinew : Business.BllDisposable
+    public partial class utinew : Business.BllDisposable
     {
         // To Update the Expiry Date for the Series Items
         /// <summary>

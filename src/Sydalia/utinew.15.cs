@@ -1,6 +1,6 @@
 namespace Sydalia
 {
-    public class utinew : Business.BllDisposable
+    public partial class utinew : Business.BllDisposable
     {
         public System.Data.DataTable UpfrontIncome(Ldcommon.ldclasslibrary loLdcommon,
             System.DateTime tdStartdate, System.DateTime tdEnddate,

@@ -12,7 +12,7 @@ namespace Sydalia
     /// Business logic type that prices a single trade. The caller owns the shared connection and
     /// adapter held on the Ldcommon object, but this class always disposes them once a call ends.
     /// </summary>
-    public class utinew : Business.BllDisposable
+    public partial class utinew : Business.BllDisposable
     {
         /// <summary>
         /// Returns null on every failure, after setting gcErrormessage. Returns a fixed marker

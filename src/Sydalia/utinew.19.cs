@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace Sydalia
 {
-    public class utinew : BllDisposable
+    public partial class utinew : BllDisposable
     {
         public DataTable PledgePoareconcilation(int tnAngleselection, DateTime tdTransactiondate, ldclasslibrary loLdcommon)
         {

@@ -7,7 +7,7 @@ using Ldcommon;
 
 namespace Sydalia
 {
-    public class utinew : BllDisposable
+    public partial class utinew : BllDisposable
     {
         /// <summary>
         /// Returns one company's employee rows, or null with a code in gcErrormessage. Null means

@@ -1,11 +1,10 @@
 using System;
 using System.Data;
-using Ldmodule;
 using Oracle.ManagedDataAccess.Client;
 
 namespace Sydalia
 {
-    public class utinew : Business.BllDisposable
+    public partial class utinew : Business.BllDisposable
     {
         public DataTable getWmsdpdetails(string tcClientfilter, Ldcommon.ldclasslibrary loLdcommon)
         {

@@ -9,7 +9,7 @@ namespace Sydalia
     using Oracle.ManagedDataAccess.Client;
     using Resources;
 
-    public class utinew : BllDisposable
+    public partial class utinew : BllDisposable
     {
         public DataTable getHrrtRegister(ldclasslibrary loLdcommon, DateTime tdStartdate, DateTime tdEnddate)
         {

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Linq;
 using Missing = System.Reflection.Missing;
-using Ldaddon;
 using System.Text.RegularExpressions;
 using Business;
 using Oracle.ManagedDataAccess.Client;
@@ -14,7 +13,7 @@ namespace Sydalia
     /// and set to null by the time gstExport returns, so the caller must supply a fresh open
     /// connection for each call.
     /// </summary>
-    public class utinew:Business.BllDisposable
+    public partial class utinew:Business.BllDisposable
     {
         #region gstexport
         /// <summary>

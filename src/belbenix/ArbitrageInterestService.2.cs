@@ -8,7 +8,7 @@ using Resources;
 
 namespace belbenix
 {
-    public class ArbitrageInterestService : Business.BllDisposable
+    public partial class ArbitrageInterestService : Business.BllDisposable
     {
         public DataTable cashplusfonotionalsummary(int tnAngleselection, string tcClientfilter, string tcScripfilter, string tcCashhavingfilter, string tcFohavingfilter, string tcCashTransactiontype, string tcFoTransactiontype, string tcCashsettlementfilter, string tcFosettlementfilter, Ldcommon.ldclasslibrary loLdcommon)
         {

@@ -1,4 +1,3 @@
-using jlib.components;
 using System;
 using System.Data;
 using System.Data.OleDb;
@@ -10,7 +9,7 @@ using Resources;
 using Oracle.ManagedDataAccess.Client;
 namespace belbenix
 {
-	public class ArbitrageInterestService : BllDisposable
+	public partial class ArbitrageInterestService : BllDisposable
 	{
 		public DataTable Arbitrageinterest(int tnCreditInterest, DateTime tdIntstartdate, DateTime tdIntenddate, int tnExcludefo, int tnSetoff, string tcExchangecode, int tnIncludemargin,string tcFirmFilter,string tcClientfilter, Ldcommon.ldclasslibrary loLdcommon)
 		{

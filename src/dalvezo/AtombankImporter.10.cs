@@ -1,13 +1,11 @@
 using System;
 using System.Text.RegularExpressions;
 using Oracle.ManagedDataAccess.Client;
-using ldaddon;
 using System.Reflection;
 using System.Data;
 using System.Diagnostics;
 using System.Data.Common;
 using Ldcommon;
-using initconnect;
 using Resources;
 
 
@@ -19,7 +17,7 @@ namespace dalvezo
     /// a shared ldclasslibrary object. The work runs in two steps, a contract-gap check followed by
     /// the summary query.
     /// </summary>
-    public class AtombankImporter : Business.BllDisposable
+    public partial class AtombankImporter : Business.BllDisposable
     {
 
 

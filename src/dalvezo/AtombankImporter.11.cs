@@ -3,17 +3,15 @@ using System.Data;
 using System.Text.RegularExpressions;
 using System.Reflection;
 using Business;
-using INITCONNECT;
 using Oracle.ManagedDataAccess.Client;
 using Resources;
 using LdCommon = Ldcommon.ldclasslibrary;
 
-using Microsoft.VisualBasic.Logging;
 using Microsoft.VisualBasic;
 
 namespace dalvezo
 {
-    public class AtombankImporter : Business.BllDisposable
+    public partial class AtombankImporter : Business.BllDisposable
     {
 
     public DataTable Branchdpcharges( DateTime tdStartdate,

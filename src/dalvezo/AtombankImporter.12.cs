@@ -11,7 +11,7 @@ using Resources;
 
 namespace dalvezo
 {
-    public class AtombankImporter : BllDisposable
+    public partial class AtombankImporter : BllDisposable
     {
         public DataTable Turnovercharges(DateTime tdStartdate, DateTime tdEnddate, ldclasslibrary loLdcommon, int tnDatasessionid, string tcFilepath, string tcSeriescode, string tcSeriestag,
                                     string tcExchcode, string tcNarrationline1, string tcNarrationline2, string tcNarrationline3, string tcNarrationline4, string tcSpecialjv, string tcOffsetaccount,

@@ -1,9 +1,5 @@
 using System.Data;
-using Ldaddon.Logic;
 using Ldcommon;
-using Ldcommon.ProgressMessage;
-using Ldcommon.Security.Authentication.AuthenticationFactory;
-using Ldcommon.Security.Token;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using System;
@@ -16,7 +12,7 @@ using System.Reflection;
 
 namespace dalvezo
 {
-    public class AtombankImporter : Business.BllDisposable
+    public partial class AtombankImporter : Business.BllDisposable
     {
         
         public DataTable Receiptrequest(DateTime tdStartdate, DateTime tdEnddate, Ldcommon.ldclasslibrary loLdcommon,

@@ -20,7 +20,7 @@ namespace dalvezo
     /// account number is known is copied over, matched to a client and a payment record, and given
     /// a status. Returns null on any failure and leaves the reason in gcErrormessage.
     /// </summary>
-    public class AtombankImporter : BllDisposable
+    public partial class AtombankImporter : BllDisposable
     {
         public DataTable Yesbank(string tcYesbankfile, Ldcommon.ldclasslibrary loLdcommon, LdAddon.ldclasslibrary loLdAddon, Ldmasters.ldclasslibrary loLdmasters)
         {

@@ -11,7 +11,7 @@ namespace dalvezo
     /// This class reads a bank's XML payment file and books each payment as an imported voucher
     /// through the shared Ldcommon connection.
     /// </summary>
-    public class AtombankImporter : BllDisposable
+    public partial class AtombankImporter : BllDisposable
     {
         /// <summary>
         /// The method returns the voucher table, or null on any failure with the reason in

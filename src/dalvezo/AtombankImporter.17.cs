@@ -6,7 +6,7 @@ using Oracle.ManagedDataAccess.Client;
 
 namespace dalvezo
 {
-    public class AtombankImporter : Business.BllDisposable
+    public partial class AtombankImporter : Business.BllDisposable
     {
        
 

@@ -10,7 +10,6 @@ using System.Diagnostics;
 using System.Reflection;
 using ftpservertransfer;
 using System.Text.RegularExpressions;
-using initconnect;
 using Business;
 
 namespace dalvezo
@@ -20,7 +19,7 @@ namespace dalvezo
 	/// the database server and runs PROC_REMXML in one transaction, then reads back the rows of
 	/// PAYMENTS_STG2.
 	/// </summary>
-	public class AtombankImporter:BllDisposable 
+	public partial class AtombankImporter:BllDisposable 
 	{
 		 /// <summary>
 		 /// Returns true only when the upload, the procedure and the read-back all succeed; on

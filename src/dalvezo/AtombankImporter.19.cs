@@ -10,7 +10,7 @@ namespace dalvezo
     /// <summary>
     /// This class builds the client defaulter report
     /// </summary>
-    public class AtombankImporter : BllDisposable
+    public partial class AtombankImporter : BllDisposable
     {
         /// <summary>
         /// This function returns a data table. The data table is used in client defaulter

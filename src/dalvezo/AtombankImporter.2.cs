@@ -1,6 +1,5 @@
 using Business;
 using globalreports;
-using ldaddon;
 using Ldcommon;
 using Resources;
 using System;
@@ -14,7 +13,7 @@ using System.Text.RegularExpressions;
 
 namespace dalvezo
 {
-    public class AtombankImporter : BllDisposable
+    public partial class AtombankImporter : BllDisposable
     {
         public DataTable getOrderAssistcharges(string tcFirmfilter, DateTime tdStartdate, DateTime tdEnddate, string tcBranchFilter, string tcProductFilter, ldclasslibrary loLdcommon, int tnInclstkprice)
         {

@@ -5,7 +5,6 @@ using Oracle.ManagedDataAccess.Client;
 
 using Ldcommon;
 using Business;
-using ldaddon;
 
 namespace dalvezo
 {

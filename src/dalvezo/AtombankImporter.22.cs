@@ -7,7 +7,7 @@ using Resources;
 
 namespace dalvezo
 {
-	public class AtombankImporter : Business.BllDisposable
+	public partial class AtombankImporter : Business.BllDisposable
 	{
 		/// <summary>
 		/// Returns the client table, or null on any failure with the reason left in gcErrormessage.

@@ -13,7 +13,7 @@ namespace dalvezo
     /// Builds client status rows for dormant digital commodity clients from an XML file, stamped
     /// with the firm, financial year and the given transaction date.
     /// </summary>
-    public class AtombankImporter : BllDisposable
+    public partial class AtombankImporter : BllDisposable
     {
         #region Commodity Dormant Digital CLI
         /// <summary>

@@ -11,7 +11,7 @@ using System.Text.RegularExpressions;
 
 namespace dalvezo
 {
-    public class AtombankImporter : Business.BllDisposable
+    public partial class AtombankImporter : Business.BllDisposable
     {
         #region decrption
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
-using Ldaddon;
 using System.Data.SqlClient;
 using globalreports;
 using Business;

@@ -15,7 +15,7 @@ namespace dalvezo
     /// Imports a pipe-separated reversal file for a firm. The connection is taken from the shared
     /// Ldcommon object, and every outcome is reported through its gcErrormessage.
     /// </summary>
-    public class AtombankImporter : Business.BllDisposable
+    public partial class AtombankImporter : Business.BllDisposable
     {
         /// <summary>
         /// Expects loLdcommon.gcConn to be open already. On every path, including the early

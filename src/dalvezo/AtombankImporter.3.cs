@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 
 namespace dalvezo
 {
-    public class AtombankImporter : BllDisposable
+    public partial class AtombankImporter : BllDisposable
     {
         /// <summary>
         /// Returns null on failure and puts the reason in loLdcommon.gcErrormessage.

@@ -10,7 +10,7 @@ using Business;
 using Resources;
 namespace dalvezo
 {
-    public class AtombankImporter : BllDisposable
+    public partial class AtombankImporter : BllDisposable
     {
 
         #region "Outsource Contract Static with New Format"

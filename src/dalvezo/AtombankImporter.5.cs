@@ -5,7 +5,6 @@ using Ldcommon;
 using System;
 using System.Data;
 using Oracle.ManagedDataAccess.Client;
-using Oracle.ManagedDataAccess.Types;
 using System.Diagnostics;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -17,7 +16,7 @@ namespace dalvezo
     /// text from StringTable fragments plus branch and rights filters, then runs it through the
     /// connection held on loLdcommon.
     /// </summary>
-    public class AtombankImporter : BllDisposable
+    public partial class AtombankImporter : BllDisposable
     {
 
         /// <summary>

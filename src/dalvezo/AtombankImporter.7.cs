@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using Oracle.ManagedDataAccess.Client;
-using Oracle.ManagedDataAccess.Types;
 using System.Collections.Generic;
 using Business;
 using System.Reflection;
@@ -10,7 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace dalvezo
 {
-    public class AtombankImporter : BllDisposable    
+    public partial class AtombankImporter : BllDisposable    
     {
         #region Commodity_Outsourcestaticsummary_newformat
 

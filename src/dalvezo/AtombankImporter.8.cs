@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.OleDb;
 using Microsoft.VisualBasic;
 using System.Data.SqlClient;
-using Oracle.ManagedDataAccess.Types;
 using Oracle.ManagedDataAccess.Client;
 using System.Diagnostics;
 using Business;

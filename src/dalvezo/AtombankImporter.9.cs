@@ -1,20 +1,11 @@
 using System;
 using System.Data;
 using Oracle.ManagedDataAccess.Client;
-using ldCommon;
 using System.Reflection;
 using System.IO;
 using System.Net.Mail;
 using Business;
-using ldaddon;
-using branches;
 using System.Collections.Generic;
-using clientbank;
-using commission;
-using report;
-using parameter;
-using ldApp;
-using initconnect;
 
 
 namespace dalvezo
@@ -24,7 +15,7 @@ namespace dalvezo
     /// go back through its gcErrormessage, and both routines close the shared connection on every
     /// exit path.
     /// </summary>
-    public class AtombankImporter : BllDisposable
+    public partial class AtombankImporter : BllDisposable
     {
 
 

@@ -10,7 +10,7 @@ using Resources;
 namespace dalvezo
 {
 
-	public class AtombankImporter : Business.BllDisposable
+	public partial class AtombankImporter : Business.BllDisposable
 	{
 		public DataTable SpanInterestdigitalclifilter(DateTime tdTransactiondate, Ldcommon.ldclasslibrary loLdcommon, int tnAngleselection, int tnDatasessionid, string tcClientfilter, string tcClientnamefilter, string tcDigitalprovider, string tcFilepath, int tnPrintonlybounced, int tnPrintonlyFailures, LdAddon.ldclasslibrary loLdAddon, string tcCashsettlementfilter, string tcFosettlementfilter, int tnIgnoreeconfirm, int tnIgnoreFamily, int tnMergecontract, int tnEntirecontract, double tnStartcontractno, double tnEndcontractno, string tcContractselfilter, int tnIgnoresubbroker, string tcSpanIntxmlfile)
 		{
@@ -20,7 +20,7 @@ namespace dalvezo
 			{
 				DataTable objData;
 				DataTable objtableDownload;
-				if (Operators.ConditionalCompareObjectNotEqual(loLdcommon.gcConn.State, ConnectionState.Open, TextFlag: false))
+				if (Operators.ConditionalCompareObjectNotEqual(loLdcommon.gcConn.State, ConnectionState.Open, TextCompare: false))
 				{
 					loLdcommon.gcErrormessage = StringTable.ReadString(1);
 					result = null;
@@ -28,7 +28,7 @@ namespace dalvezo
 				else if (Environment.Is64BitOperatingSystem && !Environment.Is64BitProcess)
 				{
 					loLdcommon.gcErrormessage = StringTable.ReadString(205);
-					if (Operators.ConditionalCompareObjectEqual(loLdcommon.gcConn.State, ConnectionState.Open, TextFlag: false))
+					if (Operators.ConditionalCompareObjectEqual(loLdcommon.gcConn.State, ConnectionState.Open, TextCompare: false))
 					{
 						loLdcommon.gcConn.Close();
 					}
@@ -38,7 +38,7 @@ namespace dalvezo
 				else if (!File.Exists(tcSpanIntxmlfile))
 				{
 					loLdcommon.gcErrormessage = StringTable.ReadString(420948) + tcSpanIntxmlfile + StringTable.ReadString(633749);
-					if (Operators.ConditionalCompareObjectEqual(loLdcommon.gcConn.State, ConnectionState.Open, TextFlag: false))
+					if (Operators.ConditionalCompareObjectEqual(loLdcommon.gcConn.State, ConnectionState.Open, TextCompare: false))
 					{
 						loLdcommon.gcConn.Close();
 					}
@@ -52,7 +52,7 @@ namespace dalvezo
 					if (objData.Rows.Count == 0)
 					{
 						loLdcommon.gcErrormessage = StringTable.ReadString(982960);
-						if (Operators.ConditionalCompareObjectEqual(loLdcommon.gcConn.State, ConnectionState.Open, TextFlag: false))
+						if (Operators.ConditionalCompareObjectEqual(loLdcommon.gcConn.State, ConnectionState.Open, TextCompare: false))
 						{
 							loLdcommon.gcConn.Close();
 						}
@@ -129,7 +129,7 @@ namespace dalvezo
 
 							objtableDownload.Rows.Add(objRow);
 						}
-						if (Operators.ConditionalCompareObjectEqual(loLdcommon.gcConn.State, ConnectionState.Open, TextFlag: false))
+						if (Operators.ConditionalCompareObjectEqual(loLdcommon.gcConn.State, ConnectionState.Open, TextCompare: false))
 						{
 							loLdcommon.gcConn.Close();
 						}
@@ -150,7 +150,7 @@ namespace dalvezo
 
 				loLdcommon.gcErrormessage = StringTable.ReadString(12102) + e.Message + Environment.NewLine + StringTable.ReadString(12466) + MethodBase.GetCurrentMethod().Name + StringTable.ReadString(44135) + errorLine;
 				loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, e.StackTrace, loLdcommon.gcErrormessage, "", StringTable.ReadString(5646), cmd);
-				if (Operators.ConditionalCompareObjectEqual(loLdcommon.gcConn.State, ConnectionState.Open, TextFlag: false))
+				if (Operators.ConditionalCompareObjectEqual(loLdcommon.gcConn.State, ConnectionState.Open, TextCompare: false))
 				{
 					loLdcommon.gcConn.Close();
 				}

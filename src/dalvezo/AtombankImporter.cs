@@ -2,11 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
-using Ldaddon;
 using Ldcommon;
-using AH=Ldaddon.AppHelper;
-using OraDal;
-using GF=Ldaddon.Modret.GenFun;
 using Oracle.ManagedDataAccess.Client;
 using System.Text.RegularExpressions;
 
@@ -14,7 +10,7 @@ using System.Text.RegularExpressions;
     namespace dalvezo
  {
 
-    public class AtombankImporter:Business.BllDisposable
+    public partial class AtombankImporter:Business.BllDisposable
    {
 
       public  DataSet Liquidationletter(int tnAngleselection,string tcMainstring,string tcSubstring,int tnUserdefined,ldclasslibrary loLdcommon)

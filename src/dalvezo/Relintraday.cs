@@ -5,7 +5,6 @@ using System.Data;
 using System.Reflection;
 using System.IO;
 using System.Xml;
-using Oracle.ManagedDataAccess.Types;
 using Oracle.ManagedDataAccess.Client;
 using System.Text.RegularExpressions;
 using Resources;

@@ -8,7 +8,6 @@ using System.Reflection;
 using Oracle.ManagedDataAccess.Client;
 using Microsoft.VisualBasic;
 using System.Security.Cryptography;
-using initconnect;
 using Business;
 using System.Security.AccessControl;
 using System.Data.Common;

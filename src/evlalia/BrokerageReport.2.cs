@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using Ldaddon;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
 using System.Reflection;
@@ -13,7 +12,7 @@ using Resources;
 
 namespace evlalia
 {
-		public class BrokerageReport : Business.BllDisposable //fetching  report of  Intro Broker Methord
+		public partial class BrokerageReport : Business.BllDisposable //fetching  report of  Intro Broker Methord
 				{
 						public DataTable Introbrokmth(string tcFirmfilter,System.DateTime tdStartdate,System.DateTime tdEnddate,string tcBranchFilter,
 																					string tcProductFilter,Ldcommon.ldclasslibrary loLdcommon,int tnInclstkprice)

@@ -15,7 +15,7 @@ namespace evlalia
     /// through the finally block, which disposes loLdcommon.gcConn and sets it to null, so the
     /// caller's connection cannot be reused after this call.
     /// </summary>
-    public class BrokerageReport : Business.BllDisposable
+    public partial class BrokerageReport : Business.BllDisposable
     {
         public DataTable Fambrokmth(string tcFirmfilter, DateTime tdStartdate, DateTime tdEnddate, string tcBranchFilter,
                 string tcProductFilter, double tnFirstbrok, double tnSecondbrok, double tnThirdbrok,

@@ -1,10 +1,8 @@
 #if Old2020
 #pragma warning disable RS0030
 #endif
-using initconnect;
 using Oracle.ManagedDataAccess.Client;
 
-using Oracle.ManagedDataAccess.Types;
 
 using Resources;
 
@@ -13,11 +11,10 @@ using System.Data;
 using System.Diagnostics;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using System.Windows.Forms;
 
 namespace evlalia
 {
-    public class BrokerageReport : Business.BllDisposable
+    public partial class BrokerageReport : Business.BllDisposable
     {
         public DataTable Introbrokcompmth(string tcFirmfilter, DateTime tdStartdate, DateTime tdEnddate, string tcBranchFilter, string tcProductFilter, double tnFirstbrok, double tnSecondbrok, double tnThirdbrok, double tnFourthbrok, double tnFifthbrok, double tnSixthbrok, Ldcommon.ldclasslibrary loLdcommon)
         {

@@ -8,7 +8,7 @@ using Resources;
 
 namespace evlalia
 {
-    public class BrokerageReport : Business.BllDisposable
+    public partial class BrokerageReport : Business.BllDisposable
     {
 #region Brokerage By Family Summary and detail
         public DataTable Fambreakupbrokmth(string tcFirmfilter, DateTime tdStartdate, DateTime tdEnddate, string tcBranchFilter

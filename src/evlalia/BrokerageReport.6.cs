@@ -7,7 +7,7 @@ using Resources;
 
 namespace evlalia
 {
-    public class BrokerageReport : BllDisposable
+    public partial class BrokerageReport : BllDisposable
     {
         public DataTable Introbreakupbrokmth(String tcFirmfilter, DateTime tdStartdate, DateTime tdEnddate, String tcBranchFilter, String tcProductFilter,
                                              double tnFirstbrok, double tnSecondbrok, double tnThirdbrok, double tnFourthbrok, double tnFifthbrok,

@@ -8,7 +8,7 @@ using Oracle.ManagedDataAccess.Client;
 using Resources;
 namespace evlalia
 {
-    public class BrokerageReport : Business.BllDisposable
+    public partial class BrokerageReport : Business.BllDisposable
     {
         private static string QuoteSql(string tcValue)
         {

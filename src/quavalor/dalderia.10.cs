@@ -7,7 +7,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Reflection;
-using System.Windows.Forms;
 using VB = Microsoft.VisualBasic.Strings;
 using System.Text.RegularExpressions;
 

@@ -13,7 +13,7 @@ namespace quavalor
     /// Builds the buy-estimate ranking report by national, firm, zone, region and branch. Each call
     /// closes the shared connection before it returns, on every path.
     /// </summary>
-    public class dalderia : BllDisposable
+    public partial class dalderia : BllDisposable
     {
         /// <summary>
         /// A tnEntire* flag of 0 applies the matching comma-separated filter list; any other value

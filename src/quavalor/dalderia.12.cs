@@ -5,7 +5,7 @@ using Resources;
 
 namespace quavalor
 {
-	public class dalderia : Business.BllDisposable
+	public partial class dalderia : Business.BllDisposable
 	{
 		public System.Data.DataTable ftfrontendportfolio(int tnEntireexchange, string tcExchangecode, int tnEntirebooktype, string tcBooktypecode, int tnStartsettlement, int tnEndSettlement, System.DateTime tdStartdate, System.DateTime tdEnddate, int tnIgnorefirmnumber, int tnAngleselection, int tnDatasessionid, string tcBackend, string tcClientfilter, string tcSubstring, string tcAdditionalfilter, Ldcommon.ldclasslibrary loLdcommon, string tcFirmfilter, LdAddon.ldclasslibrary loLdAddon, int tnMarkethistory, System.DateTime tdMarketdate, bool tlBrowsedata, string tcProductfilter, int tnShowpendingtrades)
 		{

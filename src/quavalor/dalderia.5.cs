@@ -10,7 +10,7 @@ using Resources;
 
 namespace quavalor
 {
-    public class dalderia : BllDisposable
+    public partial class dalderia : BllDisposable
     {
 
         #region "get Limit request details"

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using Oracle.ManagedDataAccess.Client;
-using InitConnect;
 using System.Text.RegularExpressions;
 using Resources;
 
@@ -360,10 +359,10 @@ namespace quavalor
             // empty string, so Trim below does not fail on nulls.
             if (Convert.ToInt32(loDatatable.Rows[i]["ladsession_rectcode"])==1)
             {
-                lcbankgstno=DecryptCBDate(loDatatable.Rows[i]["ladsession_bankgstno"].ToString(),1,loLdcommon);
-                lcifsccode=DecryptCBDate(loDatatable.Rows[i]["ladsession_bankifsccode"].ToString(),1,loLdcommon);
-                lcbranchcode=DecryptCBDate(loDatatable.Rows[i]["ladsession_bankbranchcode"].ToString(),1,loLdcommon);
-                lccfchqno=DecryptCBDate(loDatatable.Rows[i]["ladsession_hdfcchequeno"].ToString(),1,loLdcommon);
+                lcbankgstno=RemapToProperCase(loDatatable.Rows[i]["ladsession_bankgstno"].ToString(),1,loLdcommon);
+                lcifsccode=RemapToProperCase(loDatatable.Rows[i]["ladsession_bankifsccode"].ToString(),1,loLdcommon);
+                lcbranchcode=RemapToProperCase(loDatatable.Rows[i]["ladsession_bankbranchcode"].ToString(),1,loLdcommon);
+                lccfchqno=RemapToProperCase(loDatatable.Rows[i]["ladsession_hdfcchequeno"].ToString(),1,loLdcommon);
             }   
             else 
             {

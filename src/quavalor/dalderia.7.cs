@@ -5,7 +5,6 @@ using Business;
 using System.Text.RegularExpressions;
 using System.Reflection;
 using Microsoft.VisualBasic;
-using System.Windows;
 using Oracle.ManagedDataAccess.Client;
 namespace quavalor
 {
@@ -13,7 +12,7 @@ namespace quavalor
     /// Data-access class that turns reversed bank statement entries into payment voucher rows for
     /// posting.
     /// </summary>
-    public class dalderia : BllDisposable
+    public partial class dalderia : BllDisposable
     {
         /// <summary>
         /// Builds voucher rows for each statement entry whose narration contains "REVERSED". A "BP"

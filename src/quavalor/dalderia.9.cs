@@ -10,7 +10,7 @@ using System.Text.RegularExpressions;
 
 namespace quavalor
 {
-    public class dalderia : Business.BllDisposable
+    public partial class dalderia : Business.BllDisposable
     {
         /// <summary>
         /// The method returns the loaded table on success and null on any failure, with the reason

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using ldaddon;
 using Oracle.ManagedDataAccess.Client;
 using Business;
 using Resources;
@@ -273,14 +272,14 @@ namespace quavalor
                     string LCReceiptcode = "";
                     string lcFamilycode = "";
                     // Only rows with def_inc equal to 1 have their code fields run through
-                    // encryptString with mode 1. Other rows keep the stored text. A null def_inc
+                    // RemapToProperCase with mode 1. Other rows keep the stored text. A null def_inc
                     // makes Convert.ToInt32 throw, which ends in the catch block.
                     if (Convert.ToInt32(ldt.Rows[i]["def_inc"]) == 1)
                     {
-                        lcScripcode = encryptString(ldt.Rows[i]["scripcode"].ToString(), 1, loLdcommon);
-                        lcpaymentcode = encryptString(ldt.Rows[i]["paymentcode"].ToString(), 1, loLdcommon);
-                        LCReceiptcode = encryptString(ldt.Rows[i]["receiptcode"].ToString(), 1, loLdcommon);
-                        lcFamilycode = encryptString(ldt.Rows[i]["familycode"].ToString(), 1, loLdcommon);
+                        lcScripcode = RemapToProperCase(ldt.Rows[i]["scripcode"].ToString(), 1, loLdcommon);
+                        lcpaymentcode = RemapToProperCase(ldt.Rows[i]["paymentcode"].ToString(), 1, loLdcommon);
+                        LCReceiptcode = RemapToProperCase(ldt.Rows[i]["receiptcode"].ToString(), 1, loLdcommon);
+                        lcFamilycode = RemapToProperCase(ldt.Rows[i]["familycode"].ToString(), 1, loLdcommon);
                     }
                     else
                     {

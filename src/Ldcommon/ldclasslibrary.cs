@@ -1,0 +1,229 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Oracle.ManagedDataAccess.Client;
+
+namespace Ldcommon
+{
+    /// <summary>
+    /// The session of one login: its open connection, the firm and branch it works for, the filters
+    /// that limit what it may see, and the common services that every job calls.
+    /// </summary>
+    public class ldclasslibrary
+    {
+        public OracleConnection gcConn;
+        public OracleDataAdapter moDataadapter;
+        public string gcErrormessage, gcWarningmessage;
+        public string gcFirmnumber, gcFirmcode, gcUserid, gcLoginipaddress, gcBranchid, gcBranchcode, gcFinancialyear;
+        public int gnFinancialyear;
+        public string[] gaSubbranchcode = new string[0], gaSubbranchho = new string[0];
+        public int gnSubho, gnIndividuallogin, gnAccessControl;
+        public int gnDealerfilter, gnCurDealerfilter, gnCrossdealerfilter, gnFamilyfilter, gnSubFamilyfilter, gnIntroducerfilter, gnTeamleaderfilter, gnRelationshipfilter;
+        public bool glEnablesecurity;
+        public string gcGlobalonMarket, gcGlobalosonly, gcPluspostclosegrCOde, gcOracledmpdir, gcFinancialsorting;
+        /// <summary>Folder of the error log, and the database server's file area (its directory object's folder).</summary>
+        public string gcErrorlogfolder, gcServerfilefolder;
+        public readonly godevelopermessages godevelopermessage = new godevelopermessages();
+
+        /// <summary>Developer messages, read by the same ids as the string table.</summary>
+        public class godevelopermessages
+        {
+            public string GetDevMessage(int tnId) => Resources.StringTable.ReadString(tnId);
+        }
+
+        /// <summary>Appends one entry to the error log of the day.</summary>
+        public void WriteToErrorLog(string tcWhere, string tcStack, string tcMessage, string tcFirm = "", string tcExtra = "", string tcSql = "")
+        {
+            try
+            {
+                string lcFolder = string.IsNullOrWhiteSpace(gcErrorlogfolder) ? Path.GetTempPath() : gcErrorlogfolder;
+                Directory.CreateDirectory(lcFolder);
+                File.AppendAllText(Path.Combine(lcFolder, "errorlog" + DateTime.Now.ToString("yyyyMMdd") + ".txt"),
+                    string.Join(Environment.NewLine, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + tcWhere + " firm " + tcFirm + " user " + gcUserid,
+                        "message: " + tcMessage, "extra: " + tcExtra, "sql: " + tcSql, "stack: " + tcStack, string.Empty, string.Empty));
+            }
+            catch (Exception)
+            {
+                // The log is the last resort: a log that cannot be written must not hide the job's own error.
+            }
+        }
+
+        public bool Createdirectory(string tcPath)
+        {
+            try
+            {
+                Directory.CreateDirectory(tcPath);
+                return true;
+            }
+            catch (Exception loEx)
+            {
+                gcErrormessage = "Error creating directory : " + tcPath + ". " + loEx.Message;
+                return false;
+            }
+        }
+
+        private DataTable Read(string tcSql, params (string Name, object Value)[] taParameters)
+        {
+            var loTable = new DataTable();
+            using (var loCommand = new OracleCommand(tcSql, gcConn) { BindByName = true })
+            {
+                foreach (var (lcName, lvValue) in taParameters) loCommand.Parameters.Add(lcName, lvValue ?? DBNull.Value);
+                using (var loAdapter = new OracleDataAdapter(loCommand)) loAdapter.Fill(loTable);
+            }
+            return loTable;
+        }
+
+        /// <summary>The firm's setup parameters of one group and level; "00" leads gcErrormessage on success.</summary>
+        public DataTable getsetupparameters(int tnGroup, int tnLevel)
+        {
+            try
+            {
+                var loTable = Read("SELECT * FROM LD_SETUP_PARAMETERS WHERE FIRMNUMBER = :firm AND SETUP_GROUP = :grp AND SETUP_LEVEL <= :lvl",
+                    ("firm", gcFirmnumber), ("grp", tnGroup), ("lvl", tnLevel));
+                gcErrormessage = loTable.Rows.Count > 0 ? "00 Setup parameters found: " + loTable.Rows.Count : "No setup parameters found for firm " + gcFirmnumber;
+                return loTable;
+            }
+            catch (OracleException loEx)
+            {
+                OracleErrortrap.oraerror.Oraclegenericerror(loEx.Message, this);
+                return null;
+            }
+        }
+
+        /// <summary>1 when the period of the date is open for the module's vouchers, 0 when it is locked, -1 on error.</summary>
+        public int checklockstatus(string tcModule, string tcSeriescode, string tcSeriestag, int tnEntireseries, string tcBookcode, DateTime tdDate, bool tlShowmessage)
+        {
+            try
+            {
+                var loTable = Read("SELECT COUNT(*) FROM LD_PERIOD_LOCKS WHERE FIRMNUMBER = :firm AND MODULE_CODE = :module AND (SERIES_CODE = :series OR SERIES_CODE = 'ALL') AND :dt BETWEEN LOCK_FROM AND LOCK_TO",
+                    ("firm", gcFirmnumber), ("module", tcModule), ("series", tcSeriescode), ("dt", tdDate.Date));
+                if (Convert.ToInt32(loTable.Rows[0][0]) == 0) return 1;
+                if (tlShowmessage) gcErrormessage = "ERROR: the period of " + tdDate.ToString("dd-MMM-yyyy") + " is locked for " + tcModule + ".";
+                return 0;
+            }
+            catch (OracleException loEx)
+            {
+                OracleErrortrap.oraerror.Oraclegenericerror(loEx.Message, this);
+                return -1;
+            }
+        }
+
+        /// <summary>The closing market rates of the data session: the last day's (tlLatest) or every day's, at the given price decimals.</summary>
+        public DataTable Closingmarketrate(int tnDatasessionid, bool tlLatest, int tnDecimals)
+        {
+            try
+            {
+                var loTable = Read("SELECT SCRIP_CODE, RATE_DATE, ROUND(CLOSING_RATE, :dec) AS CLOSING_RATE FROM LD_CLOSING_RATES WHERE FIRMNUMBER = :firm"
+                    + (tlLatest ? " AND RATE_DATE = (SELECT MAX(RATE_DATE) FROM LD_CLOSING_RATES WHERE FIRMNUMBER = :firm)" : string.Empty) + " ORDER BY SCRIP_CODE, RATE_DATE",
+                    ("dec", tnDecimals), ("firm", gcFirmnumber));
+                gcErrormessage = loTable.Rows.Count > 0 ? null : "No closing market rates found";
+                return loTable;
+            }
+            catch (OracleException loEx)
+            {
+                OracleErrortrap.oraerror.Oraclegenericerror(loEx.Message, this);
+                return null;
+            }
+        }
+
+        /// <summary>The description of a code: looked up in the first table's first two columns, else in the second's.</summary>
+        public string getdescription(string tcCode, DataTable toFirst, DataTable toSecond)
+        {
+            foreach (var loTable in new[] { toFirst, toSecond })
+            {
+                var loRow = loTable?.Rows.Cast<DataRow>().FirstOrDefault(r => Convert.ToString(r[0]).Trim() == (tcCode ?? string.Empty).Trim());
+                if (loRow != null && loTable.Columns.Count > 1) return Convert.ToString(loRow[1]);
+            }
+            return string.Empty;
+        }
+
+        /// <summary>A date typed as text, as the database takes it: the day alone, or with its time.</summary>
+        public DateTime Get_Ocidate(string tcDate, bool tlDateonly)
+        {
+            DateTime ldDate = DateTime.Parse(tcDate, System.Globalization.CultureInfo.InvariantCulture);
+            return tlDateonly ? ldDate.Date : ldDate;
+        }
+
+        /// <summary>Records one imported or exported file; returns "00" and the record id, or the error.</summary>
+        public string setUserImportFilesstat(DateTime tdDate, string tcFiletype, string tcFilename, string tcExchangecode, string tcSeriescode,
+            int tnStatus, long tnTotalrecords, long tnImportedrecords, long tnFilesize, DateTime tdFiletime, int tnErrors, double tnAmount)
+        {
+            try
+            {
+                using (var loCommand = new OracleCommand("INSERT INTO LD_IMPORT_FILES (FIRMNUMBER, USERID, IMPORT_DATE, FILE_TYPE, FILE_NAME, EXCHANGE_CODE, SERIES_CODE, STATUS, TOTAL_RECORDS, IMPORTED_RECORDS, FILE_SIZE, FILE_TIME, ERROR_COUNT, AMOUNT) VALUES (:firm, :usr, :dt, :ftype, :fname, :exch, :series, :status, :total, :imported, :fsize, :ftime, :errors, :amount)", gcConn) { BindByName = true })
+                {
+                    foreach (var (lcName, lvValue) in new (string, object)[] { ("firm", gcFirmnumber), ("usr", gcUserid), ("dt", tdDate), ("ftype", tcFiletype), ("fname", tcFilename), ("exch", tcExchangecode), ("series", tcSeriescode), ("status", tnStatus), ("total", tnTotalrecords), ("imported", tnImportedrecords), ("fsize", tnFilesize), ("ftime", tdFiletime), ("errors", tnErrors), ("amount", tnAmount) })
+                        loCommand.Parameters.Add(lcName, lvValue ?? DBNull.Value);
+                    loCommand.ExecuteNonQuery();
+                }
+                return "00 File status recorded";
+            }
+            catch (OracleException loEx)
+            {
+                return "ERROR: " + loEx.Message;
+            }
+        }
+
+        /// <summary>Runs a stored procedure inside the caller's transaction, each "name=value" argument in order; "00" on success, else the error.</summary>
+        public string LD_ExecProcedure(string tcProcedure, ArrayList taArguments, int tnOption, OracleCommand toCommand, OracleTransaction toTransaction, ldclasslibrary loLdcommon)
+        {
+            try
+            {
+                toCommand.Connection = loLdcommon.gcConn;
+                toCommand.Transaction = toTransaction;
+                toCommand.CommandType = CommandType.Text;
+                toCommand.Parameters.Clear();
+                var laNames = new string[taArguments.Count];
+                for (int i = 0; i < taArguments.Count; i++)
+                {
+                    string lcArgument = Convert.ToString(taArguments[i]);
+                    int lnEquals = lcArgument.IndexOf('=');
+                    laNames[i] = ":a" + i;
+                    toCommand.Parameters.Add("a" + i, lnEquals >= 0 ? lcArgument.Substring(lnEquals + 1) : lcArgument);
+                }
+                toCommand.CommandText = "CALL " + tcProcedure + "(" + string.Join(", ", laNames) + ")";
+                toCommand.ExecuteNonQuery();
+                return "00 Procedure " + tcProcedure + " completed";
+            }
+            catch (OracleException loEx)
+            {
+                return "ERROR: " + loEx.Message;
+            }
+        }
+
+        /// <summary>
+        /// The SQL conditions that limit a query to this login. tcBranchcolumn names the branch column
+        /// (mode 1, the back office; the client alias's BRANCH_CODE when blank); mode 2 limits the
+        /// risk system's clients through its branch relation (D.BRANCH_CODE). tlAnd puts AND before
+        /// the conditions, else they open a WHERE. A head-office login that sees every branch gets
+        /// no condition, and in mode 2 the word ALL instead.
+        /// </summary>
+        public string Loginoperatorfilter(string tcFlag, string tcBranchcolumn, int tnMode, bool tlAnd)
+        {
+            string lcColumn = tnMode == 2 ? "D.BRANCH_CODE" : (string.IsNullOrWhiteSpace(tcBranchcolumn) ? "BRANCH_CODE" : tcBranchcolumn);
+            var laBranches = (gnSubho == 1 ? gaSubbranchho : gaSubbranchcode).Where(b => !string.IsNullOrWhiteSpace(b)).Select(b => "'" + b.Trim().Replace("'", "''") + "'").ToList();
+            string lcCondition;
+            if (!string.IsNullOrEmpty(gcBranchid) && gcBranchid.StartsWith("H") && laBranches.Count == 0)
+                lcCondition = tnMode == 2 ? "'ALL' = 'ALL'" : string.Empty;
+            else if (laBranches.Count > 0)
+                lcCondition = lcColumn + " IN (" + string.Join(",", laBranches) + ")";
+            else
+                lcCondition = lcColumn + " = '" + (gcBranchcode ?? string.Empty).Replace("'", "''") + "'";
+            if (lcCondition.Length == 0) return string.Empty;
+            return (tlAnd ? " AND " : " WHERE ") + lcCondition + " ";
+        }
+
+        /// <summary>
+        /// A comma-separated list typed by the user as an SQL list: mode 1 a quoted IN list, mode 20
+        /// the same list for a view's bind (no brackets); ranges "A-B" become BETWEEN bounds.
+        /// </summary>
+        public string Inputstringsplitter(string tcFilter, int tnMode)
+        {
+            var laItems = (tcFilter ?? string.Empty).Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).Select(s => "'" + s.Replace("'", "''") + "'");
+            string lcList = string.Join(",", laItems);
+            return tnMode == 1 ? "(" + lcList + ")" : lcList;
+        }
+    }
+}

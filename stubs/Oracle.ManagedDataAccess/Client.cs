@@ -1,0 +1,242 @@
+// Stand-in for the Oracle client (Oracle.ManagedDataAccess): only the members the business layer
+// calls. No Oracle server runs here, so each call is handed to MySqlConnector against MariaDB in
+// sql_mode=ORACLE; an Oracle user is its schema, so the User Id is also the default database.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using MySqlConnector;
+
+namespace Oracle.ManagedDataAccess.Client
+{
+    public enum OracleDbType { Char, NChar, Varchar2, NVarchar2, Varchar, Double, Decimal, Int16, Int32, Int64, Int, Date, TimeStamp, Clob, Blob, RefCursor }
+
+    public sealed class OracleException : DbException
+    {
+        public OracleException(int tnNumber, string tcMessage, Exception loInner) : base(tcMessage, loInner) { Number = tnNumber; HResult = tnNumber; }
+        public int Number { get; }
+        public override int ErrorCode => Number;
+    }
+
+    public sealed class OracleConnection : DbConnection
+    {
+        internal readonly MySqlConnection Inner = new MySqlConnection();
+        internal OracleTransaction Current;
+        private string mcConnectionString = string.Empty;
+
+        public OracleConnection() { }
+        public OracleConnection(string tcConnectionString) { ConnectionString = tcConnectionString; }
+
+        // Oracle form: Data Source=host[:port][/service];User Id=..;Password=..
+        public override string ConnectionString
+        {
+            get => mcConnectionString;
+            set
+            {
+                mcConnectionString = value ?? string.Empty;
+                var loOracle = new DbConnectionStringBuilder { ConnectionString = mcConnectionString };
+                var loMaria = new MySqlConnectionStringBuilder { AllowUserVariables = true, ConvertZeroDateTime = true, SslMode = MySqlSslMode.None };
+                if (loOracle.TryGetValue("Data Source", out var lvSource))
+                {
+                    var loMatch = Regex.Match(Convert.ToString(lvSource).Trim(), @"^(?:[^@]*@)?([^:/]+)(?::(\d+))?");
+                    loMaria.Server = loMatch.Groups[1].Value;
+                    if (loMatch.Groups[2].Success) loMaria.Port = uint.Parse(loMatch.Groups[2].Value);
+                }
+                if (loOracle.TryGetValue("User Id", out var lvUser))
+                {
+                    loMaria.UserID = Convert.ToString(lvUser);
+                    loMaria.Database = loMaria.UserID;
+                }
+                if (loOracle.TryGetValue("Password", out var lvPassword)) loMaria.Password = Convert.ToString(lvPassword);
+                Inner.ConnectionString = loMaria.ConnectionString;
+            }
+        }
+        public override string Database => Inner.Database;
+        public override string DataSource => Inner.DataSource;
+        public override string ServerVersion => Inner.ServerVersion;
+        public override ConnectionState State => Inner.State;
+        public override void ChangeDatabase(string tcDatabase) => Inner.ChangeDatabase(tcDatabase);
+        public override void Open() { try { Inner.Open(); } catch (MySqlException loEx) { throw OracleCommand.Translate(loEx); } }
+        public override void Close() { Current = null; Inner.Close(); }
+        public new OracleTransaction BeginTransaction() => (OracleTransaction)BeginDbTransaction(IsolationLevel.ReadCommitted);
+        public new OracleTransaction BeginTransaction(IsolationLevel tnLevel) => (OracleTransaction)BeginDbTransaction(tnLevel);
+        protected override DbTransaction BeginDbTransaction(IsolationLevel tnLevel) => Current = new OracleTransaction(this, Inner.BeginTransaction(tnLevel));
+        public new OracleCommand CreateCommand() => new OracleCommand { Connection = this };
+        protected override DbCommand CreateDbCommand() => CreateCommand();
+        protected override void Dispose(bool tlDisposing) { if (tlDisposing) Inner.Dispose(); base.Dispose(tlDisposing); }
+    }
+
+    public sealed class OracleTransaction : DbTransaction
+    {
+        private readonly OracleConnection moConnection;
+        internal readonly MySqlTransaction Inner;
+        internal OracleTransaction(OracleConnection loConnection, MySqlTransaction loInner) { moConnection = loConnection; Inner = loInner; }
+        public new OracleConnection Connection => moConnection;
+        protected override DbConnection DbConnection => moConnection;
+        public override IsolationLevel IsolationLevel => Inner.IsolationLevel;
+        public override void Commit() { Inner.Commit(); moConnection.Current = null; }
+        public override void Rollback() { Inner.Rollback(); moConnection.Current = null; }
+    }
+
+    public sealed class OracleParameter : DbParameter, IDisposable
+    {
+        public void Dispose() { }
+        public OracleParameter() { }
+        public OracleParameter(string tcName, object tvValue) { ParameterName = tcName; Value = tvValue; }
+        public OracleParameter(string tcName, OracleDbType tnType) { ParameterName = tcName; OracleDbType = tnType; }
+        public OracleParameter(string tcName, OracleDbType tnType, int tnSize) : this(tcName, tnType) { Size = tnSize; }
+        public OracleParameter(string tcName, OracleDbType tnType, ParameterDirection tnDirection) : this(tcName, tnType) { Direction = tnDirection; }
+        public OracleParameter(string tcName, OracleDbType tnType, int tnSize, ParameterDirection tnDirection) : this(tcName, tnType, tnSize) { Direction = tnDirection; }
+        public OracleParameter(string tcName, OracleDbType tnType, object tvValue, ParameterDirection tnDirection) : this(tcName, tnType, tnDirection) { Value = tvValue; }
+
+        public OracleDbType OracleDbType { get; set; } = OracleDbType.Varchar2;
+        public override DbType DbType { get; set; } = DbType.String;
+        public override ParameterDirection Direction { get; set; } = ParameterDirection.Input;
+        public override bool IsNullable { get; set; } = true;
+        public override string ParameterName { get; set; } = string.Empty;
+        public override int Size { get; set; }
+        public override string SourceColumn { get; set; } = string.Empty;
+        public override bool SourceColumnNullMapping { get; set; }
+        public override object Value { get; set; }
+        public override void ResetDbType() => DbType = DbType.String;
+        internal string Key => ParameterName.TrimStart(':').ToUpperInvariant();
+    }
+
+    public sealed class OracleParameterCollection : DbParameterCollection
+    {
+        private readonly List<OracleParameter> maItems = new List<OracleParameter>();
+        internal IReadOnlyList<OracleParameter> Items => maItems;
+
+        public OracleParameter Add(OracleParameter loParameter) { maItems.Add(loParameter); return loParameter; }
+        public OracleParameter Add(string tcName, object tvValue) => Add(new OracleParameter(tcName, tvValue));
+        public OracleParameter Add(string tcName, OracleDbType tnType) => Add(new OracleParameter(tcName, tnType));
+        public OracleParameter Add(string tcName, OracleDbType tnType, int tnSize) => Add(new OracleParameter(tcName, tnType, tnSize));
+        public OracleParameter Add(string tcName, OracleDbType tnType, ParameterDirection tnDirection) => Add(new OracleParameter(tcName, tnType, tnDirection));
+        public OracleParameter Add(string tcName, OracleDbType tnType, object tvValue, ParameterDirection tnDirection) => Add(new OracleParameter(tcName, tnType, tvValue, tnDirection));
+        public new OracleParameter this[int tnIndex] { get => maItems[tnIndex]; set => maItems[tnIndex] = value; }
+        public new OracleParameter this[string tcName] { get => maItems[IndexOf(tcName)]; set => maItems[IndexOf(tcName)] = value; }
+
+        public override int Add(object tvValue) { maItems.Add((OracleParameter)tvValue); return maItems.Count - 1; }
+        public override void AddRange(Array taValues) { foreach (OracleParameter loParameter in taValues) maItems.Add(loParameter); }
+        public override void Clear() => maItems.Clear();
+        public override bool Contains(object tvValue) => maItems.Contains(tvValue as OracleParameter);
+        public override bool Contains(string tcName) => IndexOf(tcName) >= 0;
+        public override void CopyTo(Array taArray, int tnIndex) => ((ICollection)maItems).CopyTo(taArray, tnIndex);
+        public override int Count => maItems.Count;
+        public override IEnumerator GetEnumerator() => maItems.GetEnumerator();
+        public override int IndexOf(object tvValue) => maItems.IndexOf(tvValue as OracleParameter);
+        public override int IndexOf(string tcName) => maItems.FindIndex(p => p.Key == tcName.TrimStart(':').ToUpperInvariant());
+        public override void Insert(int tnIndex, object tvValue) => maItems.Insert(tnIndex, (OracleParameter)tvValue);
+        public override void Remove(object tvValue) => maItems.Remove(tvValue as OracleParameter);
+        public override void RemoveAt(int tnIndex) => maItems.RemoveAt(tnIndex);
+        public override void RemoveAt(string tcName) => maItems.RemoveAt(IndexOf(tcName));
+        public override object SyncRoot => maItems;
+        protected override DbParameter GetParameter(int tnIndex) => maItems[tnIndex];
+        protected override DbParameter GetParameter(string tcName) => this[tcName];
+        protected override void SetParameter(int tnIndex, DbParameter loValue) => maItems[tnIndex] = (OracleParameter)loValue;
+        protected override void SetParameter(string tcName, DbParameter loValue) => maItems[IndexOf(tcName)] = (OracleParameter)loValue;
+    }
+
+    public sealed class OracleCommand : DbCommand
+    {
+        private static readonly Regex moToken = new Regex(@"'(?:[^']|'')*'|""[^""]*""|--[^\n]*|/\*.*?\*/|(?<![:\w]):(\w+)", RegexOptions.Singleline);
+        private readonly OracleParameterCollection moParameters = new OracleParameterCollection();
+
+        public OracleCommand() { }
+        public OracleCommand(string tcText) { CommandText = tcText; }
+        public OracleCommand(string tcText, OracleConnection loConnection) { CommandText = tcText; Connection = loConnection; }
+        public OracleCommand(string tcText, OracleConnection loConnection, OracleTransaction loTransaction) : this(tcText, loConnection) { Transaction = loTransaction; }
+
+        public override string CommandText { get; set; } = string.Empty;
+        public override int CommandTimeout { get; set; } = 0;
+        public override CommandType CommandType { get; set; } = CommandType.Text;
+        public override bool DesignTimeVisible { get; set; }
+        public override UpdateRowSource UpdatedRowSource { get; set; }
+        public bool BindByName { get; set; }
+        public int ArrayBindCount { get; set; }
+        public new OracleConnection Connection { get; set; }
+        public new OracleTransaction Transaction { get; set; }
+        public new OracleParameterCollection Parameters => moParameters;
+        protected override DbConnection DbConnection { get => Connection; set => Connection = (OracleConnection)value; }
+        protected override DbTransaction DbTransaction { get => Transaction; set => Transaction = (OracleTransaction)value; }
+        protected override DbParameterCollection DbParameterCollection => moParameters;
+        public override void Cancel() { }
+        public override void Prepare() { }
+        protected override DbParameter CreateDbParameter() => new OracleParameter();
+
+        // Runs the command once, or once for each array element when ArrayBindCount is set.
+        public override int ExecuteNonQuery()
+        {
+            if (ArrayBindCount <= 0) return Run(-1, c => c.ExecuteNonQuery());
+            int lnRows = 0;
+            for (int i = 0; i < ArrayBindCount; i++) lnRows += Run(i, c => c.ExecuteNonQuery());
+            return lnRows;
+        }
+        public override object ExecuteScalar() => Run(-1, c => c.ExecuteScalar());
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior tnBehavior) => Run(-1, c => c.ExecuteReader(tnBehavior));
+
+        private T Run<T>(int tnElement, Func<MySqlCommand, T> loAction)
+        {
+            var loCommand = Build(tnElement);
+            try
+            {
+                T lvResult = loAction(loCommand);
+                foreach (MySqlParameter loParameter in loCommand.Parameters)
+                    if (loParameter.Direction != ParameterDirection.Input)
+                        moParameters[moParameters.IndexOf(loParameter.ParameterName)].Value = loParameter.Value;
+                return lvResult;
+            }
+            catch (MySqlException loEx) { throw Translate(loEx); }
+        }
+
+        internal static OracleException Translate(MySqlException loEx) => new OracleException(loEx.Number, loEx.Message, loEx);
+
+        private static object Element(object tvValue, int tnElement)
+        {
+            if (tnElement >= 0 && tvValue is Array laValues && !(tvValue is byte[])) tvValue = laValues.GetValue(tnElement);
+            return tvValue ?? DBNull.Value;
+        }
+
+        // Turns :name binds into MySqlConnector parameters, by name or, without BindByName, by position.
+        private MySqlCommand Build(int tnElement)
+        {
+            if (Connection == null) throw new InvalidOperationException("Connection property has not been initialized.");
+            var loCommand = new MySqlCommand { Connection = Connection.Inner, CommandTimeout = CommandTimeout, Transaction = (Transaction ?? Connection.Current)?.Inner };
+            if (CommandType == CommandType.StoredProcedure)
+            {
+                loCommand.CommandType = CommandType.StoredProcedure;
+                loCommand.CommandText = CommandText;
+                foreach (var loParameter in moParameters.Items)
+                    loCommand.Parameters.Add(new MySqlParameter("@" + loParameter.Key, Element(loParameter.Value, tnElement)) { Direction = loParameter.Direction });
+                return loCommand;
+            }
+            var laBinds = moToken.Matches(CommandText).Where(m => m.Groups[1].Success).ToList();
+            bool llPositional = !BindByName && laBinds.Count == moParameters.Count && laBinds.Select(m => m.Groups[1].Value.ToUpperInvariant()).Distinct().Count() == laBinds.Count;
+            int lnPosition = 0;
+            loCommand.CommandText = moToken.Replace(CommandText, m =>
+            {
+                if (!m.Groups[1].Success) return m.Value;
+                string lcName = llPositional ? "p" + lnPosition : m.Groups[1].Value.ToUpperInvariant();
+                var loSource = llPositional ? moParameters[lnPosition] : moParameters.Items.FirstOrDefault(p => p.Key == lcName);
+                lnPosition++;
+                if (loSource != null && !loCommand.Parameters.Contains("@" + lcName))
+                    loCommand.Parameters.AddWithValue("@" + lcName, Element(loSource.Value, tnElement));
+                return "@" + lcName;
+            });
+            return loCommand;
+        }
+    }
+
+    public sealed class OracleDataAdapter : DbDataAdapter
+    {
+        public OracleDataAdapter() { }
+        public OracleDataAdapter(OracleCommand loCommand) { SelectCommand = loCommand; }
+        public OracleDataAdapter(string tcText, OracleConnection loConnection) { SelectCommand = new OracleCommand(tcText, loConnection); }
+        public OracleDataAdapter(string tcText, string tcConnectionString) { SelectCommand = new OracleCommand(tcText, new OracleConnection(tcConnectionString)); }
+        public new OracleCommand SelectCommand { get => (OracleCommand)base.SelectCommand; set => base.SelectCommand = value; }
+    }
+}
