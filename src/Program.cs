@@ -25,14 +25,14 @@ namespace Backoffice
             var laCandidates = laMethods?.Where(m => Inputs(m).Count() == args.Length - 1).ToList();
             if (laCandidates == null || laCandidates.Count == 0)
             {
-                Console.Error.WriteLine(Usage);
+                Console.Error.WriteLine(Usage + (laMethods?.Count > 0 ? "; " + args[0] + " takes " + string.Join(" or ", laMethods.Select(Signature)) : string.Empty));
                 return 2;
             }
             object[] laValues = null;
             var loMethod = laCandidates.FirstOrDefault(m => (laValues = Convert(m, args.Skip(1).ToArray())) != null);
             if (loMethod == null)
             {
-                Console.Error.WriteLine("the arguments don't fit " + args[0] + "(" + string.Join(", ", Inputs(laCandidates[0]).Select(p => p.ParameterType.Name + " " + p.Name)) + ")");
+                Console.Error.WriteLine("the arguments don't fit " + args[0] + Signature(laCandidates[0]));
                 return 2;
             }
 
@@ -51,6 +51,12 @@ namespace Backoffice
             try
             {
                 lvResult = loMethod.Invoke(loJob, laValues);
+            }
+            catch (TargetInvocationException loEx)
+            {
+                // A job whose own error handling fails (on a hidden text, say) ends here, not in a crash.
+                lvResult = null;
+                loOut.WriteLine("error: " + loEx.InnerException.GetType().Name + ": " + loEx.InnerException.Message);
             }
             finally
             {
@@ -71,6 +77,9 @@ namespace Backoffice
             return loType?.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
                 .Where(m => m.Name == tcJob.Substring(lnDot + 1)).ToList();
         }
+
+        private static string Signature(MethodInfo toMethod) =>
+            "(" + string.Join(", ", Inputs(toMethod).Select(p => p.ParameterType.Name + " " + p.Name)) + ")";
 
         private static bool IsSession(Type toType) =>
             toType == typeof(Ldcommon.ldclasslibrary) || toType == typeof(LdAddon.ldclasslibrary) || toType == typeof(Ldmasters.ldclasslibrary);

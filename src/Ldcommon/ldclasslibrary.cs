@@ -14,7 +14,7 @@ namespace Ldcommon
     public class ldclasslibrary
     {
         public OracleConnection gcConn;
-        public OracleDataAdapter moDataadapter;
+        public OracleDataAdapter moDataadapter = new OracleDataAdapter();
         public string gcErrormessage, gcWarningmessage;
         public string gcFirmnumber, gcFirmcode, gcUserid, gcLoginipaddress, gcBranchid, gcBranchcode, gcFinancialyear;
         public int gnFinancialyear;

@@ -103,7 +103,7 @@ namespace Sydalia
                 //ETOV22GJB
                 if (tnModifieddate == 1)
                 {
-                    lcSql = lcSql + "";
+                    lcSql = "";
                     lcSql = lcSql + "select distinct SYDALIA.*, TINFO.THTPROVIDER, " +
                             " case TINFO.PENSIONER when 'Y' then SYDALIA.BASIC_SALARY else SYDALIA.BASIC_SALARY * .1 end as INCOME_PROTECTION " +
                             ", TINFO.THTPENSIONER, TBANK.BANKNAME, TBRANCH.BRANCHNAME, TINFO.ACCOUNTNO, TINFO.IDNUMBER, FINFO.FIRSTNAME  ";
