@@ -194,36 +194,40 @@ namespace Ldcommon
         }
 
         /// <summary>
-        /// The SQL conditions that limit a query to this login. tcBranchcolumn names the branch column
-        /// (mode 1, the back office; the client alias's BRANCH_CODE when blank); mode 2 limits the
-        /// risk system's clients through its branch relation (D.BRANCH_CODE). tlAnd puts AND before
-        /// the conditions, else they open a WHERE. A head-office login that sees every branch gets
-        /// no condition, and in mode 2 the word ALL instead.
+        /// The SQL conditions that limit a query to this login, on the columns of tcAlias (in mode 2,
+        /// the risk system's, of its branch relation D): its branch or sub-branches, and the
+        /// dealer, family, introducer, team-leader and relationship filters on its user id.
+        /// tlWhere opens a WHERE with them, else each follows an AND. A head-office login that sees
+        /// everything gets an always-true condition, in mode 2 the word ALL.
         /// </summary>
-        public string Loginoperatorfilter(string tcFlag, string tcBranchcolumn, int tnMode, bool tlAnd)
+        public string Loginoperatorfilter(string tcFlag, string tcAlias, int tnMode, bool tlWhere)
         {
-            string lcColumn = tnMode == 2 ? "D.BRANCH_CODE" : (string.IsNullOrWhiteSpace(tcBranchcolumn) ? "BRANCH_CODE" : tcBranchcolumn);
+            string lcPrefix = tnMode == 2 ? "D." : (string.IsNullOrWhiteSpace(tcAlias) ? string.Empty : tcAlias.Trim() + ".");
+            string lcUser = "'" + (gcUserid ?? string.Empty).Replace("'", "''") + "'";
+            var laConditions = new System.Collections.Generic.List<string>();
             var laBranches = (gnSubho == 1 ? gaSubbranchho : gaSubbranchcode).Where(b => !string.IsNullOrWhiteSpace(b)).Select(b => "'" + b.Trim().Replace("'", "''") + "'").ToList();
-            string lcCondition;
-            if (!string.IsNullOrEmpty(gcBranchid) && gcBranchid.StartsWith("H") && laBranches.Count == 0)
-                lcCondition = tnMode == 2 ? "'ALL' = 'ALL'" : string.Empty;
-            else if (laBranches.Count > 0)
-                lcCondition = lcColumn + " IN (" + string.Join(",", laBranches) + ")";
-            else
-                lcCondition = lcColumn + " = '" + (gcBranchcode ?? string.Empty).Replace("'", "''") + "'";
-            if (lcCondition.Length == 0) return string.Empty;
-            return (tlAnd ? " AND " : " WHERE ") + lcCondition + " ";
+            if (laBranches.Count > 0)
+                laConditions.Add(lcPrefix + "BRANCH_CODE IN (" + string.Join(",", laBranches) + ")");
+            else if (!(gcBranchid ?? string.Empty).StartsWith("H"))
+                laConditions.Add(lcPrefix + "BRANCH_CODE = '" + (gcBranchcode ?? string.Empty).Replace("'", "''") + "'");
+            if (gnDealerfilter == 1 || gnCurDealerfilter == 1) laConditions.Add(lcPrefix + "DEALER_CODE = " + lcUser);
+            if (gnFamilyfilter == 1 || gnSubFamilyfilter == 1) laConditions.Add(lcPrefix + "FAMILY_CODE = " + lcUser);
+            if (gnIntroducerfilter == 1) laConditions.Add(lcPrefix + "INTRODUCER_CODE = " + lcUser);
+            if (gnTeamleaderfilter == 1) laConditions.Add(lcPrefix + "TEAMLEADER_CODE = " + lcUser);
+            if (gnRelationshipfilter == 1) laConditions.Add(lcPrefix + "RELATIONSHIP_CODE = " + lcUser);
+            if (laConditions.Count == 0) laConditions.Add(tnMode == 2 ? "'ALL' = 'ALL'" : "1 = 1");
+            return (tlWhere ? " WHERE " : " AND ") + string.Join(" AND ", laConditions) + " ";
         }
 
         /// <summary>
-        /// A comma-separated list typed by the user as an SQL list: mode 1 a quoted IN list, mode 20
-        /// the same list for a view's bind (no brackets); ranges "A-B" become BETWEEN bounds.
+        /// A comma-separated list of clients typed by the user, as a condition that follows the
+        /// query's others: mode 1 on the client column of the query's table, mode 20 on its view's (V).
         /// </summary>
         public string Inputstringsplitter(string tcFilter, int tnMode)
         {
-            var laItems = (tcFilter ?? string.Empty).Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).Select(s => "'" + s.Replace("'", "''") + "'");
-            string lcList = string.Join(",", laItems);
-            return tnMode == 1 ? "(" + lcList + ")" : lcList;
+            var laItems = (tcFilter ?? string.Empty).Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).Select(s => "'" + s.Replace("'", "''") + "'").ToList();
+            if (laItems.Count == 0) return string.Empty;
+            return " AND " + (tnMode == 20 ? "V." : string.Empty) + "CLIENT_CODE IN (" + string.Join(",", laItems) + ") ";
         }
     }
 }
