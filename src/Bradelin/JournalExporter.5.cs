@@ -155,7 +155,7 @@ namespace Bradelin
                 // The file name is the trimmed client code, a space, the start date as ddMMMyyyy,
                 // then a fixed suffix. Exporting again for the same client and start date targets
                 // the same file.
-                lcPath = lcFilepath + "\\" + tcClientcode.Trim() + " " + tdStartdate.ToString("ddMMMyyyy") + "ldstmt_obj.txt";
+                lcPath = Path.Combine(lcFilepath, tcClientcode.Trim() + " " + tdStartdate.ToString("ddMMMyyyy") + "ldstmt_obj.txt");
                 // The old file is removed first so that a rerun replaces it instead of appending.
                 if (File.Exists(lcPath))
                 {
@@ -377,7 +377,7 @@ namespace Bradelin
                 string convertedJson = DataTableToJsonObj(lotransactiondetails);
                 // The name follows the same pattern as the statement export, with its own suffix,
                 // so the two exports for one client never collide.
-                string lcPath = lcFilepath + "\\" + tcClientcode.Trim() + " " + tdStartdate.ToString("ddMMMyyyy") + "ldgblfostmt_obj.txt";
+                string lcPath = Path.Combine(lcFilepath, tcClientcode.Trim() + " " + tdStartdate.ToString("ddMMMyyyy") + "ldgblfostmt_obj.txt");
                 if (File.Exists(lcPath))
                 {
                     File.Delete(lcPath);
