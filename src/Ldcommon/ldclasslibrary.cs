@@ -194,29 +194,37 @@ namespace Ldcommon
         }
 
         /// <summary>
-        /// The SQL conditions that limit a query to this login, on the columns of tcAlias (in mode 2,
-        /// the risk system's, of its branch relation D): its branch or sub-branches, and the
+        /// The SQL conditions that limit a query to this login: its branch or sub-branches, and the
         /// dealer, family, introducer, team-leader and relationship filters on its user id.
-        /// tlWhere opens a WHERE with them, else each follows an AND. A head-office login that sees
-        /// everything gets an always-true condition, in mode 2 the word ALL.
+        /// Mode 1 (the back office): tcFirmcolumn is the query's firm column, tcClientcolumn its
+        /// client column, limited to the firm's clients in LD_CLIENT_MASTER that the login sees.
+        /// Mode 2 (the risk system): the conditions are on its branch relation D, and with tlWhere
+        /// they open the query's WHERE; a login that sees everything gets the word ALL.
+        /// Otherwise each condition follows an AND.
         /// </summary>
-        public string Loginoperatorfilter(string tcFlag, string tcAlias, int tnMode, bool tlWhere)
+        public string Loginoperatorfilter(string tcFirmcolumn, string tcClientcolumn, int tnMode, bool tlWhere)
         {
-            string lcPrefix = tnMode == 2 ? "D." : (string.IsNullOrWhiteSpace(tcAlias) ? string.Empty : tcAlias.Trim() + ".");
+            string lcPrefix = tnMode == 2 ? "D." : string.Empty;
             string lcUser = "'" + (gcUserid ?? string.Empty).Replace("'", "''") + "'";
+            string lcFirm = "'" + (gcFirmnumber ?? string.Empty).Replace("'", "''") + "'";
             var laConditions = new System.Collections.Generic.List<string>();
             var laBranches = (gnSubho == 1 ? gaSubbranchho : gaSubbranchcode).Where(b => !string.IsNullOrWhiteSpace(b)).Select(b => "'" + b.Trim().Replace("'", "''") + "'").ToList();
+            string lcBranchcolumn = tnMode == 2 ? "D.BRANCH_CODE" : "AD1_BRANCH_CODE";
             if (laBranches.Count > 0)
-                laConditions.Add(lcPrefix + "BRANCH_CODE IN (" + string.Join(",", laBranches) + ")");
+                laConditions.Add(lcBranchcolumn + " IN (" + string.Join(",", laBranches) + ")");
             else if (!(gcBranchid ?? string.Empty).StartsWith("H"))
-                laConditions.Add(lcPrefix + "BRANCH_CODE = '" + (gcBranchcode ?? string.Empty).Replace("'", "''") + "'");
+                laConditions.Add(lcBranchcolumn + " = '" + (gcBranchcode ?? string.Empty).Replace("'", "''") + "'");
             if (gnDealerfilter == 1 || gnCurDealerfilter == 1) laConditions.Add(lcPrefix + "DEALER_CODE = " + lcUser);
             if (gnFamilyfilter == 1 || gnSubFamilyfilter == 1) laConditions.Add(lcPrefix + "FAMILY_CODE = " + lcUser);
             if (gnIntroducerfilter == 1) laConditions.Add(lcPrefix + "INTRODUCER_CODE = " + lcUser);
             if (gnTeamleaderfilter == 1) laConditions.Add(lcPrefix + "TEAMLEADER_CODE = " + lcUser);
             if (gnRelationshipfilter == 1) laConditions.Add(lcPrefix + "RELATIONSHIP_CODE = " + lcUser);
-            if (laConditions.Count == 0) laConditions.Add(tnMode == 2 ? "'ALL' = 'ALL'" : "1 = 1");
-            return (tlWhere ? " WHERE " : " AND ") + string.Join(" AND ", laConditions) + " ";
+            if (tnMode == 2)
+                return (tlWhere ? " WHERE " : " AND ") + (laConditions.Count == 0 ? "'ALL' = 'ALL'" : string.Join(" AND ", laConditions)) + " ";
+            string lcText = string.IsNullOrWhiteSpace(tcFirmcolumn) ? string.Empty : " AND " + tcFirmcolumn.Trim() + " = " + lcFirm;
+            if (laConditions.Count > 0 && !string.IsNullOrWhiteSpace(tcClientcolumn))
+                lcText += " AND " + tcClientcolumn.Trim() + " IN (SELECT AD1_CLIENT_CODE FROM LD_CLIENT_MASTER WHERE FIRMNUMBER = " + lcFirm + " AND " + string.Join(" AND ", laConditions) + ")";
+            return lcText + " ";
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace Backoffice.Tests
         public void GlobalStatementWritesTheClientsTransactionsOfItsScheme()
         {
             Job.Sql("DELETE FROM LD_CLIENT_MASTER", "DELETE FROM LD_GLOBAL_TRANSACTIONS", "DELETE FROM LD_IMPORT_FILES",
-                "INSERT INTO LD_CLIENT_MASTER VALUES ('1', 'C1', 'Asha', 'HO', 'P1', 1)",
+                "INSERT INTO LD_CLIENT_MASTER (FIRMNUMBER, AD1_CLIENT_CODE, AD1_CLIENT_NAME, AD1_BRANCH_CODE, PARENTSCHEME, ACTIVE) VALUES ('1', 'C1', 'Asha', 'HO', 'P1', 1)",
                 "INSERT INTO LD_GLOBAL_TRANSACTIONS VALUES ('1', 'C1', 'P1', DATE '2026-02-01', 'BUY', 10, 1000), ('1', 'C1', 'P1', DATE '2026-03-01', 'SELL', 4, -450), ('1', 'C1', 'P2', DATE '2026-03-01', 'BUY', 1, 10), ('1', 'C1', 'P1', DATE '2027-03-01', 'BUY', 1, 10)");
             string lcFolder = Folder();
             var (lnCode, lcOutput) = Job.Run("Bradelin.JournalExporter.getGlobalCashfostatement", "C1", "2026-01-01", "2026-12-31", lcFolder);
