@@ -37,7 +37,18 @@ namespace Backoffice
             }
 
             var loSession = CreateSession(ReadSettings());
-            loSession.gcConn.Open();
+            if (loMethod.GetParameters().Any(p => p.ParameterType == typeof(Ldcommon.ldclasslibrary)))
+            {
+                try
+                {
+                    loSession.gcConn.Open();
+                }
+                catch (Oracle.ManagedDataAccess.Client.OracleException loEx)
+                {
+                    loOut.WriteLine("error: the database cannot be reached: " + loEx.Message);
+                    return 1;
+                }
+            }
             for (int i = 0; i < laValues.Length; i++)
             {
                 var loType = loMethod.GetParameters()[i].ParameterType;

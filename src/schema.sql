@@ -37,3 +37,11 @@ CREATE TABLE LD_GLOBAL_TRANSACTIONS (FIRMNUMBER VARCHAR(10), CLIENT_CODE VARCHAR
 CREATE TABLE ledger (loginname VARCHAR(10), clientcode VARCHAR(20), partycode VARCHAR(20), acname VARCHAR(20), sett_no VARCHAR(20), sett_type VARCHAR(20), voudt VARCHAR(20),
   voucherentryflag VARCHAR(20), narration VARCHAR(200), narr VARCHAR(200), product VARCHAR(20), ldauserid VARCHAR(40), is_account VARCHAR(1));
 CREATE TABLE settlement_routing_details (clientcode VARCHAR(20), invpath VARCHAR(200), routing_wef DATE, routing_to DATE);
+
+-- Miscellaneous switches of each firm (Galvetro.Kotakaddon.Makesegmentzero).
+CREATE TABLE ld_misc (firm_number VARCHAR(10), usecatssegmentzero VARCHAR(1));
+
+-- Contract notes' attachments and their bounce records (Galvetro.Kotakaddon.Interestdigitalclifilter).
+CREATE TABLE contract_memo (firmnumber VARCHAR(4), financialyear NUMBER(9), attachmentlineno VARCHAR(60), attachfilepath VARCHAR(150));
+CREATE TABLE contract_bounce (firmnumber VARCHAR(4), financialyear NUMBER(9), attachmentlineno VARCHAR(60), bouncerateflag VARCHAR(32),
+  additionalreason VARCHAR(1000), bouncereasoncomment VARCHAR(1000), remarks VARCHAR(255), effectivefrom DATE, effectiveto DATE);

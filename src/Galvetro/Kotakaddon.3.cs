@@ -133,6 +133,8 @@ namespace Galvetro
                            WHERE 1=2";
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcQuery, loLdcommon.gcConn);
                 int j = loLdcommon.moDataadapter.Fill(ldtbAllIntDigiAttachments);
+                // The aggregates return one row of nulls even under WHERE 1=2; only the columns are wanted.
+                ldtbAllIntDigiAttachments.Rows.Clear();
                 // The key on ATTACHMENTLINENO is what lets Rows.Find spot repeats. Without it,
                 // Find throws.
                 ldtbAllIntDigiAttachments.PrimaryKey = new DataColumn[] { ldtbAllIntDigiAttachments.Columns["ATTACHMENTLINENO"] };
@@ -147,9 +149,9 @@ namespace Galvetro
                         string lcfilename = string.Empty;
                         // In a custom date format "/" is the current culture's date separator. For
                         // example, tcFilepath "C:\out", 5 March 2024 and line " 123 " under a "/"
-                        // culture give "C:\out\05/03/2024/123.pdf", so day, month and year become
+                        // culture give "C:\out/05/03/2024/123.pdf", so day, month and year become
                         // separate folder levels.
-                        lcfilename = tcFilepath + "\\" + tdTransactiondate.ToString("dd/MM/yyyy") + "/" + Convert.ToString(ldtbIntDigiAttachments.Rows[lnRowno]["attachmentlineno"]).Trim() + ".pdf";
+                        lcfilename = tcFilepath + "/" + tdTransactiondate.ToString("dd/MM/yyyy") + "/" + Convert.ToString(ldtbIntDigiAttachments.Rows[lnRowno]["attachmentlineno"]).Trim() + ".pdf";
 
                         DataRow newRow = ldtbAllIntDigiAttachments.NewRow();
                         newRow["FIRMNUMBER"] = loLdcommon.gcFirmnumber;
@@ -163,7 +165,7 @@ namespace Galvetro
                         newRow["DIGITALPROVIDER"] = "EMAIL";
                         newRow["TRANSDATE"] = tdTransactiondate;
                         newRow["FAMILYCODE"] = "";
-                        newRow["SETTLEMENTDATE"] = "";
+                        newRow["SETTLEMENTDATE"] = DBNull.Value;
                         newRow["CONTRACTNO"] = 0;
                         newRow["ATTACHFILEPATH"] = lcfilename;
                         newRow["EXCHANGE"] = "";

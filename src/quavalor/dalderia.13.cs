@@ -84,7 +84,7 @@ namespace quavalor
                 // The date format uses "/", which DateTime.ToString replaces with the culture's
                 // date separator; under a culture using "/" the name would contain path
                 // separators.
-                string lcOutputfile = lcFilepath + "\\" + DateTime.Now.ToString("yyyy/MM/dd") + @"_Data.Txt";
+                string lcOutputfile = Path.Combine(lcFilepath, DateTime.Now.ToString("yyyy-MM-dd") + @"_Data.Txt");
                 loData = new StreamWriter(lcOutputfile);
 
 

@@ -214,10 +214,11 @@ namespace Oracle.ManagedDataAccess.Client
                     loCommand.Parameters.Add(new MySqlParameter("@" + loParameter.Key, Element(loParameter.Value, tnElement)) { Direction = loParameter.Direction });
                 return loCommand;
             }
-            var laBinds = moToken.Matches(CommandText).Where(m => m.Groups[1].Success).ToList();
+            string lcText = OracleForms.Translate(CommandText);
+            var laBinds = moToken.Matches(lcText).Where(m => m.Groups[1].Success).ToList();
             bool llPositional = !BindByName && laBinds.Count == moParameters.Count && laBinds.Select(m => m.Groups[1].Value.ToUpperInvariant()).Distinct().Count() == laBinds.Count;
             int lnPosition = 0;
-            loCommand.CommandText = moToken.Replace(CommandText, m =>
+            loCommand.CommandText = moToken.Replace(lcText, m =>
             {
                 if (!m.Groups[1].Success) return m.Value;
                 string lcName = llPositional ? "p" + lnPosition : m.Groups[1].Value.ToUpperInvariant();
@@ -238,5 +239,61 @@ namespace Oracle.ManagedDataAccess.Client
         public OracleDataAdapter(string tcText, OracleConnection loConnection) { SelectCommand = new OracleCommand(tcText, loConnection); }
         public OracleDataAdapter(string tcText, string tcConnectionString) { SelectCommand = new OracleCommand(tcText, new OracleConnection(tcConnectionString)); }
         public new OracleCommand SelectCommand { get => (OracleCommand)base.SelectCommand; set => base.SelectCommand = value; }
+    }
+
+    /// <summary>
+    /// Oracle forms of the given SQL that MariaDB's Oracle mode reads otherwise, rewritten outside
+    /// string literals: CAST to NVARCHAR2 or NUMBER, and TRUNC of a date, with or without a format
+    /// (the stand-in's TRUNC_1 and TRUNC_2, as MariaDB functions take a fixed number of arguments).
+    /// </summary>
+    internal static class OracleForms
+    {
+        private static readonly Regex moLiteral = new Regex(@"'(?:[^']|'')*'|""[^""]*""|--[^\n]*|/\*.*?\*/", RegexOptions.Singleline);
+
+        public static string Translate(string tcSql)
+        {
+            var loResult = new StringBuilder();
+            int lnAt = 0;
+            foreach (Match loMatch in moLiteral.Matches(tcSql))
+            {
+                loResult.Append(Code(tcSql.Substring(lnAt, loMatch.Index - lnAt))).Append(loMatch.Value);
+                lnAt = loMatch.Index + loMatch.Length;
+            }
+            string lcText = loResult.Append(Code(tcSql.Substring(lnAt))).ToString();
+            return Truncs(lcText);
+        }
+
+        private static string Code(string tcCode)
+        {
+            tcCode = Regex.Replace(tcCode, @"\bAS\s+NVARCHAR2\s*\(", "AS VARCHAR(", RegexOptions.IgnoreCase);
+            return Regex.Replace(tcCode, @"\bAS\s+NUMBER\s*\(", "AS DECIMAL(", RegexOptions.IgnoreCase);
+        }
+
+        // TRUNC( becomes TRUNC_1( or TRUNC_2( by the number of its arguments at the top level.
+        private static string Truncs(string tcSql)
+        {
+            var loTrunc = new Regex(@"(?<![\w.])TRUNC\s*\(", RegexOptions.IgnoreCase);
+            var loResult = new StringBuilder(tcSql);
+            foreach (Match loMatch in loTrunc.Matches(tcSql).Cast<Match>().Reverse())
+            {
+                if (InLiteral(tcSql, loMatch.Index)) continue;
+                int lnDepth = 0, lnCommas = 0;
+                bool llQuote = false;
+                for (int i = loMatch.Index + loMatch.Length; i < tcSql.Length; i++)
+                {
+                    char c = tcSql[i];
+                    if (c == '\'') llQuote = !llQuote;
+                    else if (llQuote) continue;
+                    else if (c == '(') lnDepth++;
+                    else if (c == ')' && lnDepth-- == 0) break;
+                    else if (c == ',' && lnDepth == 0) lnCommas++;
+                }
+                loResult.Remove(loMatch.Index, loMatch.Length).Insert(loMatch.Index, (lnCommas == 0 ? "TRUNC_1" : "TRUNC_2") + "(");
+            }
+            return loResult.ToString();
+        }
+
+        private static bool InLiteral(string tcSql, int tnIndex) =>
+            moLiteral.Matches(tcSql).Cast<Match>().Any(m => tnIndex > m.Index && tnIndex < m.Index + m.Length);
     }
 }

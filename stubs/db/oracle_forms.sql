@@ -8,4 +8,22 @@ BEGIN
     'HH24', '%H'), 'MI', '%i'), 'SS', '%s'), 'YYYY', '%Y'), 'RRRR', '%Y'), 'MON', '%b'), 'MM', '%m'), 'DD', '%d'), 'YY', '%y')), CAST(p_text AS DATETIME));
 END;
 //
+-- TRUNC(date) and TRUNC(date, format), as the Oracle replacement names them: the day, or the first
+-- day of the month, quarter or year.
+CREATE OR REPLACE FUNCTION TRUNC_1(p_date DATETIME) RETURN DATETIME DETERMINISTIC AS
+BEGIN
+  RETURN CAST(CAST(p_date AS DATE) AS DATETIME);
+END;
+//
+CREATE OR REPLACE FUNCTION TRUNC_2(p_date DATETIME, p_format VARCHAR2) RETURN DATETIME DETERMINISTIC AS
+BEGIN
+  RETURN CASE UPPER(p_format)
+    WHEN 'MM' THEN CAST(DATE_FORMAT(p_date, '%Y-%m-01') AS DATETIME)
+    WHEN 'MON' THEN CAST(DATE_FORMAT(p_date, '%Y-%m-01') AS DATETIME)
+    WHEN 'Q' THEN CAST(MAKEDATE(YEAR(p_date), 1) + INTERVAL (QUARTER(p_date) - 1) QUARTER AS DATETIME)
+    WHEN 'YYYY' THEN CAST(MAKEDATE(YEAR(p_date), 1) AS DATETIME)
+    WHEN 'YEAR' THEN CAST(MAKEDATE(YEAR(p_date), 1) AS DATETIME)
+    ELSE CAST(CAST(p_date AS DATE) AS DATETIME) END;
+END;
+//
 DELIMITER ;

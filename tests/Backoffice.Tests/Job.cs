@@ -33,6 +33,29 @@ namespace Backoffice.Tests
             }
         }
 
+        /// <summary>Writes rows as a data table's XML file with its schema, as the jobs read them; its path.</summary>
+        public static string XmlTable(string tcColumns, params string[] taRows)
+        {
+            var loTable = new System.Data.DataTable("Rows");
+            foreach (var lcColumn in tcColumns.Split(',')) loTable.Columns.Add(lcColumn);
+            foreach (var lcRow in taRows) loTable.Rows.Add(lcRow.Split('|'));
+            string lcFile = Path.Combine(Path.GetTempPath(), "backoffice-" + Guid.NewGuid().ToString("N") + ".xml");
+            loTable.WriteXml(lcFile, System.Data.XmlWriteMode.WriteSchema);
+            return lcFile;
+        }
+
+        /// <summary>A new folder's path, not yet made.</summary>
+        public static string Folder() => Path.Combine(Path.GetTempPath(), "backoffice-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>The first value that a query of the stand-in database returns, as text.</summary>
+        public static string Scalar(string tcQuery)
+        {
+            using var loConnection = new OracleConnection(Connection);
+            loConnection.Open();
+            using var loCommand = new OracleCommand(tcQuery, loConnection);
+            return Convert.ToString(loCommand.ExecuteScalar());
+        }
+
         /// <summary>Runs each statement on the stand-in database.</summary>
         public static void Sql(params string[] taStatements)
         {

@@ -7,15 +7,13 @@ namespace Backoffice.Tests
     /// <summary>Bradelin.JournalExporter's client statement exports, through the common library.</summary>
     public class StatementTests
     {
-        private static string Folder() => Path.Combine(Path.GetTempPath(), "backoffice-stmt-" + Guid.NewGuid().ToString("N"));
-
         [Fact]
         public void GlobalStatementWritesTheClientsTransactionsOfItsScheme()
         {
             Job.Sql("DELETE FROM LD_CLIENT_MASTER", "DELETE FROM LD_GLOBAL_TRANSACTIONS", "DELETE FROM LD_IMPORT_FILES",
                 "INSERT INTO LD_CLIENT_MASTER (FIRMNUMBER, AD1_CLIENT_CODE, AD1_CLIENT_NAME, AD1_BRANCH_CODE, PARENTSCHEME, ACTIVE) VALUES ('1', 'C1', 'Asha', 'HO', 'P1', 1)",
                 "INSERT INTO LD_GLOBAL_TRANSACTIONS VALUES ('1', 'C1', 'P1', DATE '2026-02-01', 'BUY', 10, 1000), ('1', 'C1', 'P1', DATE '2026-03-01', 'SELL', 4, -450), ('1', 'C1', 'P2', DATE '2026-03-01', 'BUY', 1, 10), ('1', 'C1', 'P1', DATE '2027-03-01', 'BUY', 1, 10)");
-            string lcFolder = Folder();
+            string lcFolder = Job.Folder();
             var (lnCode, lcOutput) = Job.Run("Bradelin.JournalExporter.getGlobalCashfostatement", "C1", "2026-01-01", "2026-12-31", lcFolder);
             string lcFile = Path.Combine(lcFolder, "C1 01Jan2026ldgblfostmt_obj.txt");
             Assert.Equal(0, lnCode);
@@ -35,7 +33,7 @@ namespace Backoffice.Tests
         {
             Job.Sql("DELETE FROM LD_CLIENT_STATEMENT", "DELETE FROM LD_IMPORT_FILES",
                 "INSERT INTO LD_CLIENT_STATEMENT VALUES ('1', 'C1', 'P1', 'NSE', DATE '2026-02-01', 'Opening', 100), ('1', 'C1', 'P1', 'NSE', DATE '2026-02-05', 'Bill', -40), ('1', 'C2', 'P1', 'NSE', DATE '2026-02-05', 'Other', 5)");
-            string lcFolder = Folder();
+            string lcFolder = Job.Folder();
             var (lnCode, lcOutput) = Job.Run("Bradelin.JournalExporter.getFinancialstatement", "C1", "2026-01-01", "2026-12-31", "0", "", "1", "", lcFolder, "0", " AND CLIENT_CODE = 'C1'");
             Assert.Equal(0, lnCode);
             Assert.Contains("No. of records exported are: 2", lcOutput);
