@@ -45,3 +45,34 @@ CREATE TABLE ld_misc (firm_number VARCHAR(10), usecatssegmentzero VARCHAR(1));
 CREATE TABLE contract_memo (firmnumber VARCHAR(4), financialyear NUMBER(9), attachmentlineno VARCHAR(60), attachfilepath VARCHAR(150));
 CREATE TABLE contract_bounce (firmnumber VARCHAR(4), financialyear NUMBER(9), attachmentlineno VARCHAR(60), bouncerateflag VARCHAR(32),
   additionalreason VARCHAR(1000), bouncereasoncomment VARCHAR(1000), remarks VARCHAR(255), effectivefrom DATE, effectiveto DATE);
+
+-- Payees of the firm's bank payment files, and the shape of a bank's payout rows (dalvezo.AtombankImporter.Atombankadd).
+CREATE TABLE init.bank_payee (firm_number VARCHAR(10), bank VARCHAR(20), bank_cust_id VARCHAR(30), apaycompid VARCHAR(30), routing_code VARCHAR(20),
+  bank_cust_name VARCHAR(100), bene_account_no VARCHAR(30), acc_type VARCHAR(10), bank_account_no VARCHAR(30), bank_routing_code VARCHAR(20),
+  bank_email_id VARCHAR(100), bank_mobile_no VARCHAR(20), bank_company_code VARCHAR(20), bank_company_name VARCHAR(100), bank_cust_mobileno VARCHAR(20),
+  bank_cust_add1 VARCHAR(100), bank_cust_add2 VARCHAR(100), bank_cust_add3 VARCHAR(100), bank_cust_add4 VARCHAR(100), bank_cust_pincode VARCHAR(10),
+  bank_groupcode VARCHAR(20), bank_merchand_typecode VARCHAR(20), bank_batch_type VARCHAR(20), bank_country VARCHAR(20));
+CREATE TABLE settlement_stock_xml (apaycompid VARCHAR(30), serial_no NUMBER(10), bank_cust_id VARCHAR(30), bank_routing_code VARCHAR(20),
+  bank_cust_name VARCHAR(100), cheque_no VARCHAR(20), amount NUMBER(18,2), trans_date VARCHAR(20), routing_code VARCHAR(20), bank_account_no VARCHAR(30),
+  settlement_type VARCHAR(20), settlement_type1 VARCHAR(20), location_of_payment VARCHAR(60), firm_number VARCHAR(10), pay_mode VARCHAR(20),
+  bene_account_no VARCHAR(30), batch_typecode VARCHAR(20), bank_typecode VARCHAR(20), acc_type VARCHAR(10), bank_groupcode VARCHAR(20),
+  bank_country VARCHAR(20), bank_email_id VARCHAR(100), filler1 VARCHAR(100));
+
+-- Cheque bounce entries with their letters' details (dalvezo.AtombankImporter.Chqbouncerequest).
+CREATE TABLE vudchbounce (scode VARCHAR(10), vtype VARCHAR(4), vbdocno VARCHAR(20), vbdate DATE, vcnumber VARCHAR(20), edate VARCHAR(10), 
+  vcdate DATE, cbankname VARCHAR(60), cbranchname VARCHAR(60), chqno VARCHAR(20), chqdate DATE, chqamt NUMBER(18,2), 
+  cmainremarks VARCHAR(200), entryloc VARCHAR(20), tnoby NUMBER(12), tvtype VARCHAR(4), pstatus VARCHAR(40), cchqinvalid VARCHAR(100), 
+  cchqinvalid2 VARCHAR(100), cothers VARCHAR(100), cbankcode VARCHAR(20), cbranchcode VARCHAR(20), vcamount NUMBER(18,2), boxno VARCHAR(20), 
+  boxno1 VARCHAR(20), exbranchname1 VARCHAR(60), exbranchname2 VARCHAR(60), exbranchname3 VARCHAR(60), exbranchname4 VARCHAR(60), 
+  exbranchname5 VARCHAR(60), exbranchname6 VARCHAR(60), exbranchname7 VARCHAR(60), exbranchcode1 VARCHAR(20), exbranchcode2 VARCHAR(20), 
+  exbranchcode3 VARCHAR(20), exbranchcode4 VARCHAR(20), exbranchcode5 VARCHAR(20), exbranchcode6 VARCHAR(20), cmainremarks1 VARCHAR(200), 
+  cmainremarks2 VARCHAR(200), cmainremarks3 VARCHAR(200), cmainremarks4 VARCHAR(200), cmainremarks5 VARCHAR(200), cmainremarks6 VARCHAR(200), 
+  cemailsms1 VARCHAR(100), cemailsms2 VARCHAR(100), cemailsms3 VARCHAR(100), cemailsms4 VARCHAR(100), cemailsms5 VARCHAR(100), 
+  cemailsms6 VARCHAR(100), cpostoffice1 VARCHAR(100), cpostoffice2 VARCHAR(100), cpostoffice3 VARCHAR(100), cpostoffice4 VARCHAR(100), 
+  cpostoffice5 VARCHAR(100), cpostoffice6 VARCHAR(100), cirno NUMBER(12), cirdate DATE, cchqclgacc NUMBER(12), cbouncereason VARCHAR(200), 
+  crejectionremarks VARCHAR(200), cwrreason VARCHAR(200), cemail VARCHAR(100), cactionremarks VARCHAR(200), cheqdoclocation VARCHAR(100), 
+  cchqdisposed VARCHAR(10), cskipchqentry VARCHAR(10), cacctformno VARCHAR(20), cposno VARCHAR(20), cnriremarks VARCHAR(200), 
+  ctransferacno VARCHAR(30), ctransferbank VARCHAR(60), client VARCHAR(20), ledname VARCHAR(100), bsegment VARCHAR(20), 
+  fasegment VARCHAR(20), aircode VARCHAR(20), airarn VARCHAR(20), remdetails VARCHAR(200), famobile VARCHAR(20), faemail VARCHAR(100), 
+  entryfor VARCHAR(20), cgroup VARCHAR(20), cfor VARCHAR(20), dealer VARCHAR(20), teamleader VARCHAR(20), introducer VARCHAR(20), 
+  relationship VARCHAR(20));

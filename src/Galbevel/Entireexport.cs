@@ -221,7 +221,7 @@ namespace Galbevel
                 }
                 // Proper-casing runs after decoding, so the output casing never depends on the
                 // window letters.
-                Changetomnamestring = Strings.StrConv(Changetomnamestring, VbStrConv.ProperCase, 0);
+                Changetomnamestring = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(Changetomnamestring.ToLower());
                 return Changetomnamestring;
             }
             catch (Exception ex)

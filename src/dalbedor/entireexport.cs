@@ -214,7 +214,7 @@ namespace dalbedor
 
                 // ProperCase capitalises the first letter of each word and lowers the rest, so the
                 // case of the stored text is not kept.
-                lcDecryptString = Strings.StrConv(lcDecryptString, Microsoft.VisualBasic.VbStrConv.ProperCase);
+                lcDecryptString = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(lcDecryptString.ToLower());
                 return lcDecryptString;
             }
             catch (Exception ex)

@@ -248,6 +248,7 @@ namespace dalvezo
                 lcSql = lcSql + " select trim(vbdocno) vbdocno,trim(to_char(vbdate,'dd/mm/yyyy')) vdate,trim(vcnumber) vcnumber,trim(edate) edate,trim(to_char(vcdate,'dd/mm/yyyy')) vcdate,";
                 lcSql = lcSql + " cbankname,cbranchname,trim(chqno) chqno,trim(to_char(chqdate,'dd/mm/yyyy')) chqdate,chqamt,trim(cmainremarks) reason,trim(entryloc) entryloc,";
                 lcSql = lcSql + " trim(tnoby) tnoby, ";
+                lcSql += " vtype,pstatus,cchqinvalid,cchqinvalid2,cothers,";
                 lcSql += " exbranchname1 exname,exbranchname2,exbranchname3,exbranchname4,exbranchname5,exbranchname6,exbranchname7,";
                 lcSql += " exbranchcode1,exbranchcode2,exbranchcode3,exbranchcode4,exbranchcode5,exbranchcode6,  ";
                 lcSql += " cmainremarks1 cmain1,cmainremarks2 cmain2,cmainremarks3 cmain3,cmainremarks4 cmain4,cmainremarks5 cmain5,cmainremarks6 cmain6,";

@@ -45,7 +45,7 @@ namespace dalvezo
                 // If the key character is not in the alphabet, the rotation is skipped and the
                 // unrotated doubled string is used.
                 if (lcfindpos > 0)
-                    lcstrenc = lcstrenc.Substring(lcfindpos - 1, 59);
+                    lcstrenc = lcstrenc.Substring(lcfindpos - 1, 26);
 
                 lccrtdncrpt = "";
                 // The loop starts at index 1, so the result is always one character shorter than
@@ -68,7 +68,7 @@ namespace dalvezo
                 }
 
                 // Proper case is applied last, so the substitution can work on upper case alone.
-                lccrtdncrpt = Strings.StrConv(lccrtdncrpt, VbStrConv.ProperCase);
+                lccrtdncrpt = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(lccrtdncrpt.ToLower());
                 return lccrtdncrpt;
             }
             catch (Exception e)

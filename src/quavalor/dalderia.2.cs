@@ -339,7 +339,7 @@ namespace quavalor
                 }
 
                 // ProperCase upper-cases the first letter of each word and lower-cases the rest.
-                cProper = Strings.StrConv(cProper, VbStrConv.ProperCase);
+                cProper = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(cProper.ToLower());
 
                 return cProper;
             }
