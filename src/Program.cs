@@ -75,7 +75,11 @@ namespace Backoffice
             }
             Print(loOut, lvResult);
             foreach (var loParameter in loMethod.GetParameters().Where(p => p.IsOut))
-                loOut.WriteLine(loParameter.Name + "=" + Text(laValues[loParameter.Position]));
+            {
+                object lvValue = laValues[loParameter.Position];
+                loOut.WriteLine(loParameter.Name + (lvValue is DataTable || lvValue is DataSet ? ":" : "=" + Text(lvValue)));
+                if (lvValue is DataTable || lvValue is DataSet) Print(loOut, lvValue);
+            }
             if (!string.IsNullOrEmpty(loSession.gcErrormessage))
                 loOut.WriteLine("gcErrormessage: " + loSession.gcErrormessage);
             return lvResult == null || false.Equals(lvResult) ? 1 : 0;

@@ -76,3 +76,47 @@ CREATE TABLE vudchbounce (scode VARCHAR(10), vtype VARCHAR(4), vbdocno VARCHAR(2
   fasegment VARCHAR(20), aircode VARCHAR(20), airarn VARCHAR(20), remdetails VARCHAR(200), famobile VARCHAR(20), faemail VARCHAR(100), 
   entryfor VARCHAR(20), cgroup VARCHAR(20), cfor VARCHAR(20), dealer VARCHAR(20), teamleader VARCHAR(20), introducer VARCHAR(20), 
   relationship VARCHAR(20));
+
+-- Bank payments loaded from an uploaded pipe-delimited file (dalvezo.AtombankImporter.PaymentImportMirolio).
+CREATE TABLE payments_stg2 (id VARCHAR(20), calldate DATE, core_id VARCHAR(40), core_name VARCHAR(40), client_name VARCHAR(100), setupmonth VARCHAR(10),
+  setupyear VARCHAR(10), semester VARCHAR(10), acadamicyear VARCHAR(20), importcollege VARCHAR(60), bank_code VARCHAR(20), amount NUMBER(18,2),
+  chequeno VARCHAR(20), chequeamount NUMBER(18,2), summarycode VARCHAR(20), chequedesc VARCHAR(100), chequedate VARCHAR(30), dddate VARCHAR(30),
+  receiptdt VARCHAR(30), receiptno VARCHAR(20), receiptyear VARCHAR(10), receiptmonth VARCHAR(10), receiptnoinit VARCHAR(20), fulldolutionmode VARCHAR(60),
+  remarks_udffield VARCHAR(200), passed_field_a22_text VARCHAR(200), billno VARCHAR(20), bankaccountdesc VARCHAR(100), referal_amt NUMBER(18,2),
+  referal_name VARCHAR(100), firm_number VARCHAR(10), financial_year VARCHAR(9), main_filename VARCHAR(200));
+DELIMITER //
+-- Loads each line of the uploaded file (its fields split at '|') into PAYMENTS_STG2, in place of the earlier load.
+CREATE OR REPLACE PROCEDURE proc_remxml(firm_number VARCHAR2, financial_year VARCHAR2, tfilename VARCHAR2, tmainfilename VARCHAR2, tvirtualpath VARCHAR2) AS
+  v_text LONGTEXT;
+  v_line VARCHAR2(4000);
+  v_at INT;
+BEGIN
+  v_text := LOAD_FILE(CONCAT(RTRIM(tvirtualpath), '/', RTRIM(tfilename)));
+  IF v_text IS NULL THEN
+    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'the uploaded file cannot be read';
+  END IF;
+  DELETE FROM payments_stg2;
+  WHILE LENGTH(v_text) > 0 LOOP
+    v_at := INSTR(v_text, CHR(10));
+    IF v_at = 0 THEN v_at := LENGTH(v_text) + 1; END IF;
+    v_line := REPLACE(SUBSTR(v_text, 1, v_at - 1), CHR(13), '');
+    v_text := SUBSTR(v_text, v_at + 1);
+    IF LENGTH(v_line) > 0 THEN
+      INSERT INTO payments_stg2 (id, calldate, core_id, core_name, summarycode, setupyear, setupmonth, receiptno, chequedate, chequeamount, amount,
+        bank_code, client_name, fulldolutionmode, remarks_udffield, acadamicyear, receiptdt, bankaccountdesc, importcollege, semester,
+        firm_number, financial_year, main_filename)
+      VALUES (SUBSTRING_INDEX(v_line, '|', 1), SYSDATE, SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 2), '|', -1),
+        SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 3), '|', -1), SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 4), '|', -1),
+        SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 7), '|', -1), SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 8), '|', -1),
+        SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 9), '|', -1), SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 10), '|', -1),
+        SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 11), '|', -1), SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 11), '|', -1),
+        SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 12), '|', -1), SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 18), '|', -1),
+        SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 19), '|', -1), SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 21), '|', -1),
+        SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 22), '|', -1), SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 23), '|', -1),
+        SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 24), '|', -1), SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 25), '|', -1),
+        SUBSTRING_INDEX(SUBSTRING_INDEX(v_line, '|', 26), '|', -1), firm_number, financial_year, tmainfilename);
+    END IF;
+  END LOOP;
+END;
+//
+DELIMITER ;

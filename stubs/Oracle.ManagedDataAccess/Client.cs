@@ -103,7 +103,7 @@ namespace Oracle.ManagedDataAccess.Client
         public override bool SourceColumnNullMapping { get; set; }
         public override object Value { get; set; }
         public override void ResetDbType() => DbType = DbType.String;
-        internal string Key => ParameterName.TrimStart(':').ToUpperInvariant();
+        internal string Key => ParameterName.TrimStart(':', '@').ToUpperInvariant();
     }
 
     public sealed class OracleParameterCollection : DbParameterCollection
@@ -129,7 +129,7 @@ namespace Oracle.ManagedDataAccess.Client
         public override int Count => maItems.Count;
         public override IEnumerator GetEnumerator() => maItems.GetEnumerator();
         public override int IndexOf(object tvValue) => maItems.IndexOf(tvValue as OracleParameter);
-        public override int IndexOf(string tcName) => maItems.FindIndex(p => p.Key == tcName.TrimStart(':').ToUpperInvariant());
+        public override int IndexOf(string tcName) => maItems.FindIndex(p => p.Key == tcName.TrimStart(':', '@').ToUpperInvariant());
         public override void Insert(int tnIndex, object tvValue) => maItems.Insert(tnIndex, (OracleParameter)tvValue);
         public override void Remove(object tvValue) => maItems.Remove(tvValue as OracleParameter);
         public override void RemoveAt(int tnIndex) => maItems.RemoveAt(tnIndex);

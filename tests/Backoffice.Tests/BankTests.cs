@@ -52,5 +52,32 @@ namespace Backoffice.Tests
             Assert.Equal(1, lnCode);
             Assert.Contains("No Matching Record found!!", lcOutput);
         }
+    
+        [Fact]
+        public void PaymentImportLoadsTheUploadedFileThroughTheProcedure()
+        {
+            string lcXml = Job.XmlTable("SRLNO,BANKDATABASENAME,BANKPRODUCTCODE,SUMMARYCODE,BANKACCOUNTNUMBER,SETUPYEAR,SETUPMONTH,RECEIPTNO,CHEQUEDATE,CHEQUEAMOUNT,BANK_CODE,EMAIL_ID,ADDRESS1,ADDRESS2,ADDRESS3,CLIENT_NAME,FULLDOLUTION,FULLDOLUTION_FORMATTED,REMARKS_UDFFIELD,ACADAMICYEAR,RECEIPTDT,BANKACCOUNTDESC,IMPORTCOLLEGE,SEMESTER",
+                "1|DB1|PC1|S1|AC1|2026|3|R1|01/03/2026|1500.5|B1|a@x.in|A1|A2|A3|Asha|CHEQUE|Cheque|rem|2026-27|02/03/2026|Main|College|1",
+                "2|DB1|PC1|S1|AC1|2026|3|R2|05/03/2026|200|B1|b@x.in||||Ravi|NEFT|Neft||2026-27|06/03/2026|Main|College|2");
+            var (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.PaymentImportMirolio", lcXml, Job.Folder(), "main.xml");
+            Assert.Equal(0, lnCode);
+            Assert.StartsWith("True\ntblError:\nID\tCALLDATE\t", lcOutput);
+            Assert.Contains("\tDB1\tPC1\tAsha\t3\t2026\t1\t2026-27\tCollege\tB1\t1500.50\t\t1500.50\tS1\t\t01/03/2026\t\t02/03/2026\tR1\t", lcOutput);
+            Assert.Contains("\tRavi\t3\t2026\t2\t2026-27\tCollege\tB1\t200.00\t", lcOutput);
+            Assert.Contains("gcErrormessage: No. of Successfully imported records : 2", lcOutput);
+            Assert.Equal("2", Job.Scalar("SELECT COUNT(*) FROM payments_stg2 WHERE main_filename = 'main.xml'"));
+
+            System.Environment.SetEnvironmentVariable("BACKOFFICE_gcServerfilefolder", "/proc/no-such-area");
+            try
+            {
+                (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.PaymentImportMirolio", lcXml, Job.Folder(), "main.xml");
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("BACKOFFICE_gcServerfilefolder", null);
+            }
+            Assert.Equal(1, lnCode);
+            Assert.Contains("Error connecting Ftp Server. Tranaction rolling back.", lcOutput);
+        }
     }
 }
