@@ -120,3 +120,31 @@ BEGIN
 END;
 //
 DELIMITER ;
+
+-- Import setup, series numbers, exchanges and the system date; the bank's raw payments and the imported vouchers
+-- (dalvezo.AtombankImporter.Yesbankadd and AtomExportbankadd).
+CREATE TABLE setupfirmribbon (ribboname VARCHAR(60), ribbontag VARCHAR(20));
+CREATE TABLE setuplastno (seriescode VARCHAR(10), seriestag VARCHAR(10), userimportfilesid NUMBER(12));
+CREATE TABLE setupexchange (firmnumber VARCHAR(10), accountcode VARCHAR(30), exchangecode VARCHAR(10), balancematch NUMBER(1));
+CREATE TABLE control (p_datetime DATE);
+CREATE TABLE rawyesbank (firmnumber VARCHAR(10), financialyear VARCHAR(9), seriescode VARCHAR(10), seriestag VARCHAR(10), lastnumber NUMBER(12),
+  modulecode VARCHAR(10), customerrefno VARCHAR(30), shortdate DATE, billdate DATE, amount NUMBER(18,2), partycode VARCHAR(20),
+  narrationline1 VARCHAR(100), narrationline2 VARCHAR(100), narrationline3 VARCHAR(100), narrationline4 VARCHAR(100), cashbankcode VARCHAR(20),
+  vouchertypecode VARCHAR(10), exchangecode VARCHAR(10), vouchernumber VARCHAR(30));
+CREATE SEQUENCE seq_imexportmasterid;
+CREATE TABLE expressexportmaster (imexmasterid NUMBER(12), modulecode VARCHAR(10), firmnumber VARCHAR(10), taxexchangecode VARCHAR(10),
+  financialyear VARCHAR(9), seriescode VARCHAR(10), seriestag VARCHAR(10), importeddate DATE, exmasterdetail DATE, amount NUMBER(18,2),
+  partycode VARCHAR(20), narrationline1 VARCHAR(100), narrationline2 VARCHAR(100), narrationline3 VARCHAR(100), narrationline4 VARCHAR(100),
+  cashbankcode VARCHAR(20), vouchertypecode VARCHAR(10), exchangecode VARCHAR(10), vouchernumber VARCHAR(30), shortdate DATE, bankdate DATE,
+  valuedate DATE, enterdate DATE, checktime DATE, voucherdate DATE, chequedate DATE, verifyedtype VARCHAR(1), enterby VARCHAR(20), uploadrate NUMBER(12,4),
+  editlock VARCHAR(1), restrictedit VARCHAR(1), checkuser VARCHAR(20), checkstatus NUMBER(1), taxdeductedfalg NUMBER(1), taxdeductedamt NUMBER(18,2),
+  enabletax NUMBER(1), enablededuction NUMBER(1), acquisitioncost NUMBER(18,2), taxcategoryid NUMBER(6), capitalcategoryid NUMBER(6),
+  taxapplicablerate NUMBER(12,4), taxapplicableratecondition NUMBER(6), gstpsrefcode VARCHAR(20));
+CREATE TABLE cashbanktran (cbcode VARCHAR(10), yearmonth VARCHAR(9), series VARCHAR(10), slcd VARCHAR(20), voucherno VARCHAR(30), vchrdate DATE,
+  bankcode VARCHAR(20), paymode VARCHAR(10), checkno VARCHAR(20), checkdate DATE, narration1 VARCHAR(100), iebrcode VARCHAR(10), amount NUMBER(18,2));
+CREATE TABLE cashbank (narration VARCHAR(200), chequeno VARCHAR(100), chequeno2 VARCHAR(20), enteredby VARCHAR(20), cancelled VARCHAR(1));
+CREATE TABLE seracct (series VARCHAR(10), slcd VARCHAR(20), yearmonth VARCHAR(9), seracct_code VARCHAR(20), partycode VARCHAR(20));
+CREATE TABLE firm_bankimport (firm_code VARCHAR(10), bankdate DATE, voucherno VARCHAR(30), status NUMBER(1), series VARCHAR(10), yearmonth VARCHAR(9));
+CREATE TABLE shardat (firm_code VARCHAR(10), series VARCHAR(10), yearmonth VARCHAR(9), series_code VARCHAR(10), series_tag VARCHAR(10), serno NUMBER(12));
+CREATE TABLE seriessetup (firm_code VARCHAR(10), voucherno VARCHAR(30), exchange_code VARCHAR(10), series_type NUMBER(2));
+CREATE TABLE seriessetup_hdr (firm_code VARCHAR(10), voucherno VARCHAR(30), fncalyr VARCHAR(10));

@@ -139,10 +139,10 @@ namespace Ldcommon
             return string.Empty;
         }
 
-        /// <summary>A date typed as text, as the database takes it: the day alone, or with its time.</summary>
+        /// <summary>A date typed as text (day first, or ISO), as the database takes it: the day alone, or with its time.</summary>
         public DateTime Get_Ocidate(string tcDate, bool tlDateonly)
         {
-            DateTime ldDate = DateTime.Parse(tcDate, System.Globalization.CultureInfo.InvariantCulture);
+            DateTime ldDate = DateTime.ParseExact(tcDate.Trim(), new[] { "dd-MM-yyyy", "dd-MMM-yyyy", "dd/MM/yyyy", "yyyy-MM-dd" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);
             return tlDateonly ? ldDate.Date : ldDate;
         }
 

@@ -73,6 +73,8 @@ namespace dalvezo
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcQuery, loLdcommon.gcConn);
                 // The rows added to loVouchers later are written to it by column name.
                 loLdcommon.moDataadapter.Fill(loVouchers);
+                foreach (string lcColumn in "VOUCHERNUMBER,IMEXPORTDATE,CASHBANKCODE,EXCHANGECODE,NARRATION1,NARRATION2,NARRATION3,AMOUNT,PREVAMOUNT,REFNARR1,PORTAMT,REFCODE,NARRATIONLINE1,NARRATIONLINE2,NARRATIONLINE3,NARRATIONLINE4,REFDATE,REFNAR4,REFNAR5,REFNAR6,REFNAR7,REFDATE1,REFDATE2,REFDATE3,REFCODE1,REFCODE3,REFNARR3,REFNARR12,REFPARTY,ENABLEADDON".Split(','))
+                    if (!loVouchers.Columns.Contains(lcColumn)) loVouchers.Columns.Add(lcColumn);
                 // The tag must be exactly "USI" after trimming. Any other tag stops the import
                 // before any file is read.
                 if (tcSeriestag.Trim() != "USI")
@@ -257,7 +259,7 @@ namespace dalvezo
                         }
 
                         DataTable ldtCycledate = new DataTable();
-                        lcQuery = "SELECT P_DATETIME FROM CONTROL) BILLDATE FROM DUAL";
+                        lcQuery = "SELECT (SELECT P_DATETIME FROM CONTROL) BILLDATE FROM DUAL";
                         loLdcommon.moDataadapter = new OracleDataAdapter(lcQuery, loLdcommon.gcConn);
                         loLdcommon.moDataadapter.Fill(ldtCycledate);
                         DateTime ibilldate = Convert.ToDateTime(ldtCycledate.Rows[0]["BILLDATE"]);
@@ -337,7 +339,7 @@ namespace dalvezo
                         // check.
                         DataRow loDatarow = loVouchers.NewRow();
                         loDatarow["VOUCHERNUMBER"] = lcSeriescode;
-                        loDatarow["IMEXPORTDATE"] = Convert.ToDateTime(ldtCycledate.Rows[0]["BILLDATE"]).ToString("dd-MMM-yyyy");
+                        loDatarow["IMEXPORTDATE"] = ibilldate.ToString("dd-MMM-yyyy");
                         loDatarow["CASHBANKCODE"] = tcCashbankcode;
                         loDatarow["EXCHANGECODE"] = lcExchangecodematch;
                         loDatarow["NARRATION1"] = ldtVoucher.Rows[i]["YBLREFNO"].ToString();

@@ -243,7 +243,7 @@ namespace Oracle.ManagedDataAccess.Client
 
     /// <summary>
     /// Oracle forms of the given SQL that MariaDB's Oracle mode reads otherwise, rewritten outside
-    /// string literals: CAST to NVARCHAR2 or NUMBER, and TRUNC of a date, with or without a format
+    /// string literals: CAST to NVARCHAR2 or NUMBER, a column named SYSDATE, and TRUNC of a date, with or without a format
     /// (the stand-in's TRUNC_1 and TRUNC_2, as MariaDB functions take a fixed number of arguments).
     /// </summary>
     internal static class OracleForms
@@ -266,6 +266,7 @@ namespace Oracle.ManagedDataAccess.Client
         private static string Code(string tcCode)
         {
             tcCode = Regex.Replace(tcCode, @"\bAS\s+NVARCHAR2\s*\(", "AS VARCHAR(", RegexOptions.IgnoreCase);
+            tcCode = Regex.Replace(tcCode, @"\bAS\s+(SYSDATE)\b", "AS \"$1\"", RegexOptions.IgnoreCase);
             return Regex.Replace(tcCode, @"\bAS\s+NUMBER\s*\(", "AS DECIMAL(", RegexOptions.IgnoreCase);
         }
 

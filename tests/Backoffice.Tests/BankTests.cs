@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace Backoffice.Tests
@@ -78,6 +79,74 @@ namespace Backoffice.Tests
             }
             Assert.Equal(1, lnCode);
             Assert.Contains("Error connecting Ftp Server. Tranaction rolling back.", lcOutput);
+        }
+    
+        [Fact]
+        public void YesBankPaymentsAreBookedOnceAsImportedVouchers()
+        {
+            Job.Sql("DELETE FROM setupfirmribbon", "DELETE FROM setuplastno", "DELETE FROM setupexchange", "DELETE FROM control", "DELETE FROM rawyesbank", "DELETE FROM expressexportmaster", "DELETE FROM LD_PERIOD_LOCKS",
+                "INSERT INTO setupfirmribbon VALUES ('Import', 'USERIMP')", "INSERT INTO setuplastno VALUES ('USI', 'USI', 41)",
+                "INSERT INTO setupexchange VALUES ('1', 'REF1', 'NSE', 1), ('1', 'REF2', 'NSE', 0), ('1', 'REF2', 'BSE', 1)", "INSERT INTO control VALUES (DATE '2026-12-10')",
+                "INSERT INTO rawyesbank VALUES ('1', '2026', 'YB', 'USI', 101, 'CB', 'REF1', DATE '2026-12-09', DATE '2026-12-10', 1000, 'C1', 'n1', 'n2', 'n3', 'n4', 'BANK1', 'BPV', 'NSE', 'REF1'), " +
+                "('1', '2026', 'YB', 'USI', 101, 'CB', 'REF2', DATE '2026-12-09', DATE '2026-12-10', 250, 'C2', 'm1', 'm2', 'm3', 'm4', 'BANK1', 'BPV', 'NSE', 'REF2')");
+            string lcXml = Job.XmlTable("VOUCHERNUMBER,YBLREFNO,AMOUNT,TransactionDate,BeneficiaryAccountName,BeneficiaryAccount",
+                "REF1|YBL1|1000|09/12/2026|Asha|111", "REF2|YBL2|250|09/12/2026|Ravi|222", "|YBL3|5|09/12/2026|None|333");
+            string[] laArguments = { "dalvezo.AtombankImporter.Yesbankadd", lcXml, "2026-12-11", "YB", "USI", "L1", "L2", "L3", "L4", "BANK1", "NSE", Job.Folder(), "2026-12-09", "0", "1" };
+            Directory.CreateDirectory(laArguments[11]);
+            var (lnCode, lcOutput) = Job.Run(laArguments);
+            Assert.Equal(0, lnCode);
+            Assert.Contains("\t\tUSIYB   0000100\t10-Dec-2026\tBANK1\tNSE\tYBL1\tN\t.\t1000\tBPV\t", lcOutput);
+            Assert.Contains("\t\tUSIYB   0000100\t10-Dec-2026\tBANK1\tNSE\tYBL2\tN\t.\t250\tBPV\t", lcOutput);
+            Assert.Equal("REF1:1000.00:C1:2026-12-11 00:00:00,REF2:250.00:C2:2026-12-11 00:00:00",
+                Job.Scalar("SELECT GROUP_CONCAT(vouchernumber || ':' || amount || ':' || partycode || ':' || voucherdate ORDER BY 1) FROM expressexportmaster"));
+            Assert.Equal("3:2", Job.Scalar("SELECT total_records || ':' || imported_records FROM LD_IMPORT_FILES WHERE file_type = 'YESBNK'"));
+
+            Job.Run(laArguments);
+            Assert.Equal("2", Job.Scalar("SELECT COUNT(*) FROM expressexportmaster"));
+
+            Job.Sql("INSERT INTO LD_PERIOD_LOCKS VALUES ('1', '13', 'ALL', DATE '2026-12-01', DATE '2026-12-31')");
+            (lnCode, lcOutput) = Job.Run(laArguments);
+            Assert.Equal(1, lnCode);
+            Assert.Contains("gcErrormessage: ERROR: the period of 11-Dec-2026 is locked for 13.", lcOutput);
+        }
+
+        [Fact]
+        public void AtomExportAddsAVoucherForEachPaymentOfTheFile()
+        {
+            Job.Sql("DELETE FROM cashbanktran", "DELETE FROM cashbank", "DELETE FROM seracct", "DELETE FROM firm_bankimport", "DELETE FROM shardat", "DELETE FROM seriessetup", "DELETE FROM seriessetup_hdr", "DELETE FROM LD_PERIOD_LOCKS",
+                "INSERT INTO cashbanktran VALUES ('1', '2026', 'PV', 'S1', 'V1', DATE '2026-12-11', 'BK', 'SB', 'CH9', DATE '2026-12-11', 'narr', '0', 75)",
+                "INSERT INTO cashbank VALUES ('cb', 'f.xml', 'SB', 'U1', 'N')", "INSERT INTO seracct VALUES ('PV', 'S1', '2026', '11000001', 'P1')",
+                "INSERT INTO firm_bankimport VALUES ('F1', DATE '2026-12-11', 'V1', 0, 'PV', '2026')", "INSERT INTO shardat VALUES ('1', 'TP', '2026', 'AT', 'PV', 41)",
+                "INSERT INTO seriessetup VALUES ('1', 'CL1', 'NSE', 1), ('1', 'CL2', 'NSE', 0)", "INSERT INTO seriessetup_hdr VALUES ('1', 'CL2', 'BSE')");
+            string lcXml = Job.XmlTable("XML_VOUCHERNO,XML_CHEQUENODT,XML_AMOUNT,XML_SERIAL,XML_ENTITY_TYPE,XML_REF_ENTITY_CODE,XML_CHEQUEDATE",
+                "cl1|C100|500|1|IND|R1|2026-12-11", "cl2|C101|125.5|2|HUF|R2|2026-12-11");
+            string[] laArguments = { "dalvezo.AtombankImporter.AtomExportbankadd", lcXml, "11-12-2026", "AT", "PV", "L1", "L2", "L3", "L4", "BANK1", "NSE", Job.Folder(), "2026-12-11", "3" };
+            Directory.CreateDirectory(laArguments[11]);
+            System.Environment.SetEnvironmentVariable("BACKOFFICE_gcFirmcode", "F1");
+            try
+            {
+                var (lnCode, lcOutput) = Job.Run(laArguments);
+                Assert.Equal(0, lnCode);
+                var laLines = lcOutput.Split('\n');
+                Assert.StartsWith("V1\t2026-12-11\tBK\tSB\tCH9\t2026-12-11\tnarr\t", laLines[1]);
+                // A series of type 0 takes its exchange from the series header.
+                Assert.StartsWith("PVAT   0000042\t2026-12-11\tBANK1\tNSE\tC100\t2026-12-11\tL1\tL2\tL3\tL4\t0\t11000001\t500\t", laLines[2]);
+                Assert.StartsWith("PVAT   0000042\t2026-12-11\tBANK1\tBSE\tC101\t", laLines[3]);
+                Assert.Contains("\tCL2\t", laLines[3]);
+
+                laArguments[4] = "RV";
+                (lnCode, lcOutput) = Job.Run(laArguments);
+                Assert.Contains("Please select only PV records", lcOutput);
+                laArguments[4] = "PV";
+                Job.Sql("INSERT INTO LD_PERIOD_LOCKS VALUES ('1', 'CASH BANK', '11000001', DATE '2026-12-11', DATE '2026-12-11')");
+                (lnCode, lcOutput) = Job.Run(laArguments);
+                Assert.Equal(1, lnCode);
+                Assert.Contains("locked for CASH BANK", lcOutput);
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("BACKOFFICE_gcFirmcode", null);
+            }
         }
     }
 }
