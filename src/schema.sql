@@ -148,3 +148,11 @@ CREATE TABLE firm_bankimport (firm_code VARCHAR(10), bankdate DATE, voucherno VA
 CREATE TABLE shardat (firm_code VARCHAR(10), series VARCHAR(10), yearmonth VARCHAR(9), series_code VARCHAR(10), series_tag VARCHAR(10), serno NUMBER(12));
 CREATE TABLE seriessetup (firm_code VARCHAR(10), voucherno VARCHAR(30), exchange_code VARCHAR(10), series_type NUMBER(2));
 CREATE TABLE seriessetup_hdr (firm_code VARCHAR(10), voucherno VARCHAR(30), fncalyr VARCHAR(10));
+
+-- The ledger system's client parameters and their log, reached over the database link "ledger"
+-- (dalvezo.AtombankImporter.Clientmarkdormantsave).
+CREATE TABLE ledger.boparam2 (tableid VARCHAR(20), acno VARCHAR(20), pr_yn VARCHAR(1), date8 DATE, date9 DATE, num2 NUMBER(5), umess1 VARCHAR(60),
+  pr_status VARCHAR(100));
+CREATE TABLE ledger.boparamlog2 (xntype VARCHAR(10), drcr VARCHAR(1), refno VARCHAR(20), acno VARCHAR(20), qty NUMBER(12), xnvalue NUMBER(18,2),
+  date3 DATE, institutionid NUMBER(10), sequenceno NUMBER(10), opstatus NUMBER(5), entby VARCHAR(20), entdt DATE, entat VARCHAR(10), lstby VARCHAR(20),
+  lstdt DATE, lstat VARCHAR(10), datetimestamp TIMESTAMP(6), header3 VARCHAR(60), narration VARCHAR(200));

@@ -243,7 +243,8 @@ namespace Oracle.ManagedDataAccess.Client
 
     /// <summary>
     /// Oracle forms of the given SQL that MariaDB's Oracle mode reads otherwise, rewritten outside
-    /// string literals: CAST to NVARCHAR2 or NUMBER, a column named SYSDATE, and TRUNC of a date, with or without a format
+    /// string literals: CAST to NVARCHAR2 or NUMBER, a column named SYSDATE, a table over a database
+    /// link (table@link, the link's schema being a database of the stand-in), and TRUNC of a date, with or without a format
     /// (the stand-in's TRUNC_1 and TRUNC_2, as MariaDB functions take a fixed number of arguments).
     /// </summary>
     internal static class OracleForms
@@ -267,6 +268,7 @@ namespace Oracle.ManagedDataAccess.Client
         {
             tcCode = Regex.Replace(tcCode, @"\bAS\s+NVARCHAR2\s*\(", "AS VARCHAR(", RegexOptions.IgnoreCase);
             tcCode = Regex.Replace(tcCode, @"\bAS\s+(SYSDATE)\b", "AS \"$1\"", RegexOptions.IgnoreCase);
+            tcCode = Regex.Replace(tcCode, @"\b(\w+)@(\w+)\b", "$2.$1");
             return Regex.Replace(tcCode, @"\bAS\s+NUMBER\s*\(", "AS DECIMAL(", RegexOptions.IgnoreCase);
         }
 

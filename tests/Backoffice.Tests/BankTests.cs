@@ -148,5 +148,28 @@ namespace Backoffice.Tests
                 System.Environment.SetEnvironmentVariable("BACKOFFICE_gcFirmcode", null);
             }
         }
+    
+        [Fact]
+        public void DormantMarkingSwitchesTheFilesClientsAndLogsIt()
+        {
+            Job.Sql("DELETE FROM ledger.boparam2", "DELETE FROM ledger.boparamlog2",
+                "INSERT INTO ledger.boparam2 (tableid, acno, pr_yn) VALUES ('CLM1', '1001', 'C'), ('CLM1', '1002', 'C'), ('CLM1', '1003', 'C'), ('OTHER', '1001', 'C')");
+            string lcXml = Job.XmlTable("client_code", "1001", "1002");
+            var (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.Clientmarkdormantsave", lcXml, "true", "No trades");
+            Assert.Equal(0, lnCode);
+            Assert.Equal("Error-Success\ngcErrormessage: Error-Success2\n", lcOutput);
+            Assert.Equal("CLM1:1001:N:1,CLM1:1002:N:1,CLM1:1003:C:,OTHER:1001:C:", Job.Scalar("SELECT GROUP_CONCAT(tableid || ':' || acno || ':' || pr_yn || ':' || num2 ORDER BY tableid, acno) FROM ledger.boparam2"));
+            Assert.Equal("CDMRM:6,CLOSE:2,CLSCA:2", Job.Scalar("SELECT GROUP_CONCAT(xntype || ':' || n ORDER BY xntype) FROM (SELECT xntype, COUNT(*) n FROM ledger.boparamlog2 GROUP BY xntype) t"));
+            Assert.StartsWith("No trades (", Job.Scalar("SELECT MAX(narration) FROM ledger.boparamlog2 WHERE xntype = 'CDMRM'"));
+
+            (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.Clientmarkdormantsave", Job.XmlTable("client_code", "1002"), "false", "Active again");
+            Assert.Equal(0, lnCode);
+            Assert.Equal("C", Job.Scalar("SELECT pr_yn FROM ledger.boparam2 WHERE tableid = 'CLM1' AND acno = '1002'"));
+            Assert.Equal("1", Job.Scalar("SELECT COUNT(*) FROM ledger.boparamlog2 WHERE xntype = 'CLMCA'"));
+
+            (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.Clientmarkdormantsave", lcXml + ".missing", "true", "x");
+            Assert.Equal(1, lnCode);
+            Assert.Contains("File Not found", lcOutput);
+        }
     }
 }
