@@ -156,3 +156,18 @@ CREATE TABLE ledger.boparam2 (tableid VARCHAR(20), acno VARCHAR(20), pr_yn VARCH
 CREATE TABLE ledger.boparamlog2 (xntype VARCHAR(10), drcr VARCHAR(1), refno VARCHAR(20), acno VARCHAR(20), qty NUMBER(12), xnvalue NUMBER(18,2),
   date3 DATE, institutionid NUMBER(10), sequenceno NUMBER(10), opstatus NUMBER(5), entby VARCHAR(20), entdt DATE, entat VARCHAR(10), lstby VARCHAR(20),
   lstdt DATE, lstat VARCHAR(10), datetimestamp TIMESTAMP(6), header3 VARCHAR(60), narration VARCHAR(200));
+
+-- Outsourced static summaries of the commodity segments, one table a segment
+-- (dalvezo.AtombankImporter.Commodity_Outsourcestaticsummary_newformat).
+CREATE TABLE tempnse02 (firmnumber VARCHAR(10), branchcode VARCHAR(20), bcode VARCHAR(20), slcode VARCHAR(60), scategory VARCHAR(60),
+  stype VARCHAR(60), saccountname VARCHAR(60), scode VARCHAR(60), secode VARCHAR(60), srn VARCHAR(60), trndate DATE, voucherno VARCHAR(60),
+  dbalance NUMBER(18,2), drefamt NUMBER(18,2), dpayment NUMBER(18,2), dreceipt NUMBER(18,2), cbalance NUMBER(18,2), drancode VARCHAR(60),
+  dseccode VARCHAR(60), snarration VARCHAR(60), sbillnum VARCHAR(60), sbillref VARCHAR(60), dbpdepriod VARCHAR(60), dbpdipaise VARCHAR(60),
+  sscrolldate DATE, etransdate DATE, bpaymenttype VARCHAR(60), scheqno VARCHAR(60), schqdate DATE, bcashyn VARCHAR(60), smatyn VARCHAR(60),
+  bisdelyn VARCHAR(60), dtpymntrcvd DATE, dcalcpymnt NUMBER(18,2), smarkettrn VARCHAR(60), scredits NUMBER(18,2), sdebits NUMBER(18,2),
+  slprovdate DATE, slrecepitdate DATE, ilocalrecepit VARCHAR(60), ssettdate DATE, ddepsysnum VARCHAR(60), ncurval NUMBER(18,2),
+  dncurval NUMBER(18,2), ssubbroker VARCHAR(60), scentcode VARCHAR(60), ntotalcontr NUMBER(18,2), fromportfolio VARCHAR(60),
+  toportfolio VARCHAR(60), debtorsvalue NUMBER(18,2), dbcostvalue NUMBER(18,2), folio VARCHAR(60), deleteentry VARCHAR(60),
+  assettype VARCHAR(60), cur_prs NUMBER(18,2));
+CREATE TABLE tempbse01 LIKE tempnse02;
+CREATE TABLE tempfo102 LIKE tempnse02;

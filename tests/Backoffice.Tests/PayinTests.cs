@@ -27,5 +27,47 @@ namespace Backoffice.Tests
             Assert.Equal(0, lnCode);
             Assert.Equal("\ngcErrormessage: Please Provide Correct UserAction\n", lcOutput.Replace("\r", string.Empty));
         }
+    
+        [Fact]
+        public void CommoditySummaryJoinsTheSegmentsFromTheDateForTheBranch()
+        {
+            Job.Sql("DELETE FROM tempnse02", "DELETE FROM tempbse01", "DELETE FROM tempfo102",
+                "INSERT INTO tempnse02 (firmnumber, branchcode, slcode, scategory, stype, trndate, voucherno, dbalance) VALUES ('1', 'B1', 'S1', 'EQ', 'B', DATE '2026-12-10', 'V1', 100), ('1', 'B1', 'S0', 'EQ', 'B', DATE '2026-11-10', 'V0', 5)",
+                "INSERT INTO tempbse01 (firmnumber, branchcode, slcode, scategory, stype, trndate, voucherno, dbalance) VALUES ('1', 'B2', 'S2', 'AA', 'S', DATE '2026-12-11', 'V2', -50), ('2', 'B2', 'S9', 'AA', 'S', DATE '2026-12-11', 'V9', 1)",
+                "INSERT INTO tempfo102 (firmnumber, branchcode, slcode, scategory, stype, trndate, voucherno, dbalance) VALUES ('1', 'B1', 'S3', 'FO', 'B', DATE '2026-12-12', 'V3', 7)");
+            var (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.Commodity_Outsourcestaticsummary_newformat", "2026-12-01", "2026-12-31", "1");
+            Assert.Equal(0, lnCode);
+            var laLines = lcOutput.Split('\n');
+            Assert.StartsWith("S2\tAA\tS\t\t\t\t\t2026-12-11\tV2\t-50.00\t", laLines[1]);
+            Assert.StartsWith("S1\tEQ\tB\t\t\t\t\t2026-12-10\tV1\t100.00\t", laLines[2]);
+            Assert.StartsWith("S3\tFO\tB\t", laLines[3]);
+            Assert.StartsWith("gcErrormessage:", laLines[4]);
+
+            System.Environment.SetEnvironmentVariable("BACKOFFICE_gcBranchid", "BR1");
+            System.Environment.SetEnvironmentVariable("BACKOFFICE_gcBranchcode", "B1");
+            try
+            {
+                (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.Commodity_Outsourcestaticsummary_newformat", "2026-12-01", "2026-12-31", "1");
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("BACKOFFICE_gcBranchid", null);
+                System.Environment.SetEnvironmentVariable("BACKOFFICE_gcBranchcode", null);
+            }
+            Assert.DoesNotContain("\tV2\t", lcOutput);
+            Assert.Contains("\tV1\t", lcOutput);
+            Assert.Contains("\tV3\t", lcOutput);
+        }
+
+        [Fact]
+        public void ClientDetailsStopAtAPendingPreviousBill()
+        {
+            Job.Sql("DELETE FROM client_sett_mst",
+                "INSERT INTO client_sett_mst VALUES ('1', 'C1', '10', '01/03/2026', ' 00:00:00', 'Y', 'DUSS1'), ('1', 'C1', '10', '01/04/2026', ' 00:00:00', 'P', 'DUSS2'), ('1', 'C1', '10', '2002205', '', 'P', 'X')");
+            var (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.Dalvezo_Client_Details", "C1");
+            Assert.Equal(1, lnCode);
+            // The latest settlement's invoice decides: here April's, still pending.
+            Assert.Contains("gcErrormessage: Client Previous Bill Payment is Pending. DUSS Cheque No : DUSS2", lcOutput);
+        }
     }
 }
