@@ -68,15 +68,7 @@ namespace Backoffice.Tests
             Assert.Contains("gcErrormessage: No. of Successfully imported records : 2", lcOutput);
             Assert.Equal("2", Job.Scalar("SELECT COUNT(*) FROM payments_stg2 WHERE main_filename = 'main.xml'"));
 
-            System.Environment.SetEnvironmentVariable("BACKOFFICE_gcServerfilefolder", "/proc/no-such-area");
-            try
-            {
-                (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.PaymentImportMirolio", lcXml, Job.Folder(), "main.xml");
-            }
-            finally
-            {
-                System.Environment.SetEnvironmentVariable("BACKOFFICE_gcServerfilefolder", null);
-            }
+            (lnCode, lcOutput) = Job.RunWith(new[] { ("gcServerfilefolder", "/proc/no-such-area") }, "dalvezo.AtombankImporter.PaymentImportMirolio", lcXml, Job.Folder(), "main.xml");
             Assert.Equal(1, lnCode);
             Assert.Contains("Error connecting Ftp Server. Tranaction rolling back.", lcOutput);
         }
@@ -122,33 +114,26 @@ namespace Backoffice.Tests
                 "cl1|C100|500|1|IND|R1|2026-12-11", "cl2|C101|125.5|2|HUF|R2|2026-12-11");
             string[] laArguments = { "dalvezo.AtombankImporter.AtomExportbankadd", lcXml, "11-12-2026", "AT", "PV", "L1", "L2", "L3", "L4", "BANK1", "NSE", Job.Folder(), "2026-12-11", "3" };
             Directory.CreateDirectory(laArguments[11]);
-            System.Environment.SetEnvironmentVariable("BACKOFFICE_gcFirmcode", "F1");
-            try
-            {
-                var (lnCode, lcOutput) = Job.Run(laArguments);
-                Assert.Equal(0, lnCode);
-                var laLines = lcOutput.Split('\n');
-                Assert.StartsWith("V1\t2026-12-11\tBK\tSB\tCH9\t2026-12-11\tnarr\t", laLines[1]);
-                // A series of type 0 takes its exchange from the series header.
-                Assert.StartsWith("PVAT   0000042\t2026-12-11\tBANK1\tNSE\tC100\t2026-12-11\tL1\tL2\tL3\tL4\t0\t11000001\t500\t", laLines[2]);
-                Assert.StartsWith("PVAT   0000042\t2026-12-11\tBANK1\tBSE\tC101\t", laLines[3]);
-                Assert.Contains("\tCL2\t", laLines[3]);
+            var laSettings = new[] { ("gcFirmcode", "F1") };
+            var (lnCode, lcOutput) = Job.RunWith(laSettings, laArguments);
+            Assert.Equal(0, lnCode);
+            var laLines = lcOutput.Split('\n');
+            Assert.StartsWith("V1\t2026-12-11\tBK\tSB\tCH9\t2026-12-11\tnarr\t", laLines[1]);
+            // A series of type 0 takes its exchange from the series header.
+            Assert.StartsWith("PVAT   0000042\t2026-12-11\tBANK1\tNSE\tC100\t2026-12-11\tL1\tL2\tL3\tL4\t0\t11000001\t500\t", laLines[2]);
+            Assert.StartsWith("PVAT   0000042\t2026-12-11\tBANK1\tBSE\tC101\t", laLines[3]);
+            Assert.Contains("\tCL2\t", laLines[3]);
 
-                laArguments[4] = "RV";
-                (lnCode, lcOutput) = Job.Run(laArguments);
-                Assert.Contains("Please select only PV records", lcOutput);
-                laArguments[4] = "PV";
-                Job.Sql("INSERT INTO LD_PERIOD_LOCKS VALUES ('1', 'CASH BANK', '11000001', DATE '2026-12-11', DATE '2026-12-11')");
-                (lnCode, lcOutput) = Job.Run(laArguments);
-                Assert.Equal(1, lnCode);
-                Assert.Contains("locked for CASH BANK", lcOutput);
-            }
-            finally
-            {
-                System.Environment.SetEnvironmentVariable("BACKOFFICE_gcFirmcode", null);
-            }
+            laArguments[4] = "RV";
+            (lnCode, lcOutput) = Job.RunWith(laSettings, laArguments);
+            Assert.Contains("Please select only PV records", lcOutput);
+            laArguments[4] = "PV";
+            Job.Sql("INSERT INTO LD_PERIOD_LOCKS VALUES ('1', 'CASH BANK', '11000001', DATE '2026-12-11', DATE '2026-12-11')");
+            (lnCode, lcOutput) = Job.RunWith(laSettings, laArguments);
+            Assert.Equal(1, lnCode);
+            Assert.Contains("locked for CASH BANK", lcOutput);
         }
-    
+
         [Fact]
         public void DormantMarkingSwitchesTheFilesClientsAndLogsIt()
         {

@@ -33,6 +33,20 @@ namespace Backoffice.Tests
             }
         }
 
+        /// <summary>Runs the start with these settings overridden, as the environment overrides them.</summary>
+        public static (int Code, string Output) RunWith((string Name, string Value)[] taSettings, params string[] taArguments)
+        {
+            foreach (var (lcName, lcValue) in taSettings) Environment.SetEnvironmentVariable("BACKOFFICE_" + lcName, lcValue);
+            try
+            {
+                return Run(taArguments);
+            }
+            finally
+            {
+                foreach (var (lcName, _) in taSettings) Environment.SetEnvironmentVariable("BACKOFFICE_" + lcName, null);
+            }
+        }
+
         /// <summary>Writes rows as a data table's XML file with its schema, as the jobs read them; its path.</summary>
         public static string XmlTable(string tcColumns, params string[] taRows)
         {

@@ -43,17 +43,7 @@ namespace Backoffice.Tests
             Assert.StartsWith("S3\tFO\tB\t", laLines[3]);
             Assert.StartsWith("gcErrormessage:", laLines[4]);
 
-            System.Environment.SetEnvironmentVariable("BACKOFFICE_gcBranchid", "BR1");
-            System.Environment.SetEnvironmentVariable("BACKOFFICE_gcBranchcode", "B1");
-            try
-            {
-                (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.Commodity_Outsourcestaticsummary_newformat", "2026-12-01", "2026-12-31", "1");
-            }
-            finally
-            {
-                System.Environment.SetEnvironmentVariable("BACKOFFICE_gcBranchid", null);
-                System.Environment.SetEnvironmentVariable("BACKOFFICE_gcBranchcode", null);
-            }
+            (lnCode, lcOutput) = Job.RunWith(new[] { ("gcBranchid", "BR1"), ("gcBranchcode", "B1") }, "dalvezo.AtombankImporter.Commodity_Outsourcestaticsummary_newformat", "2026-12-01", "2026-12-31", "1");
             Assert.DoesNotContain("\tV2\t", lcOutput);
             Assert.Contains("\tV1\t", lcOutput);
             Assert.Contains("\tV3\t", lcOutput);
