@@ -106,12 +106,13 @@ namespace Sydalia
                 lcSQL = "select recid,recv_actnbr,recv_proc,sndr_chkaba as sndr_acnoabapdct,sndr_chkacctno,misc_1,recnr from globaleftout where processed = 'F' and  sent = 'F' and misc_1 <> 'CHB' AND recn = 'I'";
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSQL, loLdcommon.gcConn);
                 int rowcount = loLdcommon.moDataadapter.Fill(ldt_GlobalEFTOut);
+                ldt_GlobalEFTOut.Columns.Add("outputfilename");
                 gdEnddate = tdEnddate;
 
                 // The file name is businessactcode + "DrC" + tdEnddate as yyMMdd + ".csv", joined
                 // with a backslash. A path that already ends in a separator, such as the temp
                 // path, gets a doubled separator.
-                lcEFTout = gcStempfolder + @"\" + Convert.ToString(loCompanysetup.Rows[0]["businessactcode"]).Trim() + "DrC" + tdEnddate.ToString("yyMMdd") + ".csv";
+                lcEFTout = gcStempfolder + "/" + Convert.ToString(loCompanysetup.Rows[0]["businessactcode"]).Trim() + "DrC" + tdEnddate.ToString("yyMMdd") + ".csv";
                 loNewrow = ldt_GlobalEFTOut.NewRow();
                 loNewrow["outputfilename"] = lcEFTout;
                 ldt_GlobalEFTOut.Rows.Add(loNewrow);
@@ -154,7 +155,7 @@ namespace Sydalia
                 }
                 // The second file uses the "CNf" tag with the same date stamp and the same row
                 // layout as the first.
-                lcCloutos = gcStempfolder + @"\" + Convert.ToString(loCompanysetup.Rows[0]["businessactcode"]).Trim() + "CNf" + tdEnddate.ToString("yyMMdd") + ".csv";
+                lcCloutos = gcStempfolder + "/" + Convert.ToString(loCompanysetup.Rows[0]["businessactcode"]).Trim() + "CNf" + tdEnddate.ToString("yyMMdd") + ".csv";
                 loNewrow = ldt_GlobalEFTOut.NewRow();
                 loNewrow["outputfilename"] = lcCloutos;
                 ldt_GlobalEFTOut.Rows.Add(loNewrow);
@@ -189,7 +190,7 @@ namespace Sydalia
 
                 // A trailing "S" before .csv separates this file from the first one, which shares
                 // its "DrC" prefix and date.
-                lcJCout = gcStempfolder + @"\" + Convert.ToString(loCompanysetup.Rows[0]["businessactcode"]).Trim() + "DrC" + tdEnddate.ToString("yyMMdd") + "S.csv";
+                lcJCout = gcStempfolder + "/" + Convert.ToString(loCompanysetup.Rows[0]["businessactcode"]).Trim() + "DrC" + tdEnddate.ToString("yyMMdd") + "S.csv";
                 loNewrow = ldt_GlobalEFTOut.NewRow();
                 loNewrow["outputfilename"] = lcJCout;
                 ldt_GlobalEFTOut.Rows.Add(loNewrow);
@@ -224,7 +225,7 @@ namespace Sydalia
                 }
                 // Same name as the second file plus "S". Unlike the other files, it keeps the raw
                 // CWB and CCB codes as the type.
-                lcACTout = gcStempfolder + @"\" + Convert.ToString(loCompanysetup.Rows[0]["businessactcode"]).Trim() + "CNf" + tdEnddate.ToString("yyMMdd") + "S.csv";
+                lcACTout = gcStempfolder + "/" + Convert.ToString(loCompanysetup.Rows[0]["businessactcode"]).Trim() + "CNf" + tdEnddate.ToString("yyMMdd") + "S.csv";
                 loNewrow = ldt_GlobalEFTOut.NewRow();
                 loNewrow["outputfilename"] = lcACTout;
                 ldt_GlobalEFTOut.Rows.Add(loNewrow);
@@ -260,7 +261,7 @@ namespace Sydalia
                 }
                 // lcEFTout is reused for the fifth file. The first file's path is already stored
                 // in the result table, so overwriting the variable loses nothing.
-                lcEFTout = gcStempfolder + @"\" + Convert.ToString(loCompanysetup.Rows[0]["businessactcode"]).Trim() + "CHB" + tdEnddate.ToString("yyMMdd") + ".csv";
+                lcEFTout = gcStempfolder + "/" + Convert.ToString(loCompanysetup.Rows[0]["businessactcode"]).Trim() + "CHB" + tdEnddate.ToString("yyMMdd") + ".csv";
                 loEFTwrite = new StreamWriter(lcEFTout);
 
                 loNewrow = ldt_GlobalEFTOut.NewRow();

@@ -1,0 +1,36 @@
+using System.IO;
+using Xunit;
+
+namespace Backoffice.Tests
+{
+    /// <summary>Sydalia.utinew's reports, bank exports and imports.</summary>
+    public class UtiTests
+    {
+        [Fact]
+        public void BankExportWritesTheDailyFilesOfThePayments()
+        {
+            Job.Sql("DELETE FROM LD_SETUP_PARAMETERS", "DELETE FROM globaleftout", "INSERT INTO LD_SETUP_PARAMETERS VALUES ('1', 1, 1, 'ACT9')",
+                "INSERT INTO globaleftout VALUES (1, 'R1', 'P', 'ABA', 'AC1', 'CWB', 'N1', 'I', 'F', 'F'), (2, 'R2', 'P', 'ABA', 'AC2', 'CHB', 'N2', 'I', 'F', 'F'), (3, 'R3', 'P', 'ABA', 'AC3', 'CCB', 'N3', 'I', 'T', 'F')");
+            string lcXml = Job.XmlTable("misc_1,wa_accntnbr,payer,tranamt", "CWB|W1|Asha|100.5", "CCB|W2|Ravi|20", "X|W3|Cash Co|3");
+            string lcFolder = Job.Folder();
+            Directory.CreateDirectory(lcFolder);
+            var (lnCode, lcOutput) = Job.Run("Sydalia.utinew.ExportSCSIBank", lcFolder, lcXml, "2026-12-13");
+            Assert.Equal(0, lnCode);
+            var laLines = lcOutput.Split('\n');
+            // Only the unprocessed, unsent transfers other than headers are listed, then the files written.
+            Assert.Equal("1\tR1\tP\tABA\tAC1\tCWB\tN1\t", laLines[1]);
+            Assert.Equal("\t\t\t\t\t\t\t" + Path.Combine(lcFolder, "ACT9DrC261213.csv"), laLines[2]);
+            Assert.Equal(new[] { "UtilityBilling2100Credits2100Credits-DebitCodeMaster12132026JalviTroTraditionalACH", ",W1,Asha,WIRE,100.5", ",W2,Ravi,CHECK,20", ",W3,Cash Co,CASH,3" },
+                File.ReadAllLines(Path.Combine(lcFolder, "ACT9DrC261213.csv")));
+            Assert.Equal(",W1,Asha,CWB,100.5", File.ReadAllLines(Path.Combine(lcFolder, "ACT9CNf261213S.csv"))[1]);
+            Assert.Equal("UtilityBilling12132026", File.ReadAllLines(Path.Combine(lcFolder, "ACT9CHB261213.csv"))[0]);
+
+            Job.Sql("DELETE FROM LD_SETUP_PARAMETERS");
+            (lnCode, lcOutput) = Job.Run("Sydalia.utinew.ExportSCSIBank", lcFolder, lcXml, "2026-12-13");
+            Assert.Equal(1, lnCode);
+            Assert.Contains("No setup parameters found for firm 1", lcOutput);
+            (lnCode, lcOutput) = Job.Run("Sydalia.utinew.ExportSCSIBank", lcFolder, lcXml + ".missing", "2026-12-13");
+            Assert.Contains("does not exist", lcOutput);
+        }
+    }
+}
