@@ -175,3 +175,16 @@ CREATE TABLE tempfo102 LIKE tempnse02;
 -- Electronic funds transfers waiting to be sent (Sydalia.utinew.ExportSCSIBank).
 CREATE TABLE globaleftout (recid NUMBER(12), recv_actnbr VARCHAR(30), recv_proc VARCHAR(20), sndr_chkaba VARCHAR(20), sndr_chkacctno VARCHAR(30),
   misc_1 VARCHAR(10), recnr VARCHAR(10), recn VARCHAR(1), processed VARCHAR(1), sent VARCHAR(1));
+
+-- The warehouse's waves, packages and mobile orders (Sydalia.utinew.getWmsdpdetails, getWmsbankdetails, get2or3inonedetails).
+CREATE TABLE wm_arwave (firm VARCHAR(10), wavenumber VARCHAR(20), wiptype VARCHAR(2));
+CREATE TABLE wm_arwavedtl (wavenumber VARCHAR(20), billnumber VARCHAR(20), lineno NUMBER(6), package_nbr VARCHAR(20), package_name VARCHAR(40),
+  appinvbasisaddtlwh VARCHAR(1), qtyship NUMBER(12), shortpackages NUMBER(12), status VARCHAR(20), type VARCHAR(2), wiptype VARCHAR(2));
+CREATE TABLE wm_packageinv (firm VARCHAR(10), package_nbr VARCHAR(20));
+CREATE TABLE lmobulk (supplier VARCHAR(20), tranno VARCHAR(20), tranlineno NUMBER(6), facility VARCHAR(20));
+CREATE TABLE lmqtyratioview (componentfirm VARCHAR(20), itemstyle VARCHAR(20), facility VARCHAR(20), unitmeasqty NUMBER(12));
+CREATE TABLE package_group_hot_list_view (tranno VARCHAR(20), package_group VARCHAR(20));
+CREATE TABLE asn_header_view (tranno VARCHAR(20), partner VARCHAR(10));
+CREATE TABLE mobileorderhdr_view (billnumber VARCHAR(20), status VARCHAR(20));
+CREATE TABLE mobileorder_view (billnumber VARCHAR(20), frightlinetype VARCHAR(10), opentask NUMBER(6), heldtask NUMBER(6), inwork NUMBER(6),
+  countpicknpack NUMBER(6), countqcpack NUMBER(6), countgspack NUMBER(6), tasksassigned NUMBER(6), councytaskdone NUMBER(6));

@@ -32,5 +32,30 @@ namespace Backoffice.Tests
             (lnCode, lcOutput) = Job.Run("Sydalia.utinew.ExportSCSIBank", lcFolder, lcXml + ".missing", "2026-12-13");
             Assert.Contains("does not exist", lcOutput);
         }
+    
+        private static void Waves() => Job.Sql("DELETE FROM wm_arwave", "DELETE FROM wm_arwavedtl", "DELETE FROM wm_packageinv", "DELETE FROM lmobulk", "DELETE FROM lmqtyratioview",
+            "INSERT INTO wm_arwave VALUES ('1', 'W1', '8'), ('1', 'W2', '4'), ('2', 'W3', '8')",
+            "INSERT INTO wm_arwavedtl VALUES ('W1', 'B1', 1, 'P1', 'PK1', 'D', 5, 0, 'READY-TO-BILL', '1', '8'), ('W2', 'B2', 1, 'P2', 'PK0', 'D', 0, 3, 'READY-TO-BILL', '1', '4'), ('W3', 'B3', 1, 'P3', 'PK3', 'D', 9, 0, 'READY-TO-BILL', '1', '8')",
+            "INSERT INTO wm_packageinv VALUES ('1', 'P1'), ('1', 'P2'), ('2', 'P3')", "INSERT INTO lmobulk VALUES ('S', 'B2', 1, 'F')", "INSERT INTO lmqtyratioview VALUES ('S', 'B2', 'F', 12)");
+
+        [Fact]
+        public void WmsDpDetailsTakeTheFirstPackagesQuantity()
+        {
+            Waves();
+            var (lnCode, lcOutput) = Job.Run("Sydalia.utinew.getWmsdpdetails", "");
+            Assert.Equal(0, lnCode);
+            // The first package by name is PK0 of a wave of type 4: 3 short packages of 12 units each.
+            Assert.Equal("Type\tQtyShipC\tQtyShipD\tQtyShipE\nRAB-C\t36\t36\t36\nRAB-D\t36\t36\t36\nRAB-E\t36\t36\t36\ngcErrormessage: No. of records found: 3\n", lcOutput);
+        }
+
+        [Fact]
+        public void WmsBankDetailsTakeTheFirstPackagesQuantity()
+        {
+            Waves();
+            Job.Sql("DELETE FROM wm_arwavedtl WHERE wavenumber = 'W2'");
+            var (lnCode, lcOutput) = Job.Run("Sydalia.utinew.getWmsbankdetails", "");
+            Assert.Equal(0, lnCode);
+            Assert.StartsWith("Type\tQtyShipI\tQtyShipJ\tQtyShipK\tQtyShipL\nRAB-I\t5\t5\t5\t5\n", lcOutput);
+        }
     }
 }
