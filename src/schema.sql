@@ -188,3 +188,12 @@ CREATE TABLE asn_header_view (tranno VARCHAR(20), partner VARCHAR(10));
 CREATE TABLE mobileorderhdr_view (billnumber VARCHAR(20), status VARCHAR(20));
 CREATE TABLE mobileorder_view (billnumber VARCHAR(20), frightlinetype VARCHAR(10), opentask NUMBER(6), heldtask NUMBER(6), inwork NUMBER(6),
   countpicknpack NUMBER(6), countqcpack NUMBER(6), countgspack NUMBER(6), tasksassigned NUMBER(6), councytaskdone NUMBER(6));
+
+-- The global position imported for each firm (Sydalia.utinew.Globalposaddition); an import is batch 10.
+CREATE TABLE tglobalxml (firmnumber VARCHAR(10), companyid VARCHAR(10), batchid VARCHAR(10) DEFAULT '10', globalxmlid VARCHAR(10), globalxmlvalueid VARCHAR(10),
+  globalxmlvaluename VARCHAR(40), globalxmlkey VARCHAR(20), globalxmlvalue VARCHAR(40), reportdate NUMBER(8), stciamt1 NUMBER(18,2), stciamt2 NUMBER(18,2),
+  stciamt3 NUMBER(18,2), stciamt4 NUMBER(18,2), stciamt5 NUMBER(18,2), stciamt6 NUMBER(18,2), stciamt7 NUMBER(18,2), stciamt8 NUMBER(18,2),
+  stciamt9 NUMBER(18,2), stciamt10 NUMBER(18,2), stciamt11 NUMBER(18,2), stcichar1 VARCHAR(10), stcichar2 VARCHAR(10), stcichar3 VARCHAR(20), utiname VARCHAR(20));
+
+-- Series items and their expiry (Sydalia.utinew.UpfrontSaveExpirydate).
+CREATE TABLE pmitem (firm VARCHAR(10), accmpl VARCHAR(10), endda DATE);

@@ -57,5 +57,37 @@ namespace Backoffice.Tests
             Assert.Equal(0, lnCode);
             Assert.StartsWith("Type\tQtyShipI\tQtyShipJ\tQtyShipK\tQtyShipL\nRAB-I\t5\t5\t5\t5\n", lcOutput);
         }
+    
+        [Fact]
+        public void GlobalPositionReplacesTheFirmsImport()
+        {
+            Job.Sql("DELETE FROM tglobalxml", "INSERT INTO tglobalxml (firmnumber, companyid, globalxmlid, globalxmlvalueid) VALUES ('1', '10', '9', 'OLD'), ('2', '10', '9', 'KEEP')");
+            string lcXml = Job.XmlTable("id,key,value,valueid,valuename,reportdate,stciamt1,stciamt2,stciamt3,stciamt4,stciamt5,stciamt6,stciamt7,stciamt8,stciamt9,stciamt10,stciamt11,stcichar1,stcichar2,stcichar3",
+                "1|K1|V1|A|Alpha|2026-12-10|-5|-6|7|8|9|10|11|12|13|14|15|x|y|z", "2|K2|V2|B|Beta|2026-12-11|1|2|3|4|5|6|7|8|9|10|11|a|b|c");
+            var (lnCode, lcOutput) = Job.Run("Sydalia.utinew.Globalposaddition", lcXml);
+            Assert.Equal(0, lnCode);
+            Assert.Equal("Globalxmlvalueid\tGlobalxmlvaluename\treportdate\tCompanyid\nA\tAlpha\t20261210\t10\nB\tBeta\t20261211\t10\ngcErrormessage: Processed : 2\n", lcOutput);
+            // The first two amounts are kept without their sign.
+            Assert.Equal("1:K1:5.00:6.00:7.00:z:GBLPOSDTL,1:K2:1.00:2.00:3.00:c:GBLPOSDTL,2::::::", Job.Scalar(
+                "SELECT GROUP_CONCAT(firmnumber || ':' || globalxmlkey || ':' || stciamt1 || ':' || stciamt2 || ':' || stciamt3 || ':' || stcichar3 || ':' || utiname ORDER BY firmnumber, globalxmlid) FROM tglobalxml"));
+
+            (lnCode, lcOutput) = Job.Run("Sydalia.utinew.Globalposaddition", lcXml + ".missing");
+            Assert.Equal(1, lnCode);
+            Assert.Contains("Not Found", lcOutput);
+        }
+
+        [Fact]
+        public void ExpiryDateIsSetOnThePrintedItemsOfTheFirm()
+        {
+            Job.Sql("DELETE FROM pmitem", "INSERT INTO pmitem VALUES ('1', 'A1', NULL), ('1', 'A2', NULL), ('1', 'A3', NULL), ('2', 'A1', NULL)");
+            var (lnCode, lcOutput) = Job.Run("Sydalia.utinew.UpfrontSaveExpirydate", Job.XmlTable("accmpl,is_print", "A1|YES", "A2|NO", "A3|YES"), "2026-12-31");
+            Assert.Equal(0, lnCode);
+            Assert.Equal("Y", lcOutput.Trim());
+            Assert.Equal("1:A1:2026-12-31,1:A3:2026-12-31", Job.Scalar("SELECT GROUP_CONCAT(firm || ':' || accmpl || ':' || TO_CHAR(endda, 'YYYY-MM-DD') ORDER BY firm, accmpl) FROM pmitem WHERE endda IS NOT NULL"));
+
+            (lnCode, lcOutput) = Job.Run("Sydalia.utinew.UpfrontSaveExpirydate", Job.XmlTable("accmpl,is_print"), "2026-12-31");
+            Assert.Equal(1, lnCode);
+            Assert.Contains("No data found in the XML.", lcOutput);
+        }
     }
 }
