@@ -197,3 +197,10 @@ CREATE TABLE tglobalxml (firmnumber VARCHAR(10), companyid VARCHAR(10), batchid 
 
 -- Series items and their expiry (Sydalia.utinew.UpfrontSaveExpirydate).
 CREATE TABLE pmitem (firm VARCHAR(10), accmpl VARCHAR(10), endda DATE);
+
+-- Employees, their rates of pay and payroll runs, with the staging of a pay file (quavalor.dalderia.Payrequestreinitialize).
+CREATE TABLE dalderia_emp_pay_update_stg (employeeno VARCHAR(10), rateofpay NUMBER(14,2));
+CREATE TABLE employee (firmno VARCHAR(10), financialyear NUMBER(4), employeekey NUMBER(10), employeeno VARCHAR(10), surname VARCHAR(40), firstname VARCHAR(40),
+  frequency VARCHAR(10));
+CREATE TABLE rateofpay (firmno VARCHAR(10), employeekey NUMBER(10), effectivedate DATE, rateofpay NUMBER(14,2));
+CREATE TABLE payrollprocess (employeekey NUMBER(10), period VARCHAR(10), amount NUMBER(14,2));

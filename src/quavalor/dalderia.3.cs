@@ -81,14 +81,6 @@ namespace quavalor
                     loDelCommand.Parameters.Add(loSqlempnumberlist);
                     loDelCommand.Parameters.Add(loSqlrate);
                     int empupdationstatus = loDelCommand.ExecuteNonQuery();
-                    //delete data from stagin table
-                    loDelCommand.CommandText = "DELETE FROM dalderia_emp_pay_update_stg";
-                    loDelCommand.Parameters.Clear();
-                    // The array bind count is reset to zero so the plain DELETE runs once rather
-                    // than once per employee.
-                    loDelCommand.ArrayBindCount = 0;
-                    loDelCommand.CommandType = CommandType.Text;
-                    int employeestatus = loDelCommand.ExecuteNonQuery();
                 }
 
                 loEmployeePay = new DataTable();
@@ -121,8 +113,8 @@ namespace quavalor
                     losqlemployeenolist.Add(Convert.ToString(loEmployeePay.Rows[lnemployeerow]["EMPLOYEENUMBER"]));
                 }
                 loDelCommand.CommandType = CommandType.Text;
-                // Only the payroll-process delete runs under this transaction; the staging insert
-                // and delete before it are outside it.
+                // The payroll-process delete and the staging clean-up after it run under this
+                // transaction; the staging insert before it is outside it.
                 loOracleTransaction = loLdcommon.gcConn.BeginTransaction();
                 loDelCommand.Transaction = loOracleTransaction;
                 lcHqrysql = "DELETE FROM payrollprocess WHERE  employeekey in (";
@@ -139,6 +131,14 @@ namespace quavalor
                 loDelCommand.Parameters.Clear();
                 loDelCommand.Parameters.Add(loSqlempnumber);
                 int loempdatacount = loDelCommand.ExecuteNonQuery();
+                //delete data from stagin table
+                loDelCommand.CommandText = "DELETE FROM dalderia_emp_pay_update_stg";
+                loDelCommand.Parameters.Clear();
+                // The array bind count is reset to zero so the plain DELETE runs once rather
+                // than once per employee.
+                loDelCommand.ArrayBindCount = 0;
+                loDelCommand.CommandType = CommandType.Text;
+                int employeestatus = loDelCommand.ExecuteNonQuery();
                 // Commit runs only when the delete succeeds; an exception goes to the catch block
                 // without committing, and that block closes the connection.
                 loOracleTransaction.Commit();
