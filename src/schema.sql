@@ -204,3 +204,11 @@ CREATE TABLE employee (firmno VARCHAR(10), financialyear NUMBER(4), employeekey 
   frequency VARCHAR(10));
 CREATE TABLE rateofpay (firmno VARCHAR(10), employeekey NUMBER(10), effectivedate DATE, rateofpay NUMBER(14,2));
 CREATE TABLE payrollprocess (employeekey NUMBER(10), period VARCHAR(10), amount NUMBER(14,2));
+
+-- Series, journal entries, the chart of accounts and voucher numbering (quavalor.dalderia.UpdateReverseBankentries).
+CREATE TABLE seriesmaster (firmnumber VARCHAR(10), financialyear VARCHAR(9), seriescode VARCHAR(10), description VARCHAR(60), currentyear VARCHAR(4),
+  currentmonth VARCHAR(2), customeraccount VARCHAR(20));
+CREATE TABLE journalentries (firmnumber VARCHAR(10), financialyear VARCHAR(9), accountcode VARCHAR(20), voucherno VARCHAR(20), voucherdate DATE,
+  cash_debit NUMBER(18,2), cash_credit NUMBER(18,2), vouchertype VARCHAR(4), authenticate NUMBER(1), slno NUMBER(6));
+CREATE TABLE acchartmaster (firmnumber VARCHAR(10), financialyear VARCHAR(9), accountcode VARCHAR(20), accountname VARCHAR(100), accounttype VARCHAR(10));
+CREATE TABLE voucherserieshistory (firmnumber VARCHAR(10), financialyear VARCHAR(9), vouchertype VARCHAR(10), serialno NUMBER(10));

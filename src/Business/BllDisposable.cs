@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 
 namespace Business
 {
@@ -10,6 +11,13 @@ namespace Business
         public void Dispose()
         {
             GC.SuppressFinalize(this);
+        }
+
+        /// <summary>Adds to a table shaped by a query the comma-separated columns that its rows are later given and it lacks; each keeps the values as given.</summary>
+        protected static void EnsureColumns(DataTable toTable, string tcColumns)
+        {
+            foreach (string lcColumn in tcColumns.Split(','))
+                if (!toTable.Columns.Contains(lcColumn)) toTable.Columns.Add(lcColumn, typeof(object));
         }
     }
 }

@@ -106,7 +106,7 @@ namespace Sydalia
                 lcSQL = "select recid,recv_actnbr,recv_proc,sndr_chkaba as sndr_acnoabapdct,sndr_chkacctno,misc_1,recnr from globaleftout where processed = 'F' and  sent = 'F' and misc_1 <> 'CHB' AND recn = 'I'";
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSQL, loLdcommon.gcConn);
                 int rowcount = loLdcommon.moDataadapter.Fill(ldt_GlobalEFTOut);
-                ldt_GlobalEFTOut.Columns.Add("outputfilename");
+                EnsureColumns(ldt_GlobalEFTOut, "outputfilename");
                 gdEnddate = tdEnddate;
 
                 // The file name is businessactcode + "DrC" + tdEnddate as yyMMdd + ".csv", joined

@@ -73,8 +73,7 @@ namespace dalvezo
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcQuery, loLdcommon.gcConn);
                 // The rows added to loVouchers later are written to it by column name.
                 loLdcommon.moDataadapter.Fill(loVouchers);
-                foreach (string lcColumn in "VOUCHERNUMBER,IMEXPORTDATE,CASHBANKCODE,EXCHANGECODE,NARRATION1,NARRATION2,NARRATION3,AMOUNT,PREVAMOUNT,REFNARR1,PORTAMT,REFCODE,NARRATIONLINE1,NARRATIONLINE2,NARRATIONLINE3,NARRATIONLINE4,REFDATE,REFNAR4,REFNAR5,REFNAR6,REFNAR7,REFDATE1,REFDATE2,REFDATE3,REFCODE1,REFCODE3,REFNARR3,REFNARR12,REFPARTY,ENABLEADDON".Split(','))
-                    if (!loVouchers.Columns.Contains(lcColumn)) loVouchers.Columns.Add(lcColumn);
+                EnsureColumns(loVouchers, "VOUCHERNUMBER,IMEXPORTDATE,CASHBANKCODE,EXCHANGECODE,NARRATION1,NARRATION2,NARRATION3,AMOUNT,PREVAMOUNT,REFNARR1,PORTAMT,REFCODE,NARRATIONLINE1,NARRATIONLINE2,NARRATIONLINE3,NARRATIONLINE4,REFDATE,REFNAR4,REFNAR5,REFNAR6,REFNAR7,REFDATE1,REFDATE2,REFDATE3,REFCODE1,REFCODE3,REFNARR3,REFNARR12,REFPARTY,ENABLEADDON");
                 // The tag must be exactly "USI" after trimming. Any other tag stops the import
                 // before any file is read.
                 if (tcSeriestag.Trim() != "USI")

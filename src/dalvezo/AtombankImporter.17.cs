@@ -118,8 +118,7 @@ namespace dalvezo
                 // which this SELECT does not alias, so the table must already carry those columns
                 // for the row assignments to succeed.
                 loLdcommon.moDataadapter.Fill(dtreturn);
-                foreach (string lcColumn in "XML_SLCD,XML_TRAN_CD,XML_CHEQUEBALANCE,XML_CBCODE,XML_ENTITY_TYPE,XML_REF_ENTITY_CODE,XML_ORG_CODE,XML_TRANSACTIONTYPE,XML_CHANGE_AEATRX,XML_REMARKS,XML_ACCOUNTCODE,PURPOSE".Split(','))
-                    if (!dtreturn.Columns.Contains(lcColumn)) dtreturn.Columns.Add(lcColumn);
+                EnsureColumns(dtreturn, "XML_SLCD,XML_TRAN_CD,XML_CHEQUEBALANCE,XML_CBCODE,XML_ENTITY_TYPE,XML_REF_ENTITY_CODE,XML_ORG_CODE,XML_TRANSACTIONTYPE,XML_CHANGE_AEATRX,XML_REMARKS,XML_ACCOUNTCODE,PURPOSE");
 
                 #endregion
 

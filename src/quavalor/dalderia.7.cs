@@ -116,6 +116,7 @@ namespace quavalor
                     // Fill creates the table's columns from the select list even when no rows come
                     // back. The NewRow calls below depend on that column set.
                     int lnN; lnN = loLdcommon.moDataadapter.Fill(loTempdatatable);
+                    EnsureColumns(loTempdatatable, "VoucherNo,VoucherDate,ChequeNumber,AccountName,BankCode,BankName,DebitAccount,amount,VoucherType,Narration1,Narration2,Narration3,Narration4,locationcode,chequedate,authenticate,slno,firmname,AdjustedAccount");
 
 
                     lccommandtext = string.Empty;
@@ -148,6 +149,7 @@ namespace quavalor
                     // Gives the Redirection table its column layout from the select list, in the
                     // same way as the BP table above.
                     loLdcommon.moDataadapter.Fill(loTempdatatabledreections);
+                    EnsureColumns(loTempdatatabledreections, "AccountCode,AdjustedAccount,BankName,ContraAccount,DebitAccount,DocumentType,OTORVOUCHERDATE,OTORVOUCHERNUMBER,REFERENCEACCOUNT,REFERENCEAMOUNT,REFERENCEDATE,REFERENCETYPE,REFERENCEVOUCHERNO,REFERENCEVOUCHERTYPE,firmname");
 
                     for (int cnt = 0; cnt <= loDatatable.Rows.Count - 1; cnt++)
                     {

@@ -21,5 +21,29 @@ namespace Backoffice.Tests
             Assert.Equal(1, lnCode);
             Assert.Contains("Pay file ( /no/such/pay.xml ) does not exist", lcOutput);
         }
+    
+        [Fact]
+        public void ReversedStatementEntriesBecomeVouchers()
+        {
+            Job.Sql("DELETE FROM voucherserieshistory", "INSERT INTO voucherserieshistory VALUES ('1', '2026', 'JV1', 77), ('1', '2026', 'RC1', 88)");
+            string lcXml = Job.XmlTable("led_code,Narration,RECAMT_NEW,DebitAccount,AccountCode", "BP001|CHQ 1 REVERSED|-150|D1|A1", "BP002|CHQ 2 PAID|10|D2|A2", "62001|NEFT REVERSED|75|D3|A3");
+            string[] laArguments = { "quavalor.dalderia.UpdateReverseBankentries", lcXml, Job.Folder(), "JV1", "DA", "N1", "N2", "N3", "N4", "2026-12-13", "RC1", "BK", "1000" };
+            var (lnCode, lcOutput) = Job.Run(laArguments);
+            Assert.Equal(0, lnCode);
+            var laLines = lcOutput.Split('\n');
+            // A reversed bank payment gives a pair of BP voucher rows, against the given and the entry's debit account.
+            Assert.EndsWith("\tBPJV1  0000077\t2026-12-13\t0\t/\tBP001\tOverdraft Construction Bank\tDA\t150\tBP\tN1\tN2\tN3\tCHQ 1 REVERSEDN4\t10\t0\t0\t0\t1\t0", laLines[1]);
+            Assert.Contains("\tD1\t150\tBP\tN1\tN2\tN3\tCHQ 1 REVERSED/N4\t", laLines[2]);
+            // A reversed receipt is redirected with the next cheque number.
+            Assert.StartsWith("FIRMNUMBER\tFINYEAR\tvoucherno", laLines[3]);
+            Assert.StartsWith("\t\tCPRC1  0000088\t2026-12-13\t\t720000\t75\t", laLines[4]);
+            Assert.Contains("\tNEFT REVERSED/N4\t1001\t", laLines[4]);
+            Assert.Equal("gcErrormessage: OK|Total Reversal Records Updated: 2", laLines[5]);
+
+            laArguments[1] = Job.XmlTable("led_code,Narration,RECAMT_NEW,DebitAccount,AccountCode", "BP002|CHQ 2 PAID|10|D2|A2");
+            (lnCode, lcOutput) = Job.Run(laArguments);
+            Assert.Equal(1, lnCode);
+            Assert.Contains("There are not enough details to insert.", lcOutput);
+        }
     }
 }
