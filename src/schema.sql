@@ -212,3 +212,17 @@ CREATE TABLE journalentries (firmnumber VARCHAR(10), financialyear VARCHAR(9), a
   cash_debit NUMBER(18,2), cash_credit NUMBER(18,2), vouchertype VARCHAR(4), authenticate NUMBER(1), slno NUMBER(6));
 CREATE TABLE acchartmaster (firmnumber VARCHAR(10), financialyear VARCHAR(9), accountcode VARCHAR(20), accountname VARCHAR(100), accounttype VARCHAR(10));
 CREATE TABLE voucherserieshistory (firmnumber VARCHAR(10), financialyear VARCHAR(9), vouchertype VARCHAR(10), serialno NUMBER(10));
+
+-- Ledger transactions, their allocations and references, ledgers and users (dalbedor.Entireexport).
+CREATE TABLE mfintrans (mf_firmnumber VARCHAR(10), mf_finyear NUMBER(4), mf_intransnumber NUMBER(12), mf_intransrefnumber NUMBER(12), mf_vouchernumber VARCHAR(30),
+  mf_voucherdate DATE, mf_effectledger VARCHAR(20), mf_effectcostcenter VARCHAR(20), mf_voucherref VARCHAR(30), mf_chequenumber VARCHAR(20), mf_chequedate DATE,
+  mf_narration VARCHAR(200));
+CREATE TABLE mfintransalloc (ma_firmnumber VARCHAR(10), ma_finyear NUMBER(4), ma_intransnumber NUMBER(12), ma_type VARCHAR(4), ma_amount NUMBER(18,2),
+  ma_gst_amount NUMBER(18,2));
+CREATE TABLE mfintransrec (mr_firmnumber VARCHAR(10), mr_finyear NUMBER(4), mr_intransrefnumber NUMBER(12), ma_intransrefnumber NUMBER(12), ma_specific NUMBER(12),
+  mr_ledgernumber NUMBER(12), mr_ledgershortname VARCHAR(60), mr_costcenternumber NUMBER(12), mr_costcentershortname VARCHAR(60), mr_effectledgernumber NUMBER(12),
+  mr_effectledgershortname VARCHAR(60), mr_effectcostcenternumber NUMBER(12), mr_effectcostcentershortname VARCHAR(60));
+CREATE TABLE mledger (mr_firmnumber VARCHAR(10), mr_finyear NUMBER(4), mr_ledgernumber NUMBER(12), ma_specific NUMBER(1), ma_userid VARCHAR(20));
+CREATE TABLE mastersetup (ma_userid VARCHAR(20), se_name VARCHAR(60));
+CREATE TABLE mcustomerref (se_tablename VARCHAR(30), se_formid NUMBER(6), ref_reference_id VARCHAR(30), vr_columnname VARCHAR(30), vr_description VARCHAR(200));
+CREATE TABLE emp_payroll_process (order_transnumber NUMBER(12), order_trans_cmpny_code VARCHAR(10), order_finyear NUMBER(4), order_trans_status NUMBER(2));
