@@ -226,3 +226,7 @@ CREATE TABLE mledger (mr_firmnumber VARCHAR(10), mr_finyear NUMBER(4), mr_ledger
 CREATE TABLE mastersetup (ma_userid VARCHAR(20), se_name VARCHAR(60));
 CREATE TABLE mcustomerref (se_tablename VARCHAR(30), se_formid NUMBER(6), ref_reference_id VARCHAR(30), vr_columnname VARCHAR(30), vr_description VARCHAR(200));
 CREATE TABLE emp_payroll_process (order_transnumber NUMBER(12), order_trans_cmpny_code VARCHAR(10), order_finyear NUMBER(4), order_trans_status NUMBER(2));
+
+-- The risk system's trades of the day (dalvezo.rkreports.RkCapitalMtm), in its schema ITRK.
+CREATE TABLE itrk.a53_our_trade_mvc (client_id VARCHAR(20), branch_code VARCHAR(20), contract_date DATE, time_stamp DATETIME, buy_sell VARCHAR(1),
+  vwap_rate NUMBER(18,4), a2_declaration_type VARCHAR(1));

@@ -198,18 +198,19 @@ namespace Ldcommon
         /// dealer, family, introducer, team-leader and relationship filters on its user id.
         /// Mode 1 (the back office): tcFirmcolumn is the query's firm column, tcClientcolumn its
         /// client column, limited to the firm's clients in LD_CLIENT_MASTER that the login sees.
-        /// Mode 2 (the risk system): the conditions are on its branch relation D, and with tlWhere
-        /// they open the query's WHERE; a login that sees everything gets the word ALL.
+        /// Mode 2 (the risk system): with tlWhere the conditions open the WHERE that follows the
+        /// query's joins, on its branch relation D, else they follow an AND on the query's own
+        /// columns; a login that sees everything gets the word ALL.
         /// Otherwise each condition follows an AND.
         /// </summary>
         public string Loginoperatorfilter(string tcFirmcolumn, string tcClientcolumn, int tnMode, bool tlWhere)
         {
-            string lcPrefix = tnMode == 2 ? "D." : string.Empty;
+            string lcPrefix = tnMode == 2 && tlWhere ? "D." : string.Empty;
             string lcUser = "'" + (gcUserid ?? string.Empty).Replace("'", "''") + "'";
             string lcFirm = "'" + (gcFirmnumber ?? string.Empty).Replace("'", "''") + "'";
             var laConditions = new System.Collections.Generic.List<string>();
             var laBranches = (gnSubho == 1 ? gaSubbranchho : gaSubbranchcode).Where(b => !string.IsNullOrWhiteSpace(b)).Select(b => "'" + b.Trim().Replace("'", "''") + "'").ToList();
-            string lcBranchcolumn = tnMode == 2 ? "D.BRANCH_CODE" : "AD1_BRANCH_CODE";
+            string lcBranchcolumn = tnMode == 2 ? lcPrefix + "BRANCH_CODE" : "AD1_BRANCH_CODE";
             if (laBranches.Count > 0)
                 laConditions.Add(lcBranchcolumn + " IN (" + string.Join(",", laBranches) + ")");
             else if (!(gcBranchid ?? string.Empty).StartsWith("H"))

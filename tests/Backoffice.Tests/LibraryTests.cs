@@ -23,7 +23,7 @@ namespace Backoffice.Tests
             Assert.Equal(" WHERE 'ALL' = 'ALL' ", Session().Loginoperatorfilter("Y", "", 2, true));
             Assert.Equal(" WHERE D.BRANCH_CODE IN ('S1','O''K') AND D.DEALER_CODE = 'D1' ",
                 Session(("gaSubbranchcode", "S1, O'K"), ("gnDealerfilter", "1")).Loginoperatorfilter("Y", "", 2, true));
-            Assert.Equal(" AND D.BRANCH_CODE = 'B1' ", Session(("gcBranchid", "B"), ("gcBranchcode", "B1")).Loginoperatorfilter("Y", "", 2, false));
+            Assert.Equal(" AND BRANCH_CODE = 'B1' ", Session(("gcBranchid", "B"), ("gcBranchcode", "B1")).Loginoperatorfilter("Y", "", 2, false));
             Assert.Equal(" AND cm.loginname = '1' ", Session().Loginoperatorfilter("cm.loginname", "cm.partycode", 1, true));
             Assert.Equal(" AND cm.loginname = '1' AND cm.partycode IN (SELECT AD1_CLIENT_CODE FROM LD_CLIENT_MASTER WHERE FIRMNUMBER = '1' AND AD1_BRANCH_CODE IN ('H1') AND FAMILY_CODE = 'D1') ",
                 Session(("gnSubho", "1"), ("gaSubbranchho", "H1"), ("gaSubbranchcode", "S1"), ("gnFamilyfilter", "1")).Loginoperatorfilter("cm.loginname", "cm.partycode", 1, true));
