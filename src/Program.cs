@@ -16,7 +16,7 @@ namespace Backoffice
     /// </summary>
     public static class Program
     {
-        private const string Usage = "usage: Backoffice Namespace.Class.Method [argument ...] (DateTime as yyyy-MM-dd)";
+        private const string Usage = "usage: Backoffice Namespace.Class.Method [argument ...] (DateTime as yyyy-MM-dd, DataTable as its XML file)";
 
         public static int Main(string[] args)
         {
@@ -115,13 +115,20 @@ namespace Backoffice
                     var loType = loParameter.ParameterType.IsByRef ? loParameter.ParameterType.GetElementType() : loParameter.ParameterType;
                     if (loParameter.IsOut || IsSession(loType)) continue;
                     string lcText = taArguments[lnNext++];
-                    laValues[loParameter.Position] = loType == typeof(DateTime)
-                        ? DateTime.ParseExact(lcText, "yyyy-MM-dd", CultureInfo.InvariantCulture)
-                        : System.Convert.ChangeType(lcText, loType, CultureInfo.InvariantCulture);
+                    if (loType == typeof(DataTable))
+                    {
+                        var loTable = new DataTable();
+                        loTable.ReadXml(lcText);
+                        laValues[loParameter.Position] = loTable;
+                    }
+                    else
+                        laValues[loParameter.Position] = loType == typeof(DateTime)
+                            ? DateTime.ParseExact(lcText, "yyyy-MM-dd", CultureInfo.InvariantCulture)
+                            : System.Convert.ChangeType(lcText, loType, CultureInfo.InvariantCulture);
                 }
                 return laValues;
             }
-            catch (Exception loEx) when (loEx is FormatException || loEx is InvalidCastException || loEx is OverflowException)
+            catch (Exception loEx) when (loEx is FormatException || loEx is InvalidCastException || loEx is OverflowException || loEx is IOException || loEx is System.Xml.XmlException)
             {
                 return null;
             }
