@@ -230,3 +230,12 @@ CREATE TABLE emp_payroll_process (order_transnumber NUMBER(12), order_trans_cmpn
 -- The risk system's trades of the day (dalvezo.rkreports.RkCapitalMtm), in its schema ITRK.
 CREATE TABLE itrk.a53_our_trade_mvc (client_id VARCHAR(20), branch_code VARCHAR(20), contract_date DATE, time_stamp DATETIME, buy_sell VARCHAR(1),
   vwap_rate NUMBER(18,4), a2_declaration_type VARCHAR(1));
+
+-- The risk system's daily turnover by client, its trade files, trading accounts and broker clients
+-- (dalvezo.rkreports.RkDealerClientTurn), in its schemas RKEXCHANGE, RKNET and RKNET8.
+CREATE TABLE rkexchange.report_daily_brokerage_turnover (company_name VARCHAR(20), segment VARCHAR(10), a5_our_or_branch VARCHAR(10),
+  clearing_house VARCHAR(10), a2_participant_type VARCHAR(10), client_id VARCHAR(20), part VARCHAR(10), file_id NUMBER(10), turnover_in_lacs VARCHAR(20),
+  no_of_trades VARCHAR(20), approx_value_in_lacs VARCHAR(20), brokerage VARCHAR(20), trade_date DATE);
+CREATE TABLE rknet.trade_files (filename VARCHAR(60), create_date DATE);
+CREATE TABLE rknet8.trading_account (trading_id VARCHAR(20), branch_code VARCHAR(20), active VARCHAR(1));
+CREATE TABLE rknet8.broker_client (client_id VARCHAR(20), action_summary VARCHAR(1));

@@ -198,14 +198,13 @@ namespace Ldcommon
         /// dealer, family, introducer, team-leader and relationship filters on its user id.
         /// Mode 1 (the back office): tcFirmcolumn is the query's firm column, tcClientcolumn its
         /// client column, limited to the firm's clients in LD_CLIENT_MASTER that the login sees.
-        /// Mode 2 (the risk system): with tlWhere the conditions open the WHERE that follows the
-        /// query's joins, on its branch relation D, else they follow an AND on the query's own
-        /// columns; a login that sees everything gets the word ALL.
-        /// Otherwise each condition follows an AND.
+        /// Mode 2 (the risk system): with tlJoined the conditions are on the branch relation D of the
+        /// query's joins, else on the query's own columns; a login that sees everything gets the
+        /// word ALL. Each condition follows an AND.
         /// </summary>
-        public string Loginoperatorfilter(string tcFirmcolumn, string tcClientcolumn, int tnMode, bool tlWhere)
+        public string Loginoperatorfilter(string tcFirmcolumn, string tcClientcolumn, int tnMode, bool tlJoined)
         {
-            string lcPrefix = tnMode == 2 && tlWhere ? "D." : string.Empty;
+            string lcPrefix = tnMode == 2 && tlJoined ? "D." : string.Empty;
             string lcUser = "'" + (gcUserid ?? string.Empty).Replace("'", "''") + "'";
             string lcFirm = "'" + (gcFirmnumber ?? string.Empty).Replace("'", "''") + "'";
             var laConditions = new System.Collections.Generic.List<string>();
@@ -221,7 +220,7 @@ namespace Ldcommon
             if (gnTeamleaderfilter == 1) laConditions.Add(lcPrefix + "TEAMLEADER_CODE = " + lcUser);
             if (gnRelationshipfilter == 1) laConditions.Add(lcPrefix + "RELATIONSHIP_CODE = " + lcUser);
             if (tnMode == 2)
-                return (tlWhere ? " WHERE " : " AND ") + (laConditions.Count == 0 ? "'ALL' = 'ALL'" : string.Join(" AND ", laConditions)) + " ";
+                return " AND " + (laConditions.Count == 0 ? "'ALL' = 'ALL'" : string.Join(" AND ", laConditions)) + " ";
             string lcText = string.IsNullOrWhiteSpace(tcFirmcolumn) ? string.Empty : " AND " + tcFirmcolumn.Trim() + " = " + lcFirm;
             if (laConditions.Count > 0 && !string.IsNullOrWhiteSpace(tcClientcolumn))
                 lcText += " AND " + tcClientcolumn.Trim() + " IN (SELECT AD1_CLIENT_CODE FROM LD_CLIENT_MASTER WHERE FIRMNUMBER = " + lcFirm + " AND " + string.Join(" AND ", laConditions) + ")";

@@ -244,8 +244,9 @@ namespace Oracle.ManagedDataAccess.Client
     /// <summary>
     /// Oracle forms of the given SQL that MariaDB's Oracle mode reads otherwise, rewritten outside
     /// string literals: CAST to NVARCHAR2 or NUMBER, a column named SYSDATE, a table over a database
-    /// link (table@link, the link's schema being a database of the stand-in), and TRUNC of a date, with or without a format
-    /// (the stand-in's TRUNC_1 and TRUNC_2, as MariaDB functions take a fixed number of arguments).
+    /// link (table@link, the link's schema being a database of the stand-in), TRUNC of a date, with or without a format
+    /// (the stand-in's TRUNC_1 and TRUNC_2, as MariaDB functions take a fixed number of arguments), and a derived table
+    /// without an alias.
     /// </summary>
     internal static class OracleForms
     {
@@ -261,7 +262,7 @@ namespace Oracle.ManagedDataAccess.Client
                 lnAt = loMatch.Index + loMatch.Length;
             }
             string lcText = loResult.Append(Code(tcSql.Substring(lnAt))).ToString();
-            return Truncs(lcText);
+            return DerivedAliases(Truncs(lcText));
         }
 
         private static string Code(string tcCode)
@@ -280,20 +281,46 @@ namespace Oracle.ManagedDataAccess.Client
             foreach (Match loMatch in loTrunc.Matches(tcSql).Cast<Match>().Reverse())
             {
                 if (InLiteral(tcSql, loMatch.Index)) continue;
-                int lnDepth = 0, lnCommas = 0;
-                bool llQuote = false;
-                for (int i = loMatch.Index + loMatch.Length; i < tcSql.Length; i++)
-                {
-                    char c = tcSql[i];
-                    if (c == '\'') llQuote = !llQuote;
-                    else if (llQuote) continue;
-                    else if (c == '(') lnDepth++;
-                    else if (c == ')' && lnDepth-- == 0) break;
-                    else if (c == ',' && lnDepth == 0) lnCommas++;
-                }
+                int lnCommas = 0;
+                Closing(tcSql, loMatch.Index + loMatch.Length - 1, () => lnCommas++);
                 loResult.Remove(loMatch.Index, loMatch.Length).Insert(loMatch.Index, (lnCommas == 0 ? "TRUNC_1" : "TRUNC_2") + "(");
             }
             return loResult.ToString();
+        }
+
+        // A derived table without an alias, which Oracle allows and MariaDB refuses, gets one.
+        private static string DerivedAliases(string tcSql)
+        {
+            var laAt = new List<int>();
+            foreach (Match loMatch in Regex.Matches(tcSql, @"\b(FROM|JOIN)\s*\(\s*SELECT\b", RegexOptions.IgnoreCase))
+            {
+                if (InLiteral(tcSql, loMatch.Index)) continue;
+                int lnClose = Closing(tcSql, tcSql.IndexOf('(', loMatch.Index), null);
+                string lcNext = Regex.Match(tcSql.Substring(lnClose + 1), @"^\s*(\w*)").Groups[1].Value.ToUpperInvariant();
+                if (lnClose > 0 && (lcNext.Length == 0 || moKeywords.Contains(lcNext))) laAt.Add(lnClose + 1);
+            }
+            var loResult = new StringBuilder(tcSql);
+            foreach (int lnAt in laAt.OrderByDescending(i => i)) loResult.Insert(lnAt, " DT" + lnAt);
+            return loResult.ToString();
+        }
+
+        private static readonly HashSet<string> moKeywords = new HashSet<string> { "INNER", "LEFT", "RIGHT", "FULL", "CROSS", "JOIN", "ON", "WHERE", "GROUP", "ORDER", "UNION", "HAVING" };
+
+        // The index of the bracket that closes the one at tnOpen, calling toComma at each comma of its top level.
+        private static int Closing(string tcSql, int tnOpen, Action toComma)
+        {
+            int lnDepth = 0;
+            bool llQuote = false;
+            for (int i = tnOpen + 1; i < tcSql.Length; i++)
+            {
+                char c = tcSql[i];
+                if (c == '\'') llQuote = !llQuote;
+                else if (llQuote) continue;
+                else if (c == '(') lnDepth++;
+                else if (c == ')' && lnDepth-- == 0) return i;
+                else if (c == ',' && lnDepth == 0) toComma?.Invoke();
+            }
+            return -1;
         }
 
         private static bool InLiteral(string tcSql, int tnIndex) =>

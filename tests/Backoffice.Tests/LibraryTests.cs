@@ -20,8 +20,8 @@ namespace Backoffice.Tests
         [Fact]
         public void LoginFilterLimitsToTheLoginsBranchesAndFilters()
         {
-            Assert.Equal(" WHERE 'ALL' = 'ALL' ", Session().Loginoperatorfilter("Y", "", 2, true));
-            Assert.Equal(" WHERE D.BRANCH_CODE IN ('S1','O''K') AND D.DEALER_CODE = 'D1' ",
+            Assert.Equal(" AND 'ALL' = 'ALL' ", Session().Loginoperatorfilter("Y", "", 2, true));
+            Assert.Equal(" AND D.BRANCH_CODE IN ('S1','O''K') AND D.DEALER_CODE = 'D1' ",
                 Session(("gaSubbranchcode", "S1, O'K"), ("gnDealerfilter", "1")).Loginoperatorfilter("Y", "", 2, true));
             Assert.Equal(" AND BRANCH_CODE = 'B1' ", Session(("gcBranchid", "B"), ("gcBranchcode", "B1")).Loginoperatorfilter("Y", "", 2, false));
             Assert.Equal(" AND cm.loginname = '1' ", Session().Loginoperatorfilter("cm.loginname", "cm.partycode", 1, true));

@@ -27,6 +27,24 @@ namespace Backoffice.Tests
         }
 
         [Fact]
+        public void DealerClientTurnoverListsTheMissingClientsOfTheSegment()
+        {
+            Job.Sql("DELETE FROM rkexchange.report_daily_brokerage_turnover", "DELETE FROM rknet.trade_files", "DELETE FROM rknet8.trading_account", "DELETE FROM rknet8.broker_client",
+                "INSERT INTO rkexchange.report_daily_brokerage_turnover VALUES ('fno', 'P1', 'OUR', 'NSCCL', 'CM', 'A1', 'X', 1, '12.5', '10', '12', '500', CURDATE()), " +
+                "('fno', 'P1', 'OUR', 'NSCCL', 'CM', 'A17159', 'X', 1, '99', '9', '9', '9', CURDATE()), ('fno', 'P2', 'OUR', 'NSCCL', 'CM', 'A17160', 'X', 1, '5', '5', '5', '5', CURDATE()), " +
+                "('comm', 'P1', 'OUR', 'MCX', 'CM', 'B1', 'X', 1, '7', '7', '7', '7', CURDATE())",
+                "INSERT INTO rknet.trade_files VALUES ('missingclient.txt', CURDATE())",
+                "INSERT INTO rknet8.trading_account VALUES ('A1', 'BR1', 'Y'), ('A17159', 'BR1', 'Y'), ('A17160', 'BR1', 'Y'), ('B1', 'BR1', 'Y')", "INSERT INTO rknet8.broker_client VALUES ('BR1', 'A')");
+            string lcToday = DateTime.Now.ToString("yyyy-MM-dd");
+            var (lnCode, lcOutput) = Job.Run("dalvezo.rkreports.RkDealerClientTurn", "2", "rknet", "rknet", "127.0.0.1:3306", lcToday);
+            Assert.Equal(0, lnCode);
+            // The dealer clients of segment P1 as the company, segment and branch, then their turnover figures.
+            Assert.Equal("P1\tP2\nfno-P1-OUR-NSCCL-CM\t99-9-9-9-X\ngcErrormessage: No. of result found = 1\n", lcOutput);
+            (lnCode, lcOutput) = Job.Run("dalvezo.rkreports.RkDealerClientTurn", "1", "rknet", "rknet", "127.0.0.1:3306", lcToday);
+            Assert.Equal("P1\tP2\nP1\tP2\ngcErrormessage: No. of result found = 1\n", lcOutput);
+        }
+
+        [Fact]
         public void ApexLetterFollowsTheDayOfTheMonth()
         {
             int lnDay = DateTime.Now.Day;
