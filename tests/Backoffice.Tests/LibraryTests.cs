@@ -54,5 +54,15 @@ namespace Backoffice.Tests
             ftpservertransfer.WebRequestput.Serverfileupload("", lcFile + ".missing", "up2.txt", loSession);
             Assert.StartsWith("ERROR: upload of", loSession.gcErrormessage);
         }
+    
+        [Fact]
+        public void AFailedJobIsLoggedInTheErrorLogFolder()
+        {
+            string lcFolder = Job.Folder();
+            var (lnCode, _) = Job.RunWith(new[] { ("gcErrorlogfolder", lcFolder) }, "quavalor.dalderia.ftfrontendPortfolioexport", Job.XmlTable("fundname", "Alpha"), Job.Folder());
+            Assert.Equal(1, lnCode);
+            string lcLog = File.ReadAllText(Path.Combine(lcFolder, "errorlog" + DateTime.Now.ToString("yyyyMMdd") + ".txt"));
+            Assert.Contains("message: Something went wrong..!Column 'description' does not belong to table", lcLog);
+        }
     }
 }
