@@ -245,8 +245,8 @@ namespace Oracle.ManagedDataAccess.Client
     /// Oracle forms of the given SQL that MariaDB's Oracle mode reads otherwise, rewritten outside
     /// string literals: CAST to NVARCHAR2 or NUMBER, a column named SYSDATE, a table over a database
     /// link (table@link, the link's schema being a database of the stand-in), TRUNC of a date, with or without a format
-    /// (the stand-in's TRUNC_1 and TRUNC_2, as MariaDB functions take a fixed number of arguments), and a derived table
-    /// without an alias.
+    /// (the stand-in's TRUNC_1 and TRUNC_2, as MariaDB functions take a fixed number of arguments), TO_DATE of a text in
+    /// the default format, plus a number of days (TO_DATE_1), and a derived table without an alias.
     /// </summary>
     internal static class OracleForms
     {
@@ -262,6 +262,9 @@ namespace Oracle.ManagedDataAccess.Client
                 lnAt = loMatch.Index + loMatch.Length;
             }
             string lcText = loResult.Append(Code(tcSql.Substring(lnAt))).ToString();
+            lcText = Regex.Replace(lcText, @"\bTO_DATE\(\s*('[^']*')\s*\)(?:\s*\+\s*(\d*\.?\d+))?", m => m.Groups[2].Success
+                ? "(TO_DATE_1(" + m.Groups[1].Value + ") + INTERVAL ROUND(" + m.Groups[2].Value + " * 86400) SECOND)"
+                : "TO_DATE_1(" + m.Groups[1].Value + ")", RegexOptions.IgnoreCase);
             return DerivedAliases(Truncs(lcText));
         }
 

@@ -15,6 +15,12 @@ BEGIN
   RETURN COALESCE(STR_TO_DATE(p_text, v_format), STR_TO_DATE(p_text, REPLACE(v_format, '%m', '%b')), CAST(p_text AS DATETIME));
 END;
 //
+-- TO_DATE(text) in the default date format, DD-MON-RR, as the Oracle replacement names it.
+CREATE OR REPLACE FUNCTION TO_DATE_1(p_text VARCHAR2) RETURN DATETIME DETERMINISTIC AS
+BEGIN
+  RETURN COALESCE(STR_TO_DATE(p_text, '%d-%b-%Y'), STR_TO_DATE(p_text, '%d-%b-%y'));
+END;
+//
 -- TRUNC(date) and TRUNC(date, format), as the Oracle replacement names them: the day, or the first
 -- day of the month, quarter or year.
 CREATE OR REPLACE FUNCTION TRUNC_1(p_date DATETIME) RETURN DATETIME DETERMINISTIC AS

@@ -79,5 +79,21 @@ namespace Backoffice.Tests
             Assert.StartsWith("0\tV4\t02/04/2026\t", lcOutput.Split('\n')[1]);
             Assert.EndsWith("\t102\ngcErrormessage: LETS TRY3\n", lcOutput);
         }
+    
+        [Fact]
+        public void JournalVouchersAreThoseAtTheCloseOfTheFirstAndLastDay()
+        {
+            Job.Sql("DELETE FROM mfintrans", "DELETE FROM mfintransalloc", "DELETE FROM mfintransrec",
+                "INSERT INTO mfintrans VALUES ('1', 2026, 201, 601, 'Z201', '2026-03-01 23:59:59', 'EL1', 'EC1', 'R1', 'C1', NULL, 'Start'), ('1', 2026, 202, 601, 'Z202', '2026-03-31 23:59:59', 'EL2', 'EC2', 'R2', 'C2', NULL, 'End'), " +
+                "('1', 2026, 203, 601, 'Z203', '2026-03-15 23:59:59', 'EL3', 'EC3', 'R3', 'C3', NULL, 'Mid'), ('1', 2026, 204, 601, 'Z204', '2026-03-01 00:00:00', 'EL4', 'EC4', 'R4', 'C4', NULL, 'Midnight')",
+                "INSERT INTO mfintransalloc VALUES ('1', 2026, 201, 'INC', 10, 1), ('1', 2026, 202, 'EXP', 20, 0), ('1', 2026, 203, 'EXP', 30, 0), ('1', 2026, 204, 'EXP', 40, 0)",
+                "INSERT INTO mfintransrec VALUES ('1', 2026, 601, 601, 1, 11, 'Z2a', 0, 'CC', 12, 'Z3b', 13, 'Z4c')");
+            var (lnCode, lcOutput) = Job.Run("dalbedor.Entireexport.getJournalvoucher", "2026-03-01", "2026-03-31", "1");
+            Assert.Equal(0, lnCode);
+            var laLines = lcOutput.TrimEnd().Split('\n');
+            Assert.Equal(3, laLines.Length);
+            Assert.EndsWith("\t01/03/2026\t-10.00\tEL1\tEC1\t0A\tSb\tCC\tLc\tR1\tStart\t11.00\t1", laLines[1]);
+            Assert.EndsWith("\t31/03/2026\t20.00\tEL2\tEC2\t0A\tSb\tCC\tLc\tR2\tEnd\t20.00\t1", laLines[2]);
+        }
     }
 }
