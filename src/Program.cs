@@ -128,7 +128,7 @@ namespace Backoffice
                 }
                 return laValues;
             }
-            catch (Exception loEx) when (loEx is FormatException || loEx is InvalidCastException || loEx is OverflowException || loEx is IOException || loEx is System.Xml.XmlException)
+            catch (Exception loEx) when (loEx is FormatException || loEx is InvalidCastException || loEx is OverflowException || loEx is IOException || loEx is UnauthorizedAccessException || loEx is System.Xml.XmlException)
             {
                 return null;
             }
