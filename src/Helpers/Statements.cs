@@ -15,20 +15,15 @@ namespace financialstatement
             string tcCategoryname, string tcMainfilter, string tcSubcategoryname, int tnValuelessthanone, int tnHidezeroholdings, int tnParticularexchange, string tcExchangecode,
             int tnOptionlevel, string tcBondtype, string tcExchange, Ldcommon.ldclasslibrary loLdcommon, int tnOption1, int tnOption2, int tnOption3)
         {
-            var loSet = new DataSet();
             try
             {
                 string lcSql = "SELECT * FROM LD_CLIENT_STATEMENT WHERE FIRMNUMBER = :firm AND TRAN_DATE BETWEEN :sdate AND :edate "
                     + (tnParticularexchange == 1 ? "AND EXCHANGE_CODE = :exch " : string.Empty) + tcMainfilter
                     + (tnHidezeroholdings == 1 ? " AND AMOUNT <> 0" : string.Empty) + " ORDER BY CLIENT_CODE, TRAN_DATE";
-                using (var loCommand = new OracleCommand(lcSql, loLdcommon.gcConn) { BindByName = true })
-                {
-                    loCommand.Parameters.Add("firm", loLdcommon.gcFirmnumber);
-                    loCommand.Parameters.Add("sdate", tdStartdate.Date);
-                    loCommand.Parameters.Add("edate", tdEnddate.Date);
-                    loCommand.Parameters.Add("exch", tcExchangecode ?? string.Empty);
-                    using (var loAdapter = new OracleDataAdapter(loCommand)) loAdapter.Fill(loSet);
-                }
+                var loTable = loLdcommon.Read(lcSql, ("firm", loLdcommon.gcFirmnumber), ("sdate", tdStartdate.Date), ("edate", tdEnddate.Date), ("exch", tcExchangecode ?? string.Empty));
+                loTable.TableName = "Table";
+                var loSet = new DataSet();
+                loSet.Tables.Add(loTable);
                 loLdcommon.gcErrormessage = loSet.Tables[0].Rows.Count > 0 ? null : "No statement rows found";
                 return loSet;
             }
@@ -55,19 +50,12 @@ namespace globaltransaction
             int tnFilterbyproductvalue, string tcCatgfunddesc, string tcFundname, string tcFunddesc, bool tlSummary, string tcClientscheme, string tcExtra,
             Ldcommon.ldclasslibrary loLdcommon, string tcExtra2, string tcCatgfund, LdAddon.ldclasslibrary loLdAddon, bool tlDetails)
         {
-            var loTable = new DataTable();
             try
             {
                 string[] laParts = (tcClientscheme ?? string.Empty).Replace("'", string.Empty).Split(',');
-                using (var loCommand = new OracleCommand("SELECT * FROM LD_GLOBAL_TRANSACTIONS WHERE FIRMNUMBER = :firm AND CLIENT_CODE = :client AND (:scheme IS NULL OR PRODUCT_CODE = :scheme) AND TRAN_DATE BETWEEN :sdate AND :edate ORDER BY TRAN_DATE", loLdcommon.gcConn) { BindByName = true })
-                {
-                    loCommand.Parameters.Add("firm", loLdcommon.gcFirmnumber);
-                    loCommand.Parameters.Add("client", laParts[0].Trim());
-                    loCommand.Parameters.Add("scheme", laParts.Length > 1 && laParts[1].Trim().Length > 0 ? laParts[1].Trim() : (object)DBNull.Value);
-                    loCommand.Parameters.Add("sdate", tdStartdate.Date);
-                    loCommand.Parameters.Add("edate", tdEnddate.Date);
-                    using (var loAdapter = new OracleDataAdapter(loCommand)) loAdapter.Fill(loTable);
-                }
+                var loTable = loLdcommon.Read("SELECT * FROM LD_GLOBAL_TRANSACTIONS WHERE FIRMNUMBER = :firm AND CLIENT_CODE = :client AND (:scheme IS NULL OR PRODUCT_CODE = :scheme) AND TRAN_DATE BETWEEN :sdate AND :edate ORDER BY TRAN_DATE",
+                    ("firm", loLdcommon.gcFirmnumber), ("client", laParts[0].Trim()), ("scheme", laParts.Length > 1 && laParts[1].Trim().Length > 0 ? laParts[1].Trim() : null),
+                    ("sdate", tdStartdate.Date), ("edate", tdEnddate.Date));
                 loLdcommon.gcErrormessage = loTable.Rows.Count > 0 ? null : "No transactions found";
                 return loTable;
             }

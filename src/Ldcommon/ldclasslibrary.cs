@@ -64,14 +64,20 @@ namespace Ldcommon
             }
         }
 
-        private DataTable Read(string tcSql, params (string Name, object Value)[] taParameters)
+        /// <summary>A command on the session's connection, its :name binds given by name.</summary>
+        internal OracleCommand Command(string tcSql, params (string Name, object Value)[] taParameters)
+        {
+            var loCommand = new OracleCommand(tcSql, gcConn) { BindByName = true };
+            foreach (var (lcName, lvValue) in taParameters) loCommand.Parameters.Add(lcName, lvValue ?? DBNull.Value);
+            return loCommand;
+        }
+
+        /// <summary>The rows a query returns, its :name binds given by name.</summary>
+        internal DataTable Read(string tcSql, params (string Name, object Value)[] taParameters)
         {
             var loTable = new DataTable();
-            using (var loCommand = new OracleCommand(tcSql, gcConn) { BindByName = true })
-            {
-                foreach (var (lcName, lvValue) in taParameters) loCommand.Parameters.Add(lcName, lvValue ?? DBNull.Value);
-                using (var loAdapter = new OracleDataAdapter(loCommand)) loAdapter.Fill(loTable);
-            }
+            using (var loCommand = Command(tcSql, taParameters))
+            using (var loAdapter = new OracleDataAdapter(loCommand)) loAdapter.Fill(loTable);
             return loTable;
         }
 
@@ -152,12 +158,9 @@ namespace Ldcommon
         {
             try
             {
-                using (var loCommand = new OracleCommand("INSERT INTO LD_IMPORT_FILES (FIRMNUMBER, USERID, IMPORT_DATE, FILE_TYPE, FILE_NAME, EXCHANGE_CODE, SERIES_CODE, STATUS, TOTAL_RECORDS, IMPORTED_RECORDS, FILE_SIZE, FILE_TIME, ERROR_COUNT, AMOUNT) VALUES (:firm, :usr, :dt, :ftype, :fname, :exch, :series, :status, :total, :imported, :fsize, :ftime, :errors, :amount)", gcConn) { BindByName = true })
-                {
-                    foreach (var (lcName, lvValue) in new (string, object)[] { ("firm", gcFirmnumber), ("usr", gcUserid), ("dt", tdDate), ("ftype", tcFiletype), ("fname", tcFilename), ("exch", tcExchangecode), ("series", tcSeriescode), ("status", tnStatus), ("total", tnTotalrecords), ("imported", tnImportedrecords), ("fsize", tnFilesize), ("ftime", tdFiletime), ("errors", tnErrors), ("amount", tnAmount) })
-                        loCommand.Parameters.Add(lcName, lvValue ?? DBNull.Value);
+                using (var loCommand = Command("INSERT INTO LD_IMPORT_FILES (FIRMNUMBER, USERID, IMPORT_DATE, FILE_TYPE, FILE_NAME, EXCHANGE_CODE, SERIES_CODE, STATUS, TOTAL_RECORDS, IMPORTED_RECORDS, FILE_SIZE, FILE_TIME, ERROR_COUNT, AMOUNT) VALUES (:firm, :usr, :dt, :ftype, :fname, :exch, :series, :status, :total, :imported, :fsize, :ftime, :errors, :amount)",
+                    ("firm", gcFirmnumber), ("usr", gcUserid), ("dt", tdDate), ("ftype", tcFiletype), ("fname", tcFilename), ("exch", tcExchangecode), ("series", tcSeriescode), ("status", tnStatus), ("total", tnTotalrecords), ("imported", tnImportedrecords), ("fsize", tnFilesize), ("ftime", tdFiletime), ("errors", tnErrors), ("amount", tnAmount)))
                     loCommand.ExecuteNonQuery();
-                }
                 return "00 File status recorded";
             }
             catch (OracleException loEx)

@@ -281,9 +281,10 @@ namespace Oracle.ManagedDataAccess.Client
         {
             var loTrunc = new Regex(@"(?<![\w.])TRUNC\s*\(", RegexOptions.IgnoreCase);
             var loResult = new StringBuilder(tcSql);
+            var laLiterals = moLiteral.Matches(tcSql);
             foreach (Match loMatch in loTrunc.Matches(tcSql).Cast<Match>().Reverse())
             {
-                if (InLiteral(tcSql, loMatch.Index)) continue;
+                if (InLiteral(laLiterals, loMatch.Index)) continue;
                 int lnCommas = 0;
                 Closing(tcSql, loMatch.Index + loMatch.Length - 1, () => lnCommas++);
                 loResult.Remove(loMatch.Index, loMatch.Length).Insert(loMatch.Index, (lnCommas == 0 ? "TRUNC_1" : "TRUNC_2") + "(");
@@ -295,9 +296,10 @@ namespace Oracle.ManagedDataAccess.Client
         private static string DerivedAliases(string tcSql)
         {
             var laAt = new List<int>();
+            var laLiterals = moLiteral.Matches(tcSql);
             foreach (Match loMatch in Regex.Matches(tcSql, @"\b(FROM|JOIN)\s*\(\s*SELECT\b", RegexOptions.IgnoreCase))
             {
-                if (InLiteral(tcSql, loMatch.Index)) continue;
+                if (InLiteral(laLiterals, loMatch.Index)) continue;
                 int lnClose = Closing(tcSql, tcSql.IndexOf('(', loMatch.Index), null);
                 string lcNext = Regex.Match(tcSql.Substring(lnClose + 1), @"^\s*(\w*)").Groups[1].Value.ToUpperInvariant();
                 if (lnClose > 0 && (lcNext.Length == 0 || moKeywords.Contains(lcNext))) laAt.Add(lnClose + 1);
@@ -326,7 +328,7 @@ namespace Oracle.ManagedDataAccess.Client
             return -1;
         }
 
-        private static bool InLiteral(string tcSql, int tnIndex) =>
-            moLiteral.Matches(tcSql).Cast<Match>().Any(m => tnIndex > m.Index && tnIndex < m.Index + m.Length);
+        private static bool InLiteral(MatchCollection taLiterals, int tnIndex) =>
+            taLiterals.Cast<Match>().Any(m => tnIndex > m.Index && tnIndex < m.Index + m.Length);
     }
 }
