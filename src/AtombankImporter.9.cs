@@ -162,7 +162,7 @@ public partial class AtombankImporter : Business.BllDisposable
                 {
                     if (Convert.ToString(ldtPrevBillStatus.Rows[0]["voucherentryflag"]) == "P")
                     {
-                        loLdcommon.gcErrormessage = " Client Previous Bill Payment is Pending. Bill Date : " + ldtPrevBillStatus.Rows[0]["voucherentryflag"].ToString() + "";
+                        loLdcommon.gcErrormessage = " Client Previous Bill Payment is Pending. Bill Date : " + ldtPrevBillStatus.Rows[0]["voudt"].ToString() + "";
                         if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
                         {
                             loLdcommon.gcConn.Close();
@@ -181,7 +181,7 @@ public partial class AtombankImporter : Business.BllDisposable
                 {
                     if (Convert.ToString(ldtPrevBillStatus.Rows[0]["voucherentryflag"]) == "Y")
                     {
-                        loLdcommon.gcErrormessage = " Client Previous Bill Payment is Received. Bill Date : " + ldtPrevBillStatus.Rows[0]["voucherentryflag"].ToString() + "";
+                        loLdcommon.gcErrormessage = " Client Previous Bill Payment is Received. Bill Date : " + ldtPrevBillStatus.Rows[0]["voudt"].ToString() + "";
                         if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
                         {
                             loLdcommon.gcConn.Close();
@@ -338,7 +338,7 @@ public partial class AtombankImporter : Business.BllDisposable
                 {
                     if (Regex.Match(ex.StackTrace, @":line \d+").Index > 0)
                     {
-                        lnlineno = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(" ", 0) + 6));
+                        lnlineno = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value);
                     }
                 }
                 loLdcommon.gcErrormessage = "Got Exception, Message : " + ex.Message + Environment.NewLine + "Method Name:" + MethodBase.GetCurrentMethod().Name + ", Line No : " + lnlineno.ToString();
@@ -488,7 +488,7 @@ public partial class AtombankImporter : Business.BllDisposable
                 {
                     if (Regex.Match(ex.StackTrace, @":line \d+").Index > 0)
                     {
-                        lnlineno = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(" ", 0) + 6));
+                        lnlineno = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value);
                     }
                 }
                 loLdcommon.gcErrormessage = "Got Exception, Message : " + ex.Message + Environment.NewLine + "Method Name:" + MethodBase.GetCurrentMethod().Name + ", Line No : " + lnlineno.ToString();

@@ -14,6 +14,16 @@ CREATE TABLE thtinfo (thtempnumber VARCHAR(20), thtfirmnumber VARCHAR(10), thtpr
 CREATE TABLE finfo (employeenumber VARCHAR(20), firmnumber VARCHAR(10), firstname VARCHAR(40));
 CREATE TABLE tdbank (bank VARCHAR(10), firmnumber VARCHAR(10), bankname VARCHAR(60));
 CREATE TABLE tdbranch (branch VARCHAR(10), bank VARCHAR(10), firmnumber VARCHAR(10), branchname VARCHAR(60));
+-- What marks an employee as changed (getNorkom's modified employees): HR decisions entered on a day (CYYDDD),
+-- pay transactions of the codes that count, in the pay system's schema TTHPAYTRANS, pay-master and time-off
+-- updates, and new starters not yet in the firm's records.
+CREATE TABLE tsysdecision (thtempnumber VARCHAR(20), thtfirmnumber VARCHAR(10), dateentered NUMBER(7), sysdecision VARCHAR(10));
+CREATE TABLE tthpaytrans.zpaytransaction (thtempnumber VARCHAR(20), thtfirmnumber VARCHAR(10), payday DATE, paytcode VARCHAR(10));
+CREATE TABLE tthpaytrans.ztranscode (paytcode VARCHAR(10), payt23nearn VARCHAR(1));
+CREATE TABLE tfinfomp (thtempnumber VARCHAR(20), firmnumber VARCHAR(10), updatedate DATE);
+CREATE TABLE tfinfotimeoff (thtempnumber VARCHAR(20), firmnumber VARCHAR(10), updatedate DATE);
+CREATE TABLE pthinfo (thtempnumber VARCHAR(20), thtfirmnumber VARCHAR(10), strdate VARCHAR(10));
+CREATE TABLE tifinfo (thtempnumber VARCHAR(20), firmnumber VARCHAR(10));
 
 -- The common library's tables (Ldcommon.ldclasslibrary, LdAddon.ldclasslibrary and the statement classes).
 CREATE TABLE LD_SETUP_PARAMETERS (FIRMNUMBER VARCHAR(10), SETUP_GROUP NUMBER(5), SETUP_LEVEL NUMBER(5), BUSINESSACTCODE VARCHAR(20));
@@ -227,15 +237,18 @@ CREATE TABLE mastersetup (ma_userid VARCHAR(20), se_name VARCHAR(60));
 CREATE TABLE mcustomerref (se_tablename VARCHAR(30), se_formid NUMBER(6), ref_reference_id VARCHAR(30), vr_columnname VARCHAR(30), vr_description VARCHAR(200));
 CREATE TABLE emp_payroll_process (order_transnumber NUMBER(12), order_trans_cmpny_code VARCHAR(10), order_finyear NUMBER(4), order_trans_status NUMBER(2));
 
--- The risk system's trades of the day (dalvezo.rkreports.RkCapitalMtm), in its schema ITRK.
+-- The risk system's trades of the day (dalvezo.rkreports.RkCapitalMtm), in its schema ITRK, with the codes that a
+-- login's filter reads.
 CREATE TABLE itrk.a53_our_trade_mvc (client_id VARCHAR(20), branch_code VARCHAR(20), contract_date DATE, time_stamp DATETIME, buy_sell VARCHAR(1),
-  vwap_rate NUMBER(18,4), a2_declaration_type VARCHAR(1));
+  vwap_rate NUMBER(18,4), a2_declaration_type VARCHAR(1), dealer_code VARCHAR(20), family_code VARCHAR(20), introducer_code VARCHAR(20),
+  teamleader_code VARCHAR(20), relationship_code VARCHAR(20));
 
 -- The risk system's daily turnover by client, its trade files, trading accounts and broker clients
 -- (dalvezo.rkreports.RkDealerClientTurn), in its schemas RKEXCHANGE, RKNET and RKNET8.
 CREATE TABLE rkexchange.report_daily_brokerage_turnover (company_name VARCHAR(20), segment VARCHAR(10), a5_our_or_branch VARCHAR(10),
   clearing_house VARCHAR(10), a2_participant_type VARCHAR(10), client_id VARCHAR(20), part VARCHAR(10), file_id NUMBER(10), turnover_in_lacs VARCHAR(20),
-  no_of_trades VARCHAR(20), approx_value_in_lacs VARCHAR(20), brokerage VARCHAR(20), trade_date DATE);
+  no_of_trades VARCHAR(20), approx_value_in_lacs VARCHAR(20), brokerage VARCHAR(20), trade_date DATE, branch_code VARCHAR(20), dealer_code VARCHAR(20),
+  family_code VARCHAR(20), introducer_code VARCHAR(20), teamleader_code VARCHAR(20), relationship_code VARCHAR(20));
 CREATE TABLE rknet.trade_files (filename VARCHAR(60), create_date DATE);
 CREATE TABLE rknet8.trading_account (trading_id VARCHAR(20), branch_code VARCHAR(20), active VARCHAR(1));
 CREATE TABLE rknet8.broker_client (client_id VARCHAR(20), action_summary VARCHAR(1));

@@ -69,14 +69,14 @@ namespace Bradelin
                     catch (Exception lo_error)
                     {
                         string str2 = string.Empty;
-                        // This takes the text after the first "line" in the stack trace, and only
+                        // This takes the text after the first ":line " in the stack trace, and only
                         // when "line" does not open the trace. The text is used to report the
                         // failing line.
                         if (Regex.IsMatch(lo_error.StackTrace, "line"))
                         {
                             if (Regex.Match(lo_error.StackTrace, "line").Index > 0)
                             {
-                                str2 = Convert.ToString(lo_error.StackTrace.Substring(lo_error.StackTrace.IndexOf("line", 0) + 6));
+                                str2 = Convert.ToString(lo_error.StackTrace.Substring(lo_error.StackTrace.IndexOf(":line", 0) + 6));
                             }
                         }
                         loLdcommon.gcErrormessage = "Error creating directory : " + lcFilepath + ". Please";//Error in creating the directory.
@@ -165,15 +165,15 @@ namespace Bradelin
                 //Condition to wirte the data into the file.
                 lowritefile = new StreamWriter(lcPath);
                 lowritefile.WriteLine(convertedJson);
-
-                //Updating the user import file status
-                string insert_status = loLdcommon.setUserImportFilesstat(System.DateTime.Now, "ldstmt_obj.txt", lcPath, "", "", 0, lnTotalrecords, lnPagenumber, new System.IO.FileInfo(lcPath).Length, System.IO.File.GetLastWriteTime(lcPath), 0, 0);
-                // The writer is closed only after the status record has read the file's length and
-                // write time.
+                // The writer is closed before the status record reads the file's length and write
+                // time.
                 if (lowritefile != null)
                 {
                     lowritefile.Close();
                 }
+
+                //Updating the user import file status
+                string insert_status = loLdcommon.setUserImportFilesstat(System.DateTime.Now, "ldstmt_obj.txt", lcPath, "", "", 0, lnTotalrecords, lnPagenumber, new System.IO.FileInfo(lcPath).Length, System.IO.File.GetLastWriteTime(lcPath), 0, 0);
                 // On success the message field is overwritten with the record count, which the UI
                 // displays. This message also starts with "No", so it passes the
                 // informational-prefix check.
@@ -196,7 +196,7 @@ namespace Bradelin
                 {
                     if (Regex.Match(lo_Error.StackTrace, "line").Index > 0)
                     {
-                        str2 = Convert.ToString(lo_Error.StackTrace.Substring(lo_Error.StackTrace.IndexOf("line", 0) + 6));
+                        str2 = Convert.ToString(lo_Error.StackTrace.Substring(lo_Error.StackTrace.IndexOf(":line", 0) + 6));
                     }
                 }
 
@@ -284,7 +284,7 @@ namespace Bradelin
                         {
                             if (Regex.Match(lo_error.StackTrace, "line").Index > 0)
                             {
-                                str2 = Convert.ToString(lo_error.StackTrace.Substring(lo_error.StackTrace.IndexOf("line", 0) + 6));
+                                str2 = Convert.ToString(lo_error.StackTrace.Substring(lo_error.StackTrace.IndexOf(":line", 0) + 6));
                             }
                         }
                         loLdcommon.gcErrormessage = "Error creating directory : " + lcFilepath + ". Please";//Error in creating the directory.
@@ -415,7 +415,7 @@ namespace Bradelin
                 {
                     if (Regex.Match(lo_Error.StackTrace, "line").Index > 0)
                     {
-                        str2 = Convert.ToString(lo_Error.StackTrace.Substring(lo_Error.StackTrace.IndexOf("line", 0) + 6));
+                        str2 = Convert.ToString(lo_Error.StackTrace.Substring(lo_Error.StackTrace.IndexOf(":line", 0) + 6));
                     }
                 }
 

@@ -132,6 +132,7 @@ namespace Galvetro
                                                                        AND TRUNC(BR.EFFECTIVETO)   >= TO_DATE(:pdDate,'dd/MM/yyyy') 
                            WHERE 1=2";
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcQuery, loLdcommon.gcConn);
+                loLdcommon.moDataadapter.SelectCommand.Parameters.Add("pdDate", tdTransactiondate.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture));
                 int j = loLdcommon.moDataadapter.Fill(ldtbAllIntDigiAttachments);
                 // The aggregates return one row of nulls even under WHERE 1=2; only the columns are wanted.
                 ldtbAllIntDigiAttachments.Rows.Clear();

@@ -347,7 +347,7 @@ namespace Sydalia
                 {
                     if (Regex.Match(oException.StackTrace, "line [1-9]?[0-9]*[0-9]").Index > 0)
                     {
-                        lnNdxstart = Convert.ToInt32(oException.StackTrace.Substring(oException.StackTrace.IndexOf("line ", 0) + 6));
+                        lnNdxstart = Convert.ToInt32(Regex.Match(oException.StackTrace, @":line (\d+)").Groups[1].Value);
                     }
                 }
                 loLdcommon.gcErrormessage = "Exception error " + oException.Message + Environment.NewLine + "on line number " + MethodInfo.GetCurrentMethod().Name + " " + lnNdxstart.ToString();

@@ -75,7 +75,7 @@ namespace Sydalia
                 string lcMethod = string.Empty;
                 if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, @"(.+?)(\.Designer\.cs|\.vb|\.frm|\.cs):(line (\d+)|ln (\d+))"))
                     if ((System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @"(.+?)(\.Designer\.cs|\.vb|\.frm|\.cs):(line (\d+)|ln (\d+))").Index) > 0)
-                        lcMethod = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(".cs:line", 0) + 6));
+                        lcMethod = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
 
                 loLdcommon.gcErrormessage = RolUtilities.GetErrorMessage() + ex.Message + System.Environment.NewLine + RolUtilities.GetErrorMessage() + System.Reflection.MethodBase.GetCurrentMethod().Name + " / " + lcMethod;
                 loLdcommon.WriteToErrorLog(RolUtilities.GetErrorMessage(), ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, RolUtilities.GetDataAccessErrorModule(), lcSqlcmd);
@@ -157,7 +157,7 @@ namespace Sydalia
                 string lcMethod = string.Empty;
                 if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, @"(.+?)(\.Designer\.cs|\.vb|\.frm|\.cs):(line (\d+)|ln (\d+))"))
                     if ((System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @"(.+?)(\.Designer\.cs|\.vb|\.frm|\.cs):(line (\d+)|ln (\d+))").Index) > 0)
-                        lcMethod = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(".cs:line", 0) + 6));
+                        lcMethod = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
 
                 loLdcommon.gcErrormessage = RolUtilities.GetErrorMessage() + ex.Message + System.Environment.NewLine + RolUtilities.GetErrorMessage() + System.Reflection.MethodBase.GetCurrentMethod().Name + " / " + lcMethod;
                 loLdcommon.WriteToErrorLog(RolUtilities.GetErrorMessage(), ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, RolUtilities.GetDataAccessErrorModule(), lcSqlcmd);
@@ -263,7 +263,7 @@ namespace Sydalia
                 string lcMethod = string.Empty;
                 if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, @"(.+?)(\.Designer\.cs|\.vb|\.frm|\.cs):(line (\d+)|ln (\d+))"))
                     if ((System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @"(.+?)(\.Designer\.cs|\.vb|\.frm|\.cs):(line (\d+)|ln (\d+))").Index) > 0)
-                        lcMethod = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(".cs:line", 0) + 6));
+                        lcMethod = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
 
                 loLdcommon.gcErrormessage = RolUtilities.GetErrorMessage() + ex.Message + System.Environment.NewLine + RolUtilities.GetErrorMessage() + System.Reflection.MethodBase.GetCurrentMethod().Name + " / " + lcMethod;
                 loLdcommon.WriteToErrorLog(RolUtilities.GetErrorMessage(), ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, RolUtilities.GetDataAccessErrorModule(), lcSqlcmd);

@@ -136,13 +136,13 @@ namespace dalbedor
             catch (Exception ex)
             {
                 // The location stays 0 unless the stack trace ends in ":line N". Otherwise it is
-                // parsed from the text after the first "p " in the trace.
+                // that number N.
                 var lnLoction = 0;
                 if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, @":line (\d+)$"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0)
                     {
-                        lnLoction = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("p ", 0) + 6));
+                        lnLoction = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error : " + ex.Message + " :" + System.Reflection.MethodBase.GetCurrentMethod().Name + ":Line number:" + lnLoction.ToString();
@@ -184,12 +184,12 @@ namespace dalbedor
                 lcJumbledText = "a2bcdefg1h3ij4klmnopqr" + "56" + "s78t9" + "uvwxyz" + "uvwxyz";
                 // InStr is 1-based and returns 0 when the key character is not in the table.
                 lnStartPos = Strings.InStr(lcActualText, lcString.Substring(0, 1), CompareMethod.Binary);
-                // The table is doubled so that a 59-character window from any start position stays
-                // inside the string and wraps round.
+                // The table is doubled so that the window from the key's position wraps round; the
+                // 59-character window is clipped at the doubled table's end.
                 lcActualText += lcActualText;
                 // When the key is not found, the doubled table is used as it stands, starting at
                 // its first character.
-                if (lnStartPos > 0) lcActualText = lcActualText.Substring(lnStartPos - 1, 59);
+                if (lnStartPos > 0) lcActualText = Strings.Mid(lcActualText, lnStartPos, 59);
                 lcDecryptString = "";
                 // Len minus one skips the key character. A one-character input therefore decodes
                 // to an empty string. A null or empty input throws at Substring and ends up as
@@ -224,7 +224,7 @@ namespace dalbedor
                 {
                     if (Conversion.Val(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line (\d+)$").Index) > 0)
                     {
-                        lnLoction = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("p ", 0) + 6));
+                        lnLoction = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error : " + ex.Message + Environment.NewLine + "Function Name:" + System.Reflection.MethodBase.GetCurrentMethod().Name + ":Line number:" + lnLoction.ToString();
@@ -337,7 +337,7 @@ namespace dalbedor
                 {
                     if (Conversion.Val(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line (\d+)$").Index) > 0)
                     {
-                        lnLoction = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("p ", 0) + 6));
+                        lnLoction = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error : " + ex.Message + Environment.NewLine + "Function Name:" + System.Reflection.MethodBase.GetCurrentMethod().Name + ":Line number:" + lnLoction.ToString();
@@ -445,7 +445,7 @@ namespace dalbedor
                 {
                     if (Conversion.Val(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line (\d+)$").Index) > 0)
                     {
-                        lnLoction = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("p ", 0) + 6));
+                        lnLoction = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error : " + ex.Message + Environment.NewLine + "Function Name:" + System.Reflection.MethodBase.GetCurrentMethod().Name + ":Line number:" + lnLoction.ToString();

@@ -137,11 +137,11 @@ namespace dalvezo
                 }
 
                 String lcGenFilename = Path.GetRandomFileName() + ".txt";
-                // The log path is folder\cashbank_yyyyMMddhhmm_random.txt. "hh" is the 12-hour
+                // The log path is folder/cashbank_yyyyMMddhhmm_random.txt. "hh" is the 12-hour
                 // clock, so 14:05 and 02:05 both give "0205". The random part keeps the name
                 // unique.
-                String lcImportFilename = lcFilepath + "" + @"\" + tcCashbankcode.Trim() + "_" +
-                                          DateTime.Now.ToString("yyyyMMddhhmm") + "_" + lcGenFilename;
+                String lcImportFilename = Path.Combine(lcFilepath, tcCashbankcode.Trim() + "_" +
+                                          DateTime.Now.ToString("yyyyMMddhhmm") + "_" + lcGenFilename);
 
                 ioStreamwriter = new StreamWriter(lcImportFilename);
 

@@ -198,7 +198,7 @@ namespace dalvezo
                 // marker, and a random file name, so two imports in the same second still get
                 // distinct logs. For example, bank "B1" gives RELBANK_B1_050320240314 followed by
                 // the random part and ".csv".
-                lcFinalfile = lcUserpath + "\\RELBANK_" + tcCashbankcode.Trim() + "_" + DateTime.Now.ToString("ddMMyyyyhhmmss") + "_" + logFileName;
+                lcFinalfile = System.IO.Path.Combine(lcUserpath, "RELBANK_" + tcCashbankcode.Trim() + "_" + DateTime.Now.ToString("ddMMyyyyhhmmss") + "_" + logFileName);
                 objWriter = new StreamWriter(lcFinalfile);
                 lnTotalrecs = dtpaymstr.Rows.Count;
                 lnTotalsucessrecsend = 0;
@@ -407,14 +407,12 @@ namespace dalvezo
             {
 
                 int ErrorLineNum = 0;
-                // The line number is parsed from the first "line" in the stack trace, skipping 6
-                // characters. Any trailing text makes Convert.ToInt32 throw inside the catch
-                // block, and that exception propagates out instead of returning null.
+                // The line number is the number after the first ":line " in the stack trace.
                 if (System.Text.RegularExpressions.Regex.IsMatch(loEx.StackTrace, "line"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(loEx.StackTrace, "line").Index > 0)
                     {
-                        ErrorLineNum = Convert.ToInt32(loEx.StackTrace.Substring(loEx.StackTrace.IndexOf("line", 0) + 6));
+                        ErrorLineNum = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(loEx.StackTrace, @":line (\d+)").Groups[1].Value);
                     }
                 }
 

@@ -100,7 +100,7 @@ namespace dalvezo
                 }
                 // The file is named only by the current day, e.g. 05032024.txt, so a second run on
                 // the same day overwrites the first file.
-                lcTextFilePath = lcTempFilepath + "\\" + DateTime.Now.ToString("ddMMyyyy") +  ".txt";
+                lcTextFilePath = Path.Combine(lcTempFilepath, DateTime.Now.ToString("ddMMyyyy") +  ".txt");
                 sw = null;
 
                 sw = new StreamWriter(lcTextFilePath);
@@ -303,14 +303,12 @@ namespace dalvezo
             {
                 
                 int lnErrorLine = 0;
-                // The line number is parsed from the text after the first ":line" in the stack
-                // trace. If more text follows the number, Convert.ToInt32 throws inside this catch
-                // block.
+                // The line number is the number after the first ":line" in the stack trace.
                 if (Regex.IsMatch(loerr.StackTrace, @":line"))
                 {
                     if (Regex.Match(loerr.StackTrace, @":line").Index > 0)
                     {
-                        lnErrorLine = Convert.ToInt32(loerr.StackTrace.Substring((loerr.StackTrace.IndexOf(":line", 0) + 6)));
+                        lnErrorLine = Convert.ToInt32(Regex.Match(loerr.StackTrace, @":line (\d+)").Groups[1].Value);
                     }
                 }
                 if (reader != null)

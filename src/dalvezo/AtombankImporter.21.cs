@@ -371,13 +371,13 @@ namespace dalvezo
             {
                 string RoutineNm = string.Empty;
 
-                // Takes the text after the first "line" in the stack trace to show as the line
+                // Takes the text after the first ":line " in the stack trace to show as the line
                 // number in the message. It stays empty when the trace has no line info.
                 if (System.Text.RegularExpressions.Regex.IsMatch(loErr.StackTrace, "line"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(loErr.StackTrace, "line").Index > 0)
                     {
-                        RoutineNm = Convert.ToString(loErr.StackTrace.Substring(loErr.StackTrace.IndexOf("line", 0) + 6));
+                        RoutineNm = Convert.ToString(loErr.StackTrace.Substring(loErr.StackTrace.IndexOf(":line", 0) + 6));
                     }
                 }
 

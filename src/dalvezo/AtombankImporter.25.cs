@@ -37,9 +37,8 @@ namespace dalvezo
                 lcstrenc = "frtayuivbobpndezghjkmqswxl";
                 lcstr1 = Strings.UCase("_caxscvbgyhjkioplqwmznert");
 
-                // An empty input makes Substring throw, so the catch block runs and the method
-                // returns null.
-                lcfindpos = Strings.InStr(lcstrenc, tcStringtodecrypt.Substring(0, 1), CompareMethod.Binary);
+                // An empty input has no key character and decodes to an empty string.
+                lcfindpos = Strings.InStr(lcstrenc, Strings.Left(tcStringtodecrypt, 1), CompareMethod.Binary);
 
                 lcstrenc = lcstrenc + lcstrenc;
                 // If the key character is not in the alphabet, the rotation is skipped and the

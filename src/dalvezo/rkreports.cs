@@ -136,14 +136,14 @@ namespace dalvezo
             {
                 String MyErrString = string.Empty;
                 {
-                    // Takes the part of the stack trace that starts six characters after the first
-                    // "line", to show where the failure happened. The trace is left out when
+                    // Takes the part of the stack trace that starts after the first ":line ", to
+                    // show where the failure happened. The trace is left out when
                     // "line" is not found or stands at position 0.
                     if (Regex.IsMatch(exp.StackTrace, "line")) 
                     {
                         if (Regex.Match(exp.StackTrace, "line").Index > 0)
                         {
-                            MyErrString = Convert.ToString(exp.StackTrace.Substring(exp.StackTrace.IndexOf("line", 0) + 6));
+                            MyErrString = Convert.ToString(exp.StackTrace.Substring(exp.StackTrace.IndexOf(":line", 0) + 6));
                         }
                     }
                 }
@@ -228,7 +228,7 @@ namespace dalvezo
                     {
                         if (Regex.Match(exp.StackTrace, "line").Index > 0)
                         {
-                            MyErrString = Convert.ToString(exp.StackTrace.Substring(exp.StackTrace.IndexOf("line", 0) + 6));
+                            MyErrString = Convert.ToString(exp.StackTrace.Substring(exp.StackTrace.IndexOf(":line", 0) + 6));
                         }
                     }
                 }
@@ -334,7 +334,7 @@ namespace dalvezo
                     {
                         if (Regex.Match(exp.StackTrace, "line").Index > 0)
                         {
-                            MyErrString = Convert.ToString(exp.StackTrace.Substring(exp.StackTrace.IndexOf("line", 0) + 6));
+                            MyErrString = Convert.ToString(exp.StackTrace.Substring(exp.StackTrace.IndexOf(":line", 0) + 6));
                         }
                     }
                 }
@@ -495,7 +495,7 @@ namespace dalvezo
                     {
                         if (Regex.Match(exp.StackTrace, "line").Index > 0)
                         {
-                            MyErrString = Convert.ToString(exp.StackTrace.Substring(exp.StackTrace.IndexOf("line", 0) + 6));
+                            MyErrString = Convert.ToString(exp.StackTrace.Substring(exp.StackTrace.IndexOf(":line", 0) + 6));
                         }
                     }
                 }
@@ -566,7 +566,7 @@ namespace dalvezo
                 // The lower date bound is the latest trade date found from the first day of the
                 // month two months back. For example, on 15 May it searches from 1 March.
                 lcSqlstrdebug += "AND TRADE_DATE >=to_date(to_char((SELECT MAX(TRADE_DATE) FROM RKEXCHANGE.REPORT_DAILY_BROKERAGE_TURNOVER where TRADE_DATE>=to_date(to_char(add_months(trunc(sysdate,'MM'),-2),'DD-MON-YYYY'),'DD-MON-YYYY') ) ,'DD-MON-YYYY'),'DD-MON-YYYY') ";
-                lcSqlstrdebug += loLdcommon.Loginoperatorfilter("Y", "", 2, true);
+                lcSqlstrdebug += loLdcommon.Loginoperatorfilter("Y", "", 2, false);
                 // The upper bound comes from tdTransactiondate, formatted as dd-MMM-yyyy text.
                 lcSqlstrdebug += "AND TRADE_DATE <=to_date('" + tdTransactiondate.ToString("dd-MMM-yyyy") + "','DD-MON-YYYY') ";
                 lcSqlstrdebug += "GROUP BY ";
@@ -652,7 +652,7 @@ namespace dalvezo
                     {
                         if (Regex.Match(exp.StackTrace, "line").Index > 0)
                         {
-                            MyErrString = Convert.ToString(exp.StackTrace.Substring(exp.StackTrace.IndexOf("line", 0) + 6));
+                            MyErrString = Convert.ToString(exp.StackTrace.Substring(exp.StackTrace.IndexOf(":line", 0) + 6));
                         }
                     }
                 }
@@ -852,7 +852,7 @@ namespace dalvezo
                     {
                         if (Regex.Match(exp.StackTrace, "line").Index > 0)
                         {
-                            MyErrString = Convert.ToString(exp.StackTrace.Substring(exp.StackTrace.IndexOf("line", 0) + 6));
+                            MyErrString = Convert.ToString(exp.StackTrace.Substring(exp.StackTrace.IndexOf(":line", 0) + 6));
                         }
                     }
                 }

@@ -201,7 +201,7 @@ namespace Oracle.ManagedDataAccess.Client
             return tvValue ?? DBNull.Value;
         }
 
-        // Turns :name binds into MySqlConnector parameters, by name or, without BindByName, by position.
+        // Turns :name binds into MySqlConnector parameters, by name or, without BindByName, by position; a bind without a value is refused, as Oracle does.
         private MySqlCommand Build(int tnElement)
         {
             if (Connection == null) throw new InvalidOperationException("Connection property has not been initialized.");
@@ -224,7 +224,8 @@ namespace Oracle.ManagedDataAccess.Client
                 string lcName = llPositional ? "p" + lnPosition : m.Groups[1].Value.ToUpperInvariant();
                 var loSource = llPositional ? moParameters[lnPosition] : moParameters.Items.FirstOrDefault(p => p.Key == lcName);
                 lnPosition++;
-                if (loSource != null && !loCommand.Parameters.Contains("@" + lcName))
+                if (loSource == null) throw new OracleException(1008, "ORA-01008: not all variables bound", null);
+                if (!loCommand.Parameters.Contains("@" + lcName))
                     loCommand.Parameters.AddWithValue("@" + lcName, Element(loSource.Value, tnElement));
                 return "@" + lcName;
             });

@@ -8,7 +8,7 @@ ROOT="$(cd "$HERE/../.." && pwd)"
 DATA="${BACKOFFICE_DB_DIR:-/tmp/backoffice-db}"
 PORT="${BACKOFFICE_DB_PORT:-3306}"
 SOCK="$DATA/mysqld.sock"
-SCHEMAS="valtalix init ledger rknet rknet8 itrk rkexchange"
+SCHEMAS="valtalix init ledger rknet rknet8 itrk rkexchange tthpaytrans"
 client() { mariadb --socket="$SOCK" -uroot "$@"; }
 
 case "${1:-start}" in

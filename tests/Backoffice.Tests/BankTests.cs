@@ -32,15 +32,15 @@ namespace Backoffice.Tests
         {
             Job.Sql("DELETE FROM vudchbounce",
                 "INSERT INTO vudchbounce (scode, vtype, vbdocno, vbdate, vcnumber, edate, chqno, chqamt, entryloc, pstatus, cchqinvalid, cchqinvalid2, cothers, client) VALUES " +
-                "('1', '1', '2', DATE '2026-03-02', 'V2', '02/03/2026', 'C2', 500, 'HO', 'fCAX', 'fSC', 'x', 'fA', 'CL1'), " +
+                "('1', '1', '2', DATE '2026-03-02', 'V2', '02/03/2026', 'C2', 500, 'HO', 'fCAX', 'fSC', 'x', '', 'CL1'), " +
                 "('1', '27', '1', DATE '2026-03-01', 'V1', '01/03/2026', 'C1', 100, 'HO', 'Bounced ', 'Funds short', ' ', '', 'CL1'), " +
                 "('1', '27', '4', DATE '2025-03-01', 'V4', '01/03/2025', 'C4', 100, 'HO', 'Old', '', '', '', 'CL1'), " +
                 "('2', '27', '3', DATE '2026-03-01', 'V3', '01/03/2026', 'C3', 100, 'HO', 'Other firm', '', '', '', 'CL1')");
             var (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.Chqbouncerequest", "2026-01-01", "2026-12-31", "1", "", "CL1", "", "0", "1", "", "", "-1", "", "", "0");
             Assert.Equal(0, lnCode);
             var laLines = lcOutput.Split('\n');
-            // The first character of a vtype 1 text is its key; the rest is decoded and proper-cased.
-            Assert.StartsWith("2\t02/03/2026\tV2\t02/03/2026\t\t\t\tC2\t\t500.00\t\tHO\t\t1\tRta\tYr\t\tT\t", laLines[1]);
+            // The first character of a vtype 1 text is its key; the rest is decoded and proper-cased, an empty text stays empty.
+            Assert.StartsWith("2\t02/03/2026\tV2\t02/03/2026\t\t\t\tC2\t\t500.00\t\tHO\t\t1\tRta\tYr\t\t\t", laLines[1]);
             Assert.StartsWith("4\t", laLines[2]);
             Assert.StartsWith("1\t01/03/2026\tV1\t01/03/2026\t\t\t\tC1\t\t100.00\t\tHO\t\t27\tBounced\tFunds short\t\t\t", laLines[3]);
             Assert.Contains("gcErrormessage: Fetched Successfully!!Count-3", lcOutput);
@@ -60,15 +60,17 @@ namespace Backoffice.Tests
             string lcXml = Job.XmlTable("SRLNO,BANKDATABASENAME,BANKPRODUCTCODE,SUMMARYCODE,BANKACCOUNTNUMBER,SETUPYEAR,SETUPMONTH,RECEIPTNO,CHEQUEDATE,CHEQUEAMOUNT,BANK_CODE,EMAIL_ID,ADDRESS1,ADDRESS2,ADDRESS3,CLIENT_NAME,FULLDOLUTION,FULLDOLUTION_FORMATTED,REMARKS_UDFFIELD,ACADAMICYEAR,RECEIPTDT,BANKACCOUNTDESC,IMPORTCOLLEGE,SEMESTER",
                 "1|DB1|PC1|S1|AC1|2026|3|R1|01/03/2026|1500.5|B1|a@x.in|A1|A2|A3|Asha|CHEQUE|Cheque|rem|2026-27|02/03/2026|Main|College|1",
                 "2|DB1|PC1|S1|AC1|2026|3|R2|05/03/2026|200|B1|b@x.in||||Ravi|NEFT|Neft||2026-27|06/03/2026|Main|College|2");
-            var (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.PaymentImportMirolio", lcXml, Job.Folder(), "main.xml");
+            string lcFolder = Directory.CreateDirectory(Job.Folder()).FullName;
+            var (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.PaymentImportMirolio", lcXml, lcFolder, "main.xml");
             Assert.Equal(0, lnCode);
+            Assert.Single(Directory.GetFiles(lcFolder, "*.txt"));
             Assert.StartsWith("True\ntblError:\nID\tCALLDATE\t", lcOutput);
             Assert.Contains("\tDB1\tPC1\tAsha\t3\t2026\t1\t2026-27\tCollege\tB1\t1500.50\t\t1500.50\tS1\t\t01/03/2026\t\t02/03/2026\tR1\t", lcOutput);
             Assert.Contains("\tRavi\t3\t2026\t2\t2026-27\tCollege\tB1\t200.00\t", lcOutput);
             Assert.Contains("gcErrormessage: No. of Successfully imported records : 2", lcOutput);
             Assert.Equal("2", Job.Scalar("SELECT COUNT(*) FROM payments_stg2 WHERE main_filename = 'main.xml'"));
 
-            (lnCode, lcOutput) = Job.RunWith(new[] { ("gcServerfilefolder", "/proc/no-such-area") }, "dalvezo.AtombankImporter.PaymentImportMirolio", lcXml, Job.Folder(), "main.xml");
+            (lnCode, lcOutput) = Job.RunWith(new[] { ("gcServerfilefolder", "/proc/no-such-area") }, "dalvezo.AtombankImporter.PaymentImportMirolio", lcXml, lcFolder, "main.xml");
             Assert.Equal(1, lnCode);
             Assert.Contains("Error connecting Ftp Server. Tranaction rolling back.", lcOutput);
         }
@@ -92,6 +94,7 @@ namespace Backoffice.Tests
             Assert.Equal("REF1:1000.00:C1:2026-12-11 00:00:00,REF2:250.00:C2:2026-12-11 00:00:00",
                 Job.Scalar("SELECT GROUP_CONCAT(vouchernumber || ':' || amount || ':' || partycode || ':' || voucherdate ORDER BY 1) FROM expressexportmaster"));
             Assert.Equal("3:2", Job.Scalar("SELECT total_records || ':' || imported_records FROM LD_IMPORT_FILES WHERE file_type = 'YESBNK'"));
+            Assert.Single(Directory.GetFiles(laArguments[11], "BANK1_*.txt"));
 
             Job.Run(laArguments);
             Assert.Equal("2", Job.Scalar("SELECT COUNT(*) FROM expressexportmaster"));
@@ -123,6 +126,7 @@ namespace Backoffice.Tests
             Assert.StartsWith("PVAT   0000042\t2026-12-11\tBANK1\tNSE\tC100\t2026-12-11\tL1\tL2\tL3\tL4\t0\t11000001\t500\t", laLines[2]);
             Assert.StartsWith("PVAT   0000042\t2026-12-11\tBANK1\tBSE\tC101\t", laLines[3]);
             Assert.Contains("\tCL2\t", laLines[3]);
+            Assert.Single(Directory.GetFiles(laArguments[11], "RELBANK_*.csv"));
 
             laArguments[4] = "RV";
             (lnCode, lcOutput) = Job.RunWith(laSettings, laArguments);

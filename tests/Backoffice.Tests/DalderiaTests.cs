@@ -47,7 +47,7 @@ namespace Backoffice.Tests
         }
     
         private static void Ledger() => Job.Sql("DELETE FROM mfintrans", "DELETE FROM mfintransalloc", "DELETE FROM mfintransrec", "DELETE FROM mledger", "DELETE FROM mastersetup", "DELETE FROM mcustomerref", "DELETE FROM emp_payroll_process",
-            "INSERT INTO mfintrans VALUES ('1', 2026, 101, 501, 'Z12', DATE '2026-03-05', 'EL1', 'EC1', 'REF1', 'CH1', DATE '2026-03-05', 'Fee'), ('1', 2026, 102, 502, 'V2', DATE '2026-03-06', 'EL2', 'EC2', 'REF2', 'CH2', NULL, 'Rent'), " +
+            "INSERT INTO mfintrans VALUES ('1', 2026, 101, 501, 'J312', DATE '2026-03-05', 'EL1', 'EC1', 'REF1', 'CH1', DATE '2026-03-05', 'Fee'), ('1', 2026, 102, 502, 'V2', DATE '2026-03-06', 'EL2', 'EC2', 'REF2', 'CH2', NULL, 'Rent'), " +
             "('1', 2026, 103, 503, 'V3', DATE '2026-03-07', 'EL3', 'EC3', 'REF3', 'CH3', NULL, 'Payroll'), ('1', 2026, 104, 502, 'V4', DATE '2026-04-02', 'EL2', 'EC2', 'REF4', 'CH4', NULL, 'April')",
             "INSERT INTO mfintransalloc VALUES ('1', 2026, 101, 'INC', 100, 18), ('1', 2026, 102, 'EXP', 50, 0), ('1', 2026, 103, 'EXP', 70, 0), ('1', 2026, 104, 'EXP', 9, 0)",
             "INSERT INTO mfintransrec VALUES ('1', 2026, 501, 501, 11, 11, 'Z2a', 0, 'CC1', 12, 'Z3b', 13, 'Z4c'), ('1', 2026, 502, 502, 22, 22, 'Bank', 0, 'CC2', 23, 'Cash', 24, 'Main'), ('1', 2026, 503, 503, 22, 22, 'Bank', 0, 'CC2', 23, 'Cash', 24, 'Main')",
@@ -61,8 +61,8 @@ namespace Backoffice.Tests
             var (lnCode, lcOutput) = Job.Run("dalbedor.Entireexport.getFinancialstatement", "2026-03-01", "2026-03-31", "1");
             Assert.Equal(0, lnCode);
             var laLines = lcOutput.Split('\n');
-            // A ledger marked specific has its names and voucher number stored encoded; income counts negative.
-            Assert.Equal("1\tM0\t05/03/2026\t-100.00\tEL1\tEC1\t0A\tSb\tCC1\tLc\tREF1\tCH1\t05/03/2026\tFee\t118.00\tAsha", laLines[1]);
+            // A ledger marked specific has its names and voucher number stored encoded, keyed anywhere in the table; income counts negative.
+            Assert.Equal("1\tKvx\t05/03/2026\t-100.00\tEL1\tEC1\t0A\tSb\tCC1\tLc\tREF1\tCH1\t05/03/2026\tFee\t118.00\tAsha", laLines[1]);
             Assert.Equal("0\tV2\t06/03/2026\t50.00\tEL2\tEC2\tBank\tCash\tCC2\tMain\tREF2\tCH2\t\tRent for March\t50.00\t", laLines[2]);
             Assert.Equal("gcErrormessage: LETS TRY2", laLines[3]);
         }

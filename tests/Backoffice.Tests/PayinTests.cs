@@ -58,6 +58,12 @@ namespace Backoffice.Tests
             Assert.Equal(1, lnCode);
             // The latest settlement's invoice decides: here April's, still pending.
             Assert.Contains("gcErrormessage: Client Previous Bill Payment is Pending. DUSS Cheque No : DUSS2", lcOutput);
+
+            // Past the invoice, the ledger's latest settlement voucher decides, and its date is told.
+            Job.Sql("DELETE FROM client_sett_mst", "DELETE FROM ledger", "INSERT INTO client_sett_mst VALUES ('1', 'C1', '10', '01/04/2026', ' 00:00:00', 'N', 'DUSS2')",
+                "INSERT INTO ledger (loginname, acname, sett_no, sett_type, voudt, voucherentryflag, ldauserid) VALUES ('1', 'C1', '1', '10', '05/03/2026', 'P', 'U1')");
+            (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.Dalvezo_Client_Details", "C1");
+            Assert.Contains("Client Previous Bill Payment is Pending. Bill Date : " + new System.DateTime(2026, 3, 5), lcOutput);
         }
     }
 }

@@ -33,6 +33,17 @@ namespace Backoffice.Tests
             Assert.StartsWith("E1\tAsha\tNorth\tR1\t20000.00\t2026-03-31\tP\t20000.000\tN\tFirst Bank", laLines[1]);
             Assert.StartsWith("E2\tRavi\tSouth\tR2\t30000.00\t2026-05-31\tP\t3000.000", laLines[2]);
             Assert.DoesNotContain("E3", lcOutput);
+
+            // Modified employees over every date: a decision of a listed code, a pay transaction of a counting code, not a starter already on record.
+            Job.Sql("DELETE FROM tsysdecision", "DELETE FROM tthpaytrans.zpaytransaction", "DELETE FROM tthpaytrans.ztranscode", "DELETE FROM pthinfo", "DELETE FROM tifinfo",
+                "INSERT INTO tsysdecision VALUES ('E1 ', '1', 126100, '01620'), ('E2', '1', 126100, '99999')", "INSERT INTO tthpaytrans.ztranscode VALUES ('P1', 'Y'), ('P2', 'N')",
+                "INSERT INTO tthpaytrans.zpaytransaction VALUES ('E3', '1', DATE '2025-01-01', 'P1'), ('E2', '1', DATE '2025-01-01', 'P2')",
+                "INSERT INTO pthinfo VALUES ('E2', '1', '2026/01/01')", "INSERT INTO tifinfo VALUES ('E2', '1')");
+            (lnCode, lcOutput) = Job.Run("Sydalia.utinew.getNorkom", "1", "1", "2026-01-01", "2026-12-31", "1", "", "");
+            Assert.Equal(0, lnCode);
+            Assert.Contains("E1\tAsha", lcOutput);
+            Assert.Contains("E3\tOld", lcOutput);
+            Assert.DoesNotContain("E2", lcOutput);
         }
 
         [Fact]

@@ -37,8 +37,10 @@ namespace Backoffice.Tests
             var (lnCode, lcOutput) = Job.Run("Bradelin.JournalExporter.getFinancialstatement", "C1", "2026-01-01", "2026-12-31", "0", "", "1", "", lcFolder, "0", " AND CLIENT_CODE = 'C1'");
             Assert.Equal(0, lnCode);
             Assert.Contains("No. of records exported are: 2", lcOutput);
-            string lcText = File.ReadAllText(Path.Combine(lcFolder, "C1 01Jan2026ldstmt_obj.txt"));
+            string lcFile = Path.Combine(lcFolder, "C1 01Jan2026ldstmt_obj.txt");
+            string lcText = File.ReadAllText(lcFile);
             Assert.Contains("Opening", lcText);
+            Assert.Equal(new FileInfo(lcFile).Length.ToString(), Job.Scalar("SELECT file_size FROM LD_IMPORT_FILES WHERE file_type = 'ldstmt_obj.txt'"));
             Assert.DoesNotContain("Other", lcText);
 
             (lnCode, lcOutput) = Job.Run("Bradelin.JournalExporter.getFinancialstatement", "C1", "2025-01-01", "2025-12-31", "0", "", "1", "", lcFolder, "0", "");
