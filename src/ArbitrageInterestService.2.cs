@@ -97,7 +97,7 @@ public partial class ArbitrageInterestService : BllDisposable
                             // the list early with the closing text from the string table.
                             for (i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
                             {
-                                lcSubho = lcSubho + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchho[i]) + "'" + ",";
+                                lcSubho = lcSubho + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchho[i]) + "'";
                                 // The last entry gets no closing text from this loop, so a list
                                 // with no blank entry relies on the SQL that follows to close it.
                                 if (i + 1 <= loLdcommon.gaSubbranchho.Length - 1)
@@ -125,31 +125,31 @@ public partial class ArbitrageInterestService : BllDisposable
                                 {
                                     if (loLdcommon.gnFamilyfilter == 1)
                                     {
-                                        lcSubhowhere1 = lcSubhowhere1 + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchcode[i]) + "'" + ",";
+                                        lcSubhowhere1 = lcSubhowhere1 + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchcode[i]) + "'";
                                     }
                                     else if (loLdcommon.gnSubFamilyfilter == 1)
                                     {
-                                        lcSubhowhere1 = lcSubhowhere1 + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchcode[i]) + "'" + ",";
+                                        lcSubhowhere1 = lcSubhowhere1 + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchcode[i]) + "'";
                                     }
                                     else if (loLdcommon.gnDealerfilter == 1)
                                     {
-                                        lcSubhowhere1 = lcSubhowhere1 + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchcode[i]) + "'" + ",";
+                                        lcSubhowhere1 = lcSubhowhere1 + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchcode[i]) + "'";
                                     }
                                     else if (loLdcommon.gnCurDealerfilter == 1)
                                     {
-                                        lcSubhowhere1 = lcSubhowhere1 + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchcode[i]) + "'" + ",";
+                                        lcSubhowhere1 = lcSubhowhere1 + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchcode[i]) + "'";
                                     }
                                     else if (loLdcommon.gnTeamleaderfilter == 1)
                                     {
-                                        lcSubhowhere1 = lcSubhowhere1 + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchcode[i]) + "'" + ",";
+                                        lcSubhowhere1 = lcSubhowhere1 + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchcode[i]) + "'";
                                     }
                                     else if (loLdcommon.gnIntroducerfilter == 1)
                                     {
-                                        lcSubhowhere1 = lcSubhowhere1 + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchcode[i]) + "'" + ",";
+                                        lcSubhowhere1 = lcSubhowhere1 + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchcode[i]) + "'";
                                     }
                                     else
                                     {
-                                        lcSubhowhere1 = lcSubhowhere1 + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchcode[i]) + "'" + ",";
+                                        lcSubhowhere1 = lcSubhowhere1 + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchcode[i]) + "'";
                                     }
                                     if (i + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                     {
