@@ -230,6 +230,7 @@ public partial class AtombankImporter : Business.BllDisposable
                     lca_PAYMENTSTATUS.Add(Convert.ToString(dt.Rows[R]["PAYMENTSTATUS"]));
                     lca_UDATE.Add(Convert.ToString(dt.Rows[R]["UDATE"]));
                     lca_USR_NAME.Add(Convert.ToString(dt.Rows[R]["USR_NAME"]));
+                    lca_enteredvoucher.Add(Convert.ToInt32(dt.Rows[R]["ENTEREDVOUCHER"]));
                 }
                 cmd.CommandType = CommandType.Text;
                 // BindByName matches parameters by their ":NAME" rather than by position.
@@ -241,6 +242,7 @@ public partial class AtombankImporter : Business.BllDisposable
                 OracleParameter PaymentStatus = new OracleParameter(":PAYMENTSTATUS", OracleDbType.Char, 10, ParameterDirection.Input);
                 OracleParameter UDate = new OracleParameter(":UDATE", OracleDbType.Char, ParameterDirection.Input);
                 OracleParameter USR_Name = new OracleParameter(":USR_NAME", OracleDbType.Char, ParameterDirection.Input);
+                OracleParameter EnteredVoucher = new OracleParameter(":ENTEREDVOUCHER", OracleDbType.NChar, 10, ParameterDirection.Input);
 
                 //For payment request
                 lcSqlStatement = "";
@@ -281,6 +283,8 @@ public partial class AtombankImporter : Business.BllDisposable
                 cmd.Parameters.Add(PaymentStatus).Value = lca_PAYMENTSTATUS.ToArray();
                 cmd.Parameters.Add(MobileNo).Value = lca_MOBILENO.ToArray();
                 cmd.Parameters.Add(USR_Name).Value = lca_USR_NAME.ToArray();
+                cmd.Parameters.Add(UDate).Value = lca_UDATE.ToArray();
+                cmd.Parameters.Add(EnteredVoucher).Value = lca_enteredvoucher.ToArray();
 
                 cmd.ArrayBindCount = lna_RECORDID.Count();
                 int lnResult = cmd.ExecuteNonQuery();
@@ -347,7 +351,7 @@ public partial class AtombankImporter : Business.BllDisposable
                             // Get_NextID runs once for each row that has no id. Ten such rows mean
                             // ten round trips. The result column is read under the name
                             // "Get_NextID".
-                            lcSqlStatement = "SELECT Get_NextID('PAYMENTREQUESTID', 1) FROM dual";
+                            lcSqlStatement = "SELECT Get_NextID('PAYMENTREQUESTID', 1) AS Get_NextID FROM dual";
                             loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlStatement, loLdcommon.gcConn);
                             int Z = loLdcommon.moDataadapter.Fill(l_DT);
                             lna_RECORDID.Add(Convert.ToInt32(l_DT.Rows[0]["Get_NextID"]));
@@ -542,11 +546,11 @@ public partial class AtombankImporter : Business.BllDisposable
                 lcSqlStatement = lcSqlStatement + " ,''";
                 lcSqlStatement = lcSqlStatement + " ,''";
                 lcSqlStatement = lcSqlStatement + " ,'Dalvezo Mutual Fund'";
-                lcSqlStatement = lcSqlStatement + " ,':PARTYCODE'";
+                lcSqlStatement = lcSqlStatement + " ,:PARTYCODE";
                 lcSqlStatement = lcSqlStatement + " ,SRC.nRecordId";
                 lcSqlStatement = lcSqlStatement + " ,:PARTYCODE";
-                lcSqlStatement = lcSqlStatement + " ,':PANNO'";
-                lcSqlStatement = lcSqlStatement + " ,':PARTYCODE'";
+                lcSqlStatement = lcSqlStatement + " ,:PANNO";
+                lcSqlStatement = lcSqlStatement + " ,:PARTYCODE";
                 lcSqlStatement = lcSqlStatement + " ,'N'";
                 lcSqlStatement = lcSqlStatement + " ,''";
                 lcSqlStatement = lcSqlStatement + " ,:USR_NAME ";
@@ -567,6 +571,8 @@ public partial class AtombankImporter : Business.BllDisposable
                 cmd.Parameters.Add(UDate).Value = lca_UDATE.ToArray();
                 cmd.Parameters.Add(USR_Name).Value = lca_USR_NAME.ToArray();
                 cmd.Parameters.Add(EnteredVoucher).Value = lca_enteredvoucher.ToArray();
+                cmd.Parameters.Add(PartyCode).Value = lca_PARTYCODE.ToArray();
+                cmd.Parameters.Add(PanNo).Value = lca_PANNO.ToArray();
                 // The two arguments are single values, but under array binding every parameter
                 // needs one element per row. Repeat copies each value once per record id, for
                 // example five ids give five identical entries.
@@ -828,7 +834,8 @@ public partial class AtombankImporter : Business.BllDisposable
         {
             // The finally block runs after every return, including the early validation returns.
             // It always releases moDataadapter and the connection.
-            loLdcommon.moDataadapter.Dispose();
+            if (loLdcommon.moDataadapter != null)
+                loLdcommon.moDataadapter.Dispose();
             loLdcommon.moDataadapter = null;
 
             loLdcommon.gcConn.Dispose();
