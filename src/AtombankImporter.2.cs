@@ -62,22 +62,24 @@ public partial class AtombankImporter : BllDisposable
             lsProductcondition3 = "";
             lsProductcondition4 = "";
             lsProductcondition5 = "";
+            string lsStartdate = tdStartdate.ToString("dd-MMM-yy", System.Globalization.CultureInfo.InvariantCulture).ToUpper();
+            string lsEnddate = tdEnddate.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture).ToUpper();
             if ((tcFirmfilter.Trim() != string.Empty))
             {
                 tcFirmfilter = tcFirmfilter.Replace("'", "''");
                 lsFirmcondition = lsFirmcondition + @" and soud.DIST_CODE in ('" + tcFirmfilter.Replace(",", @"','") + @"')" ;
-                lsFirmcondition1 = lsFirmcondition1 + @" and c.DIST_CODE in ('" + tcFirmfilter.Replace(",", @"','") + @"')" ;
+                lsFirmcondition1 = lsFirmcondition1 + @" and soud.DIST_CODE in ('" + tcFirmfilter.Replace(",", @"','") + @"')" ;
                 lsFirmcondition2 = lsFirmcondition2 + @" and soud.DIST_CODE in ('" + tcFirmfilter.Replace(",", @"','") + @"')" ;
                 lsProductcondition = lsProductcondition + @" and soud.DIST_CODE in ('" + tcFirmfilter.Replace(",", @"','") + @"')" ;
-                lsFirmcondition3 = lsFirmcondition3 + @" and c.DIST_CODE in ('" + tcFirmfilter.Replace(",", @"','") + @"')" ;
+                lsFirmcondition3 = lsFirmcondition3 + @" and angleonline.firm_code in ('" + tcFirmfilter.Replace(",", @"','") + @"')" ;
             }
             if ((tcBranchFilter.Trim() != string.Empty))
             {
                 tcBranchFilter = tcBranchFilter.Replace("'", "''");
                 lsBranchcondition = lsBranchcondition + @" and ifnull(soud.BRANCH_CODE,0) in ( '" + tcBranchFilter.Replace(",", @"','") + @"')";
-                lsBranchcondition1 = lsBranchcondition1 + @" and ifnull(c.BRANCH_CODE,0) in ( '" + tcBranchFilter.Replace(",", @"','") + @"')";
+                lsBranchcondition1 = lsBranchcondition1 + @" and ifnull(soud.BRANCH_CODE,0) in ( '" + tcBranchFilter.Replace(",", @"','") + @"')";
                 lsBranchcondition2 = lsBranchcondition2 + @" and ifnull(soud.BRANCH_CODE,0) in ( '" + tcBranchFilter.Replace(",", @"','") + @"')";
-                lsBranchcondition3 = lsBranchcondition3 + @" and ifnull(c.BRANCH_CODE,0) in ( '" + tcBranchFilter.Replace(",", @"','") + @"')";
+                lsBranchcondition3 = lsBranchcondition3 + @" and ifnull(angleonline.BRANCH_CODE,0) in ( '" + tcBranchFilter.Replace(",", @"','") + @"')";
             }
             if ((tcProductFilter.Trim() != string.Empty))
             {
@@ -85,7 +87,7 @@ public partial class AtombankImporter : BllDisposable
                 lsProductcondition2 = lsProductcondition2 + @" and ifnull(soud.SERV_TYPE,0) in ( '" + tcProductFilter.Replace(",", @"','") + @"')";
                 lsProductcondition3 = lsProductcondition3 + @" and ifnull(soud.SERV_TYPE,0) in ( '" + tcProductFilter.Replace(",", @"','") + @"')";
                 lsProductcondition4 = lsProductcondition4 + @" and ifnull(soud.SERV_TYPE,0) in ( '" + tcProductFilter.Replace(",", @"','") + @"')";
-                lsProductcondition5 = lsProductcondition5 + @" and ifnull(soud.SERV_TYPE,0) in ( '" + tcProductFilter.Replace(",", @"','") + @"')";
+                lsProductcondition5 = lsProductcondition5 + @" and ifnull(angleonline.LOBCODE,0) in ( '" + tcProductFilter.Replace(",", @"','") + @"')";
             }
            
             lsSql = "";
@@ -134,7 +136,7 @@ public partial class AtombankImporter : BllDisposable
             lsSql = lsSql + " valtalix.get_parameter_name(soud.sale_mode) as sale_mode,'' Entry_date,'' exp_date , '' entry_type ,soud.order_remarks Order_rem,  ";
             lsSql = lsSql + " ifnull(soud.sale_prod_id ,0) sale_prodid ,soud.special_qty1 Order_info , spdt.segment_code segcode , ifnull(soud.DISCLOSURE_YN ,'N') Discloser , ifnull(soud.AF_ID,0) Affintech , ifnull(soud.SALE_ADV_AMT ,'') Sale_adv_amt, ifnull(soud.SRCH_YN ,'N') Search_YN  ,";
             lsSql = lsSql + " valtalix.get_parameter_name(soud.RISK_CATEG_CODE) Risk_Categ_Code,''  RESPCODE,soud.adv_paymt_mode,   ";
-            lsSql = lsSql + " dt_stat.descp Show_fill_stat not_upd_by_pribero, is_haz_trade, valtalix.get_parameter_name(soud.frq_ref_code) Frq_Ref_Code,  soud.GEN_BRAMT Gen_Bramt , soud.gen_brgst Gen_StTax , soud.est_gen_amt Est_Gen_amt, doc_base_amt, '' Base_Exchage, ifnull(soud.sale_op_op_pr,0) sale_op_op_pr , soud.is_block_brkgen, soud.is_brk_disable ";
+            lsSql = lsSql + " dt_stat.descp Show_fill_stat, not_upd_by_pribero, is_haz_trade, valtalix.get_parameter_name(soud.frq_ref_code) Frq_Ref_Code,  soud.GEN_BRAMT Gen_Bramt , soud.gen_brgst Gen_StTax , soud.est_gen_amt Est_Gen_amt, doc_base_amt, '' Base_Exchage, ifnull(soud.sale_op_op_pr,0) sale_op_op_pr , soud.is_block_brkgen, soud.is_brk_disable ";
             lsSql = lsSql + " , Decode(soud.sale_ac_prodtype, 445, nvl((select ci.voucher_no from ValtaLix.Cashbkit ci where soud.sale_adj_voucher = ci.voucher_no and soud.firm_code = ci.firm_code and (ci.auth || ci.pass) is not null),0) ";
             lsSql = lsSql + "  , 727, nvl((select ci.voucher_no from ValtaLix.margin_test ci where soud.sale_adj_voucher = ci.voucher_no and soud.firm_code = ci.firm_code and (ci.auth || ci.pass) is not null),0) ";
             lsSql = lsSql + "  , 628, nvl((select ci.voucher_no from ValtaLix.CASH_TRF ci where soud.sale_adj_voucher = ci.voucher_no and soud.firm_code = ci.firm_code and (ci.auth || ci.pass) is not null),0) ";
@@ -163,8 +165,8 @@ public partial class AtombankImporter : BllDisposable
             lsSql = lsSql + " left outer JOIN valtalix.desc_table dt_stat ON '7191' = dt_stat.firm_code ";
             lsSql = lsSql + "  AND 'CA_CL_TYPE' = dt_stat.desc_type ";
             lsSql = lsSql + "  AND '17' = dt_stat.desc_Code ";
-            lsSql = lsSql + " WHERE soud.order_date BETWEEN decode(to_char('" + tdStartdate + "')";
-            lsSql = lsSql + ", '01-SEP-17',to_date('01-sep-15'),'01-jul-16') AND to_date('" + tdEnddate + "')" + lsFirmcondition + "";
+            lsSql = lsSql + " WHERE soud.order_date BETWEEN decode(to_char('" + lsStartdate + "')";
+            lsSql = lsSql + ", '01-SEP-17',to_date('01-sep-15'),to_date('" + lsStartdate + "','DD-MON-RR')) AND to_date('" + lsEnddate + "','DD-MON-YYYY')" + lsFirmcondition + "";
             lsSql = lsSql + " and nvl(soud.del_brkgen,'N')='N' and not ((soud.ORDER_REMARKS like ('%ISS_%') and soud.ORDER_REMARKS like ('%HOLD%'))or (soud.ORDER_REMARKS like ('%ISS_%HOLD%FIL%') and soud.ORDER_REMARKS like ('%FRESH%FILL%'))) ";
             lsSql = lsSql + " " + lsBranchcondition + lsProductcondition2 + "";
             lsSql = lsSql + " UNION ALL ";
@@ -206,7 +208,7 @@ public partial class AtombankImporter : BllDisposable
             lsSql = lsSql + " valtalix.get_parameter_name(soud.sale_mode) as sale_mode,'' Entry_date,'' exp_date , '' entry_type ,soud.order_remarks Order_rem,  ";
             lsSql = lsSql + " ifnull(soud.sale_prod_id ,0) sale_prodid ,soud.special_qty1 Order_info , spdt.segment_code segcode , ifnull(soud.DISCLOSURE_YN ,'N') Discloser , ifnull(soud.AF_ID,0) Affintech , ifnull(soud.SALE_ADV_AMT ,'') Sale_adv_amt, ifnull(soud.SRCH_YN ,'N') Search_YN  ,";
             lsSql = lsSql + " valtalix.get_parameter_name(soud.RISK_CATEG_CODE) Risk_Categ_Code,''  RESPCODE,soud.adv_paymt_mode,   ";
-            lsSql = lsSql + " dt_stat.descp Show_fill_stat not_upd_by_pribero, is_haz_trade, valtalix.get_parameter_name(soud.frq_ref_code) Frq_Ref_Code,  soud.GEN_BRAMT Gen_Bramt , soud.gen_brgst Gen_StTax , soud.est_gen_amt Est_Gen_amt, doc_base_amt, '' Base_Exchage, ifnull(soud.sale_op_op_pr,0) sale_op_op_pr , soud.is_block_brkgen, soud.is_brk_disable ";
+            lsSql = lsSql + " dt_stat.descp Show_fill_stat, not_upd_by_pribero, is_haz_trade, valtalix.get_parameter_name(soud.frq_ref_code) Frq_Ref_Code,  soud.GEN_BRAMT Gen_Bramt , soud.gen_brgst Gen_StTax , soud.est_gen_amt Est_Gen_amt, doc_base_amt, '' Base_Exchage, ifnull(soud.sale_op_op_pr,0) sale_op_op_pr , soud.is_block_brkgen, soud.is_brk_disable ";
             lsSql = lsSql + " , Decode(soud.sale_ac_prodtype, 445, nvl((select ci.voucher_no from ValtaLix.Cashbkit_arch ci where soud.sale_adj_voucher = ci.voucher_no and soud.firm_code = ci.firm_code and (ci.auth || ci.pass) is not null),0) ";
             lsSql = lsSql + "  , 727, nvl((select ci.voucher_no from ValtaLix.margin_test_arch ci where soud.sale_adj_voucher = ci.voucher_no and soud.firm_code = ci.firm_code and (ci.auth || ci.pass) is not null),0) ";
             lsSql = lsSql + "  , 628, nvl((select ci.voucher_no from ValtaLix.CASH_TRF_arch ci where soud.sale_adj_voucher = ci.voucher_no and soud.firm_code = ci.firm_code and (ci.auth || ci.pass) is not null),0) ";
@@ -230,8 +232,8 @@ public partial class AtombankImporter : BllDisposable
             lsSql = lsSql + " left outer JOIN valtalix.desc_table dt_stat ON '7191' = dt_stat.firm_code ";
             lsSql = lsSql + "  AND 'CA_CL_TYPE' = dt_stat.desc_type ";
             lsSql = lsSql + "  AND '17' = dt_stat.desc_Code ";
-            lsSql = lsSql + " WHERE soud.order_date BETWEEN decode(to_char('" + tdStartdate + "')";
-            lsSql = lsSql + ", '01-SEP-17',to_date('01-sep-15'),'01-jul-16') AND to_date('" + tdEnddate + "')" + lsFirmcondition1 + "";
+            lsSql = lsSql + " WHERE soud.order_date BETWEEN decode(to_char('" + lsStartdate + "')";
+            lsSql = lsSql + ", '01-SEP-17',to_date('01-sep-15'),to_date('" + lsStartdate + "','DD-MON-RR')) AND to_date('" + lsEnddate + "','DD-MON-YYYY')" + lsFirmcondition1 + "";
             lsSql = lsSql + " and nvl(soud.del_brkgen,'N')='N' and not ((soud.ORDER_REMARKS like ('%ISS_%') and soud.ORDER_REMARKS like ('%HOLD%'))or (soud.ORDER_REMARKS like ('%ISS_%HOLD%FIL%') and soud.ORDER_REMARKS like ('%FRESH%FILL%'))) " + lsBranchcondition1 + lsProductcondition3;
             lsSql = lsSql + " UNION ALL ";
             lsSql = lsSql + "SELECT null TRAN_NO, custkyc.cust_name custname, ";
@@ -257,7 +259,7 @@ public partial class AtombankImporter : BllDisposable
             lsSql = lsSql + " valtalix.get_parameter_name(soud.SALE_MODE) as sale_mode,to_date(soud.ORDER_DATE, 'DD-MON-YY') Entry_date,'' exp_date , '' entry_type ,soud.REMARKS Order_rem,  ";
             lsSql = lsSql + " ifnull(soud.PROD_ID ,0) sale_prodid ,soud.ORDER_INFO Order_info ,spdt.segment_code segcode , nvl(soud.DISCLOSURE_YN,'N') Discloser , ifnull(soud.AF_ID,0) Affintech , ifnull(soud.ADVANCE_AMOUNT,0) Sale_adv_amt, ifnull(soud.SRCH_YN , 'N') Search_YN  ,";
             lsSql = lsSql + "  valtalix.get_parameter_name(soud.RISK_CATEG_CODE) Risk_Categ_Code, ''  RESPCODE,soud.adv_paymt_mode,   ";
-            lsSql = lsSql + " dt_stat.descp Show_fill_stat not_upd_by_pribero,is_haz_trade, '' Frq_Ref_Code,  0 Gen_Bramt , 0 Gen_StTax , 0 Est_Gen_amt  ";
+            lsSql = lsSql + " dt_stat.descp Show_fill_stat, not_upd_by_pribero,is_haz_trade, '' Frq_Ref_Code,  0 Gen_Bramt , 0 Gen_StTax , 0 Est_Gen_amt  ";
             lsSql = lsSql + " ,soud.DOCUMENT_BASE_AMT doc_base_amt, '' Base_Exchage, ifnull(soud.SALE_OPP_OPT_PRICE,0) sale_op_op_pr , 'Y' is_block_brkgen,'N' is_brk_disable ";
             lsSql = lsSql + " , Decode(soud.PROD_TYPE, 445, nvl((select ci.voucher_no from ValtaLix.Cashbkit ci where soud.ADJ_VOUCHER = ci.voucher_no and soud.firm_code = ci.firm_code and (ci.auth || ci.pass) is not null),0) ";
             lsSql = lsSql + "  , 727, nvl((select ci.voucher_no from ValtaLix.margin_test ci where soud.ADJ_VOUCHER = ci.voucher_no and soud.firm_code = ci.firm_code and (ci.auth || ci.pass) is not null),0) ";
@@ -277,8 +279,8 @@ public partial class AtombankImporter : BllDisposable
             lsSql = lsSql + "  INNER JOIN valtalix.firmbranch fdtrec ON soud.branch_code = fdtrec.branch_code and  soud.firm_code = fdtrec.firm_code ";
             lsSql = lsSql + " inner join valtalix.segment_dec spdt on (product.prod_code = spdt.segment_code) ";
             lsSql = lsSql + " left outer join valtalix.desc_table dt_stat on ('7191' = dt_stat.firm_code) and ('CA_CL_TYPE' = dt_stat.desc_type ) and ('17' = dt_stat.desc_Code) ";
-            lsSql = lsSql + " WHERE not  (ORDER_INFO like ('%PARTY_CODE%') and ORDER_INFO like ('%ISS_%')) and nvl(DEL_BRKGEN,'N')='N' and soud.ORDER_DATE BETWEEN decode(to_char('" + tdStartdate + "')";
-            lsSql = lsSql + ", '01-SEP-17',to_date('01-sep-15'),'01-jul-16') AND to_date('" + tdEnddate + "')" + lsFirmcondition2 + lsBranchcondition2 + lsProductcondition4 + "";
+            lsSql = lsSql + " WHERE not  (ORDER_INFO like ('%PARTY_CODE%') and ORDER_INFO like ('%ISS_%')) and nvl(DEL_BRKGEN,'N')='N' and soud.ORDER_DATE BETWEEN decode(to_char('" + lsStartdate + "')";
+            lsSql = lsSql + ", '01-SEP-17',to_date('01-sep-15'),to_date('" + lsStartdate + "','DD-MON-RR')) AND to_date('" + lsEnddate + "','DD-MON-YYYY')" + lsFirmcondition2 + lsBranchcondition2 + lsProductcondition4 + "";
             lsSql = lsSql + " UNION ALL ";
             lsSql = lsSql + " SELECT TRANNO TRAN_NO, custkyc.cust_name custname, ";
             lsSql = lsSql + " custkyc.cust_code custcode, dist.dist_name dust_name, ";
@@ -296,12 +298,12 @@ public partial class AtombankImporter : BllDisposable
             lsSql = lsSql + " '' Del_chrg, ";
             lsSql = lsSql + " '' Dkt_No, ";
             lsSql = lsSql + " '' Ac_wise_brk_yn, ";
-            lsSql = lsSql + " soud.BRANCH_CODE Brcode, ";
+            lsSql = lsSql + " angleonline.BRANCH_CODE Brcode, ";
             lsSql = lsSql + " fdtrec.branch_description Fdname,  fdtrec.branch_almail_id mailid,VALTALIX.get_parameter_name(SYSTEM_GENERATED) SYS_GEN ,CURRENCY Rec_currency  , SPECIAL_REMARKS Special_remarks, ";
-            lsSql = lsSql + " ifnull(soud.prodtype,  ifnull(soud.PRODTYPE, ifnull(soud.PRODTYPE, ifnull(soud.PRODTYPE,0)))) Ac_prodtype,  ";
-            lsSql = lsSql + " valtalix.get_parameter_name(VOUCH_SALE_MODE) as sale_mode,TRANDATE Entry_date,EXP_DATE exp_date , ENTRY_TYPE entry_type ,0 Order_rem,  '' sale_prodid ,'' Order_info , spdt.segment_code segcode , '' Discloser , ifnull(soud.AF_ID,0) Affintech , 0 Sale_adv_amt, '' Search_YN  ,";
+            lsSql = lsSql + " ifnull(angleonline.prodtype,  ifnull(angleonline.PRODTYPE, ifnull(angleonline.PRODTYPE, ifnull(angleonline.PRODTYPE,0)))) Ac_prodtype,  ";
+            lsSql = lsSql + " valtalix.get_parameter_name(VOUCH_SALE_MODE) as sale_mode,TRANDATE Entry_date,EXP_DATE exp_date , ENTRY_TYPE entry_type ,0 Order_rem,  '' sale_prodid ,'' Order_info , spdt.segment_code segcode , '' Discloser , ifnull(angleonline.AF_ID,0) Affintech , 0 Sale_adv_amt, '' Search_YN  ,";
             lsSql = lsSql + " valtalix.get_parameter_name(0) Risk_Categ_Code,  RESPCODE,0 adv_paymt_mode,   ";
-            lsSql = lsSql + " '' Show_fill_stat not_upd_by_pribero,0 is_haz_trade, valtalix.get_parameter_name(REC_REFNO) Frq_Ref_Code,  '' Gen_Bramt , '' Gen_StTax , 0 Est_Gen_amt  ";
+            lsSql = lsSql + " '' Show_fill_stat, not_upd_by_pribero,0 is_haz_trade, valtalix.get_parameter_name(REC_REFNO) Frq_Ref_Code,  '' Gen_Bramt , '' Gen_StTax , 0 Est_Gen_amt  ";
             lsSql = lsSql + " , 0 doc_base_amt, '' Base_Exchage, 0 sale_op_op_pr , 'Y' is_block_brkgen,'N' is_brk_disable ";
             lsSql = lsSql + "  , 0 adj_done_vid  , 'N' shift_authorised  , 0 sale_adj_voucher ,null adj_brk_amount ,null sale_adj_diff_amount , null is_ptplus , null remarks1, '' t_tranc_type , '' re_prod_user , record_id doc_no";
             lsSql = lsSql + " FROM (valtalix.angleonline ";
@@ -310,10 +312,10 @@ public partial class AtombankImporter : BllDisposable
             lsSql = lsSql + " inner join valtalix.dist on (angleonline.firm_code = dist.Dist_Code ) ";
             lsSql = lsSql + " inner join valtalix.proddept prodt on(product.prod_code = prodt.prod_code and angleonline.LOBCODE=prodt.serv_code) ";
             lsSql = lsSql + " inner join valtalix.services_to_prov pr on(pr.serv_code = angleonline.LOBCODE) ";
-            lsSql = lsSql + " INNER JOIN valtalix.firmbranch fdtrec ON angleonline.branch_code = fdtrec.branch_code  ";
+            lsSql = lsSql + " INNER JOIN valtalix.firmbranch fdtrec ON angleonline.branch_code = fdtrec.branch_code and angleonline.firm_code = fdtrec.firm_code ";
             lsSql = lsSql + " inner join valtalix.segment_dec spdt on product.prod_code = spdt.segment_code ";
-            lsSql = lsSql + " WHERE angleonline.trandate BETWEEN decode(to_char('" + tdStartdate + "')";
-            lsSql = lsSql + ", '01-SEP-17',to_date('01-sep-15'),'01-jul-16') AND to_date('" + tdEnddate + "')";
+            lsSql = lsSql + " WHERE angleonline.trandate BETWEEN decode(to_char('" + lsStartdate + "')";
+            lsSql = lsSql + ", '01-SEP-17',to_date('01-sep-15'),to_date('" + lsStartdate + "','DD-MON-RR')) AND to_date('" + lsEnddate + "','DD-MON-YYYY')";
             lsSql = lsSql + lsFirmcondition3 + lsBranchcondition3 + lsProductcondition5 + "";
 
             loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lsSql, loLdcommon.gcConn);
@@ -347,7 +349,8 @@ public partial class AtombankImporter : BllDisposable
         }
         finally
         {
-            loLdcommon.moDataadapter.Dispose();
+            if (loLdcommon.moDataadapter != null)
+                loLdcommon.moDataadapter.Dispose();
             loLdcommon.moDataadapter = null;
             loLdcommon.gcConn.Dispose();
             loLdcommon.gcConn = null;
