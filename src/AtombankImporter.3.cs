@@ -36,11 +36,11 @@ namespace dalvezo;
 					return null;
 				}
 
-				string tcbranchcodes = string.Empty;
+				string tcbranchcodes = "'zzzz',:branchcode";
 
 				string tcbranchcodes1 = string.Empty;
 
-				string tcbranchcodes2 = string.Empty;
+				string tcbranchcodes2 = "'zzzz',:branchcode";
 
 				List<OracleParameter> loCodeparams = new List<OracleParameter>();
 
@@ -78,7 +78,7 @@ namespace dalvezo;
 							if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
 							{
 								i = 0;
-								tcbranchcodes1 += " AND admh.maint_code IN ('zzzz'";
+								tcbranchcodes1 += " AND (1=0";
 								// The same early stop on a blank next entry applies here, using
 								// sbcN names that are distinct from the sbhoN ones.
 								for (i = 0; i <= loLdcommon.gaSubbranchcode.Length - 1; i++)
@@ -95,35 +95,35 @@ namespace dalvezo;
 										// instead. The chosen code is reduced by 1000000000, and a
 										// null becomes 9999. For example, 1000000045 compares as
 										// 45.
-										tcbranchcodes1 = tcbranchcodes1 + "," + "NVL(CASE WHEN ADMH.PRO_MAINT_CODE = 19998 THEN ADMH.MAINT_CODE ELSE ADMH.PRO_MAINT_CODE END -1000000000,9999)" + "=:" + lcCodeName;
+										tcbranchcodes1 = tcbranchcodes1 + " OR " + "NVL(CASE WHEN ADMH.PRO_MAINT_CODE = 19998 THEN ADMH.MAINT_CODE ELSE ADMH.PRO_MAINT_CODE END -1000000000,9999)" + "=:" + lcCodeName;
 									}
 									else if (loLdcommon.gnSubFamilyfilter == 1)
 									{
-										tcbranchcodes1 = tcbranchcodes1 + "," + "NVL(SBRH.MAINT_CODE, ADMH.MAINT_CODE)" + "=:" + lcCodeName;
+										tcbranchcodes1 = tcbranchcodes1 + " OR " + "NVL(SBRH.MAINT_CODE, ADMH.MAINT_CODE)" + "=:" + lcCodeName;
 									}
 									else if (loLdcommon.gnDealerfilter == 1)
 									{
-										tcbranchcodes1 = tcbranchcodes1 + "," + "ADMH.MAINT_CODE" + "=:" + lcCodeName;
+										tcbranchcodes1 = tcbranchcodes1 + " OR " + "ADMH.MAINT_CODE" + "=:" + lcCodeName;
 									}
 									else if (loLdcommon.gnCurDealerfilter == 1)
 									{
-										tcbranchcodes1 = tcbranchcodes1 + "," + "ADMH.MAINT_CODE" + "=:" + lcCodeName;
+										tcbranchcodes1 = tcbranchcodes1 + " OR " + "ADMH.MAINT_CODE" + "=:" + lcCodeName;
 									}
 									else if (loLdcommon.gnCrossdealerfilter == 1)
 									{
-										tcbranchcodes1 = tcbranchcodes1 + "," + "ADMH.MAINT_CODE" + "=:" + lcCodeName + " and ADMH.MAINT_CODE <> :" + lcCodeName;
+										tcbranchcodes1 = tcbranchcodes1 + " OR " + "ADMH.MAINT_CODE" + "=:" + lcCodeName + " and ADMH.MAINT_CODE <> :" + lcCodeName;
 									}
 									else if (loLdcommon.gnTeamleaderfilter == 1)
 									{
-										tcbranchcodes1 = tcbranchcodes1 + "," + "ADMH.TEAM_LEADER" + "=:" + lcCodeName;
+										tcbranchcodes1 = tcbranchcodes1 + " OR " + "ADMH.TEAM_LEADER" + "=:" + lcCodeName;
 									}
 									else if (loLdcommon.gnIntroducerfilter == 1)
 									{
-										tcbranchcodes1 = tcbranchcodes1 + "," + "ADMH.INTRODUCER" + "=:" + lcCodeName;
+										tcbranchcodes1 = tcbranchcodes1 + " OR " + "ADMH.INTRODUCER" + "=:" + lcCodeName;
 									}
 									else
 									{
-										tcbranchcodes1 = tcbranchcodes1 + "," + "ADMSH.MAINT_CODE" + "=:" + lcCodeName;
+										tcbranchcodes1 = tcbranchcodes1 + " OR " + "ADMSH.MAINT_CODE" + "=:" + lcCodeName;
 									}
 									if (i + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
 									{
@@ -133,6 +133,7 @@ namespace dalvezo;
 										}
 									}
 								}
+								tcbranchcodes1 += ")";
 							}
 						}
 						else
@@ -148,7 +149,7 @@ namespace dalvezo;
 
 // Dates are written as MM/dd/yyyy text and read back with the matching TO_DATE mask, so the format
 // string and the mask must change together.
-strsql += " SELECT ADMH.MAINT_CODE,MCCD.RELATIONSHIP_ID,ADMH.REBATE_MODEL,FIRM_MAINT_CODE FIRM_MAINT_CODE,ADMH.NAME,ADMH.ARN_NUM FROM  (SELECT DISTINCT ADMH.MAINT_CODE,ADMH.REBATE_MODEL,ADMH.NAME,ADMH.ARN_NUM,FIRM_MAINT_CODE,ADMH.SUPER_MAINT_CODE,ADMH.TEAM_LEADER,ADMH.INTRODUCER,ADR.BROKER FROM ADMH INNER JOIN ADMSH ON ADMH.FIRM_NUMBER=ADMSH.FIRM_NUMBER AND (ADMH.SDB_ACCESS = 0 OR (ADMH.SDB_ACCESS = 1 AND ADMH.SDB_MAINT_CODE = :branchcode))" +
+strsql += " SELECT ADMH.MAINT_CODE,MCCD.RELATIONSHIP_ID,ADMH.REBATE_MODEL,FIRM_MAINT_CODE FIRM_MAINT_CODE,ADMH.NAME,ADMH.ARN_NUM FROM  (SELECT DISTINCT ADMH.MAINT_CODE,ADMH.REBATE_MODEL,ADMH.NAME,ADMH.ARN_NUM,FIRM_MAINT_CODE,ADMH.SUPER_MAINT_CODE,ADMH.TEAM_LEADER,ADMH.INTRODUCER,ADR.BROKER,ADMH.FIRM_NUMBER FROM ADMH INNER JOIN ADMSH ON ADMH.FIRM_NUMBER=ADMSH.FIRM_NUMBER AND (ADMH.SDB_ACCESS = 0 OR (ADMH.SDB_ACCESS = 1 AND ADMH.SDB_MAINT_CODE = :branchcode))" +
 " LEFT OUTER JOIN (SELECT TO_NUMBER(MAINT_CODE)-:pluscode AS BROKER  FROM PACT WHERE FIRM_NUMBER =:firmnumber "+
 " AND FT_DT BETWEEN TO_DATE('"+tdTransactiondate.ToString("MM/dd/yyyy") +"','MM/DD/YYYY')  AND TO_DATE('"+tdTranlessdate.ToString("MM/dd/yyyy")+"','MM/DD/YYYY')  AND PACT.ACT_CODE=1002) "+
 " ADR ON ADMH.MAINT_CODE = ADR.BROKER WHERE ((ADMSH.MAINT_CODE IN (" + tcbranchcodes + ")" + tcbranchcodes1 + ") OR ADMH.INTRODUCER IN (" + tcbranchcodes2 + ")) "+
@@ -157,7 +158,7 @@ strsql += " SELECT ADMH.MAINT_CODE,MCCD.RELATIONSHIP_ID,ADMH.REBATE_MODEL,FIRM_M
 " AND (SUPER_MODE_SETUP_YN = 'Y')"+
 " UNION ALL"+
 " SELECT DISTINCT ADMH.MAINT_CODE,ADMH.REBATE_MODEL,ADMH.NAME,ADMH.ARN_NUM,FIRM_MAINT_CODE,ADMH.SUPER_MAINT_CODE,ADMH.TEAM_LEADER,ADMH.INTRODUCER,"+
-" ADR.BROKER FROM ADMH INNER JOIN ADMSH ON ADMH.FIRM_NUMBER=ADMSH.FIRM_NUMBER AND (ADMH.SDB_ACCESS = 0 OR (ADMH.SDB_ACCESS = 1 AND ADMH.SDB_MAINT_CODE = :branchcode))"+
+" ADR.BROKER,ADMH.FIRM_NUMBER FROM ADMH INNER JOIN ADMSH ON ADMH.FIRM_NUMBER=ADMSH.FIRM_NUMBER AND (ADMH.SDB_ACCESS = 0 OR (ADMH.SDB_ACCESS = 1 AND ADMH.SDB_MAINT_CODE = :branchcode))"+
 " LEFT OUTER JOIN (SELECT TO_NUMBER(MAINT_CODE)-:pluscode AS BROKER  FROM PACT WHERE FIRM_NUMBER =:firmnumber "+
 " AND FT_DT BETWEEN TO_DATE('"+tdTransactiondate.ToString("MM/dd/yyyy") +"','MM/DD/YYYY')  AND TO_DATE('"+tdTranlessdate.ToString("MM/dd/yyyy")+"','MM/DD/YYYY')"+
 "  AND PACT.ACT_CODE=1002) ADR ON ADMH.MAINT_CODE = ADR.BROKER"+
@@ -169,22 +170,22 @@ strsql += " SELECT ADMH.MAINT_CODE,MCCD.RELATIONSHIP_ID,ADMH.REBATE_MODEL,FIRM_M
 " TO_DATE('"+tdTranlessdate.ToString("MM/dd/yyyy") +"','MM/DD/YYYY') AND MCCD.EFF_DT_FROM <= TO_DATE('"+tdTransactiondate.ToString("MM/dd/yyyy") +"','MM/DD/YYYY') WHERE MCCD.RELATIONSHIP_ID =1000000002";
 
 
-strsql = strsql + " SELECT FIRM_MAINT_CODE MAINT_CODE,RELATIONSHIP_ID,REBATE_MODEL,FIRM_MAINT_CODE FIRM_MAINT_CODE,GRP_NAME NAME,FIRM_ARN_NUM ARN FROM FITCRH WHERE IR_FIRM_NUM= :firmnumber AND IR_MAINT_CODE IN (" + tcbranchcodes2 + ") AND IR_SUPER = 'N'"+
+strsql = strsql + " UNION ALL SELECT FIRM_MAINT_CODE MAINT_CODE,RELATIONSHIP_ID,REBATE_MODEL,FIRM_MAINT_CODE FIRM_MAINT_CODE,GRP_NAME NAME,FIRM_ARN_NUM ARN FROM FITCRH WHERE IR_FIRM_NUM= :firmnumber AND IR_MAINT_CODE IN (" + tcbranchcodes2 + ") AND IR_SUPER = 'N'"+
 " AND (DEL_YN = 'n' OR (DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('"+tdTransactiondate.ToString("MM/dd/yyyy") +"','MM/DD/YYYY')))"+
 
-" AND (('" + tdTransactiondate.ToString("MM/dd/yyyy") + "' BETWEEN rel_eff_dt_from AND rel_eff_dt_to) OR('" + tdTranlessdate.ToString("MM/dd/yyyy") + "' BETWEEN rel_eff_dt_from AND rel_eff_dt_to) OR" +
-" (rel_eff_dt_from BETWEEN '" + tdTransactiondate.ToString("MM/dd/yyyy") + "' AND '" + tdTranlessdate.ToString("MM/dd/yyyy") + "'"+
-" OR rel_eff_dt_to BETWEEN '" + tdTransactiondate.ToString("MM/dd/yyyy") + "' AND '" + tdTranlessdate.ToString("MM/dd/yyyy") + "'))"+
+" AND ((TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY') BETWEEN rel_eff_dt_from AND rel_eff_dt_to) OR(TO_DATE('" + tdTranlessdate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY') BETWEEN rel_eff_dt_from AND rel_eff_dt_to) OR" +
+" (rel_eff_dt_from BETWEEN TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY') AND TO_DATE('" + tdTranlessdate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY')"+
+" OR rel_eff_dt_to BETWEEN TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY') AND TO_DATE('" + tdTranlessdate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY')))"+
 
 " UNION ALL SELECT FIRM_MAINT_CODE MAINT_CODE,RELATIONSHIP_ID,REBATE_MODEL,FIRM_MAINT_CODE FIRM_MAINT_CODE,GRP_NAME NAME,FIRM_ARN_NUM ARN FROM FITCRH_SUPER"+
-" WHERE(FIRM_MAINT_CODE IN (SELECT MAINT_CODE FROM ADMH WHERE FIRM_NUMBER = :firmnumber AND (DEL_YN = 'n' OR (DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY'))) AND ADMSH.MAINT_CODE IN (" + tcbranchcodes + ")" + tcbranchcodes1 +
+" WHERE(FIRM_MAINT_CODE IN (SELECT ADMH.MAINT_CODE FROM ADMH INNER JOIN ADMSH ON ADMH.FIRM_NUMBER=ADMSH.FIRM_NUMBER WHERE ADMH.FIRM_NUMBER = :firmnumber AND (DEL_YN = 'n' OR (DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY'))) AND ADMSH.MAINT_CODE IN (" + tcbranchcodes + ")" + tcbranchcodes1 +
 " and ADMH.SUPER_MODE_SETUP_YN = 'Y'))  AND IR_FIRM_NUM = :firmnumber   AND IS_OVERCOME_FRM_YN = 'N'"+
 
 " AND (DEL_YN = 'n' OR (DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('"+tdTransactiondate.ToString("MM/dd/yyyy") +"','MM/DD/YYYY')))"+
 
-" AND (('" + tdTransactiondate.ToString("MM/dd/yyyy") + "' BETWEEN rel_eff_dt_from AND rel_eff_dt_to) OR('" + tdTranlessdate.ToString("MM/dd/yyyy") + "' BETWEEN rel_eff_dt_from AND rel_eff_dt_to) OR"+
-" (rel_eff_dt_from BETWEEN '" + tdTransactiondate.ToString("MM/dd/yyyy") + "' AND '" + tdTranlessdate.ToString("MM/dd/yyyy") + "'"+
-" OR rel_eff_dt_to BETWEEN '" + tdTransactiondate.ToString("MM/dd/yyyy") + "' AND '" + tdTranlessdate.ToString("MM/dd/yyyy") + "'))";
+" AND ((TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY') BETWEEN rel_eff_dt_from AND rel_eff_dt_to) OR(TO_DATE('" + tdTranlessdate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY') BETWEEN rel_eff_dt_from AND rel_eff_dt_to) OR"+
+" (rel_eff_dt_from BETWEEN TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY') AND TO_DATE('" + tdTranlessdate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY')"+
+" OR rel_eff_dt_to BETWEEN TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY') AND TO_DATE('" + tdTranlessdate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY')))";
 
 
                    // Intermediaries without a FITCRH_SUPER row are added as relationship 4, with
