@@ -200,7 +200,7 @@ public partial class AtombankImporter : BllDisposable
             lcSqlstring += StringTable.ReadString(893117);
             if (!string.IsNullOrEmpty(tcClientfilter))
             {
-                lcSqlstring = lcSqlstring + StringTable.ReadString(893238) + tcClientfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(893307)) + StringTable.ReadString(31026);
+                lcSqlstring = lcSqlstring + StringTable.ReadString(893238) + tcClientfilter.Replace("'", "''").Replace(StringTable.ReadString(30982), StringTable.ReadString(893307)) + StringTable.ReadString(31026);
             }
             lcSqlstring += StringTable.ReadString(893374);
             lcSqlstring = lcSqlstring + StringTable.ReadString(893483) + lcFlags + lcBranch;
@@ -264,7 +264,7 @@ public partial class AtombankImporter : BllDisposable
             lcSqlstring += StringTable.ReadString(896642);
             if (!string.IsNullOrEmpty(tcClientfilter))
             {
-                lcSqlstring = lcSqlstring + StringTable.ReadString(896739) + tcClientfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(896822)) + StringTable.ReadString(31026);
+                lcSqlstring = lcSqlstring + StringTable.ReadString(896739) + tcClientfilter.Replace("'", "''").Replace(StringTable.ReadString(30982), StringTable.ReadString(896822)) + StringTable.ReadString(31026);
             }
             lcSqlstring += StringTable.ReadString(896867);
             lcSqlstring += StringTable.ReadString(896982);
@@ -381,7 +381,7 @@ public partial class AtombankImporter : BllDisposable
             lcSqlstring = lcSqlstring + StringTable.ReadString(907767) + lcFlags + lcBranch;
             if (!string.IsNullOrEmpty(tcClientfilter))
             {
-                lcSqlstring = lcSqlstring + StringTable.ReadString(907888) + tcClientfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(907973)) + StringTable.ReadString(31026);
+                lcSqlstring = lcSqlstring + StringTable.ReadString(907888) + tcClientfilter.Replace("'", "''").Replace(StringTable.ReadString(30982), StringTable.ReadString(907973)) + StringTable.ReadString(31026);
             }
             lcSqlstring += StringTable.ReadString(908024);
             lcSqlstring += StringTable.ReadString(908202);
@@ -414,7 +414,7 @@ public partial class AtombankImporter : BllDisposable
             lcSqlstring = lcSqlstring + StringTable.ReadString(911042) + tdEnddate.ToString(StringTable.ReadString(435)) + StringTable.ReadString(908370);
             if (!string.IsNullOrEmpty(tcClientfilter))
             {
-                lcSqlstring = lcSqlstring + StringTable.ReadString(911285) + tcClientfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(911388)) + StringTable.ReadString(31026);
+                lcSqlstring = lcSqlstring + StringTable.ReadString(911285) + tcClientfilter.Replace("'", "''").Replace(StringTable.ReadString(30982), StringTable.ReadString(911388)) + StringTable.ReadString(31026);
             }
             lcSqlstring += StringTable.ReadString(911437);
             lcSqlstring += StringTable.ReadString(911548);
@@ -464,7 +464,7 @@ public partial class AtombankImporter : BllDisposable
             lcSqlstring = lcSqlstring + StringTable.ReadString(916308) + tdStartdate.ToString(StringTable.ReadString(435)) + StringTable.ReadString(65816);
             if (!string.IsNullOrEmpty(tcClientfilter))
             {
-                lcSqlstring = lcSqlstring + StringTable.ReadString(916391) + tcClientfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(916446)) + StringTable.ReadString(31026);
+                lcSqlstring = lcSqlstring + StringTable.ReadString(916391) + tcClientfilter.Replace("'", "''").Replace(StringTable.ReadString(30982), StringTable.ReadString(916446)) + StringTable.ReadString(31026);
             }
             lcSqlstring += StringTable.ReadString(916499);
             lcSqlstring += StringTable.ReadString(916520);
