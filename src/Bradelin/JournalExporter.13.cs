@@ -432,7 +432,7 @@ namespace Bradelin
                                 {
                                     dtseries.Clear();
                                     lcSql = StringTable.ReadString(487361) + loLdcommon.gcFirmnumber + StringTable.ReadString(487436);
-                                    lcSql = lcSql + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode + StringTable.ReadString(487441) + tcSeriestag + StringTable.ReadString(487448);
+                                    lcSql = lcSql + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode.Replace("'", "''") + StringTable.ReadString(487441) + tcSeriestag.Replace("'", "''") + StringTable.ReadString(487448);
 
                                     loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
                                     loLdcommon.moDataadapter.Fill(dtseries);
@@ -523,7 +523,7 @@ namespace Bradelin
                                 {
                                     dtseries.Clear();
                                     lcSql = StringTable.ReadString(487361) + loLdcommon.gcFirmnumber + StringTable.ReadString(487436);
-                                    lcSql = lcSql + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode + StringTable.ReadString(487441) + tcSeriestag + StringTable.ReadString(487448);
+                                    lcSql = lcSql + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode.Replace("'", "''") + StringTable.ReadString(487441) + tcSeriestag.Replace("'", "''") + StringTable.ReadString(487448);
 
                                     loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
                                     int lnfld = loLdcommon.moDataadapter.Fill(dtseries);
