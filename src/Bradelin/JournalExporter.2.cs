@@ -549,7 +549,7 @@ namespace Bradelin
                     {
                         if (loDt9.Rows[lnRecno][StringTable.ReadString(2052220)].ToString() == StringTable.ReadString(2052416) && Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052363)]) > Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052195)]))
                         {
-                            loDt9.Rows[lnRecno][StringTable.ReadString(2052399)] = Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052378)]) - (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]) + Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2066884)]) + Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052344)]));
+                            loDt9.Rows[lnRecno][StringTable.ReadString(2052399)] = Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052378)]) - (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]) * Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2066884)]) + Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052344)]));
                         }
                         else if (loDt9.Rows[lnRecno][StringTable.ReadString(2052220)].ToString() == StringTable.ReadString(2052416) && Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052363)]) <= Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052195)]))
                         {
@@ -605,7 +605,7 @@ namespace Bradelin
                 {
                     if (Regex.Match(Ex.StackTrace, "[a-z]:\\\\[^:]+.cs").Index > 0)
                     {
-                        ln_linenumber = Convert.ToInt32(Ex.StackTrace.Substring(Ex.StackTrace.IndexOf(".cs", 0) + 6));
+                        Int32.TryParse(Regex.Match(Ex.StackTrace, "\\.cs:\\D*(\\d+)").Groups[1].Value, out ln_linenumber);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error : " + Ex.Message + Environment.NewLine + "Method : " + MethodBase.GetCurrentMethod().Name + " At Line No - " + ln_linenumber.ToString();
