@@ -359,7 +359,8 @@ namespace Bradelin
                 // both to null on loLdcommon, on success, on error returns and after exceptions
                 // alike, so a caller must open a new connection before any further call on this
                 // object.
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null)
+                { loLdcommon.moDataadapter.Dispose(); }
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
