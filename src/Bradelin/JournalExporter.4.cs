@@ -272,7 +272,7 @@ namespace Bradelin
             finally
             {
 
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
