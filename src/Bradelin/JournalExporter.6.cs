@@ -584,7 +584,7 @@ namespace Bradelin
                         {
                             loSeriestable.Clear();
                             lcSqlcmd = StringTable.ReadString(487361) + loLdcommon.gcFirmnumber + StringTable.ReadString(487436);
-                            lcSqlcmd = lcSqlcmd + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode + StringTable.ReadString(487441) + tcSeriestag + StringTable.ReadString(487448);
+                            lcSqlcmd = lcSqlcmd + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode.Replace("'", "''") + StringTable.ReadString(487441) + tcSeriestag.Replace("'", "''") + StringTable.ReadString(487448);
                             loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lcSqlcmd, loLdcommon.gcConn);
                             loLdcommon.moDataadapter.Fill(loSeriestable);
                             if (loSeriestable.Rows.Count == 0)
@@ -675,7 +675,7 @@ namespace Bradelin
                 {
                     loSeriestable.Clear();
                     lcSqlcmd = StringTable.ReadString(487361) + loLdcommon.gcFirmnumber + StringTable.ReadString(487436);
-                    lcSqlcmd = lcSqlcmd + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode + StringTable.ReadString(487441) + tcSeriestag + StringTable.ReadString(487448);
+                    lcSqlcmd = lcSqlcmd + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode.Replace("'", "''") + StringTable.ReadString(487441) + tcSeriestag.Replace("'", "''") + StringTable.ReadString(487448);
                     loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lcSqlcmd, loLdcommon.gcConn);
                     loLdcommon.moDataadapter.Fill(loSeriestable);
                     if (loSeriestable.Rows.Count == 0)
@@ -792,7 +792,7 @@ namespace Bradelin
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
