@@ -60,7 +60,7 @@ namespace Bradelin
                     }
                 }
 
-                lcSqlcommand = @"SELECT SRNO,DATATYPE,INCOMINGCHEQUE.CHEQUENO,INCOMINGCHEQUE.CHQDT as CHEQUEDATE,  ";
+                lcSqlcommand = @"SELECT INCOMINGCHEQUE.SRNO,DATATYPE,INCOMINGCHEQUE.CHEQUENO,INCOMINGCHEQUE.CHQDT as CHEQUEDATE,  ";
                 lcSqlcommand += @"INCOMINGCHEQUE.CSBANKCODE , ";
                 lcSqlcommand += @"BANK_HELP.BANKNAME as CSBANKNAME,";
                 lcSqlcommand += @"INCOMINGCHEQUE.AGBANKCODE,LEDGER.ACNO as AGBANKNAME,";
@@ -100,7 +100,7 @@ namespace Bradelin
                 lcSqlcommand += @"AND INCOMINGCHEQUE.FIRMCD = :FIRMNO ";
                 lcSqlcommand += @"AND INCOMINGCHEQUE.FINYEAR = :FINYR ";
                 lcSqlcommand += @"AND HOCOLL.CRECTYPE NOT IN('R','U') ";
-                lcSqlcommand += @"AND INCOMINGCHEQUE.OBSRETCD ='' ";
+                lcSqlcommand += @"AND INCOMINGCHEQUE.OBSRETCD IS NULL ";
                 lcSqlcommand += @"AND INCOMINGCHEQUE.INSCO='NIA' ";
                 lcSqlcommand += @"AND INCOMINGCHEQUE.RECTYPE !='U'  ";
                 // A clearing row qualifies in one of two cases. It is a valid entry ('V') with no
@@ -108,7 +108,7 @@ namespace Bradelin
                 // both cases the clearing type must be C or L.
                 lcSqlcommand += @"AND ((HCLEARING.CRECTYPE IN('C','L') ";
                 lcSqlcommand += @"AND HCLEARING.RVFLAG='V' ";
-                lcSqlcommand += @"AND HCLEARING.REVERSERECEIPTTYPE='') OR";
+                lcSqlcommand += @"AND HCLEARING.REVERSERECEIPTTYPE IS NULL) OR";
                 lcSqlcommand += @"(HCLEARING.CRECTYPE IN('C','L') ";
                 lcSqlcommand += @"AND HCLEARING.REVERSERECEIPTTYPE IN('R','U','V')	 ";
                 lcSqlcommand += @" AND HCLEARING.RVFLAG ='R')) ";
@@ -134,7 +134,7 @@ namespace Bradelin
                 // Every non-aggregated column in the SELECT list must appear here. A column added
                 // above without a matching entry here makes Oracle reject the query. AMT sums
                 // DRAMT within each group.
-                lcSqlcommand += @"GROUP BY SRNO ";
+                lcSqlcommand += @"GROUP BY INCOMINGCHEQUE.SRNO ";
                 lcSqlcommand += @",DATATYPE ";
                 lcSqlcommand += @",INCOMINGCHEQUE.CHEQUENO ";
                 lcSqlcommand += @",INCOMINGCHEQUE.CHQDT ";
@@ -186,9 +186,9 @@ namespace Bradelin
                 // alignment.
                 for (int loRow = 0; loRow <= loTable.Rows.Count - 1; loRow++)
                 {
-                    ldbankcode.Add(Convert.ToString(loTable.Rows[loRow]["BANKCODE"]));
+                    ldbankcode.Add(Convert.ToString(loTable.Rows[loRow]["CHEQUENO"]));
                     ldtransno.Add(Convert.ToString(loTable.Rows[loRow]["ISSNO"]));
-                    ldhamt.Add(Convert.ToDouble(loTable.Rows[loRow]["DRAMT"]));
+                    ldhamt.Add(Convert.ToDouble(loTable.Rows[loRow]["AMT"]));
                     ldamt.Add(Convert.ToDouble(loTable.Rows[loRow]["AMT"]));
                     ldchequedate.Add(Convert.ToDateTime(loTable.Rows[loRow]["CHEQUEDATE"]));
                     ldsrno.Add(Convert.ToInt32(loTable.Rows[loRow]["SRNO"]));
