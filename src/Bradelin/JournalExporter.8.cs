@@ -541,7 +541,7 @@ namespace Bradelin
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
 
                 loLdcommon.gcConn.Dispose();
