@@ -291,7 +291,7 @@ namespace Bradelin
                     thisrow["fnProclientvaluerecvtbyclearg"] = System.Convert.ToDouble(thisrow["fnProclientvaluerecvtbyclearg"]) + System.Convert.ToDouble(foTurnoverTable.Rows[lnCount]["fnProclientvaluerecvtbyclearg"]);
                     thisrow["fnClientvaluepaidecvtbyclearg"] = System.Convert.ToDouble(thisrow["fnClientvaluepaidecvtbyclearg"]) + System.Convert.ToDouble(foTurnoverTable.Rows[lnCount]["fnClientvaluepaidecvtbyclearg"]);
                     thisrow["fnProclientvaluepaidecvtbyclearg"] = System.Convert.ToDouble(thisrow["fnProclientvaluepaidecvtbyclearg"]) + System.Convert.ToDouble(foTurnoverTable.Rows[lnCount]["fnProclientvaluepaidecvtbyclearg"]);
-                    thisrow["fnActvalshrvalue"] = System.Convert.ToDouble(thisrow["fnActvalshrvalue"]) + System.Convert.ToDouble(foTurnoverTable.Rows[lnCount]["fnActvalshrvalue"]);
+                    thisrow["fnActvalshrvalue"] = System.Convert.ToDouble(thisrow["fnActvalshrvalue"]) + (foTurnoverTable.Rows[lnCount]["fnActvalshrvalue"] is DBNull ? 0 : System.Convert.ToDouble(foTurnoverTable.Rows[lnCount]["fnActvalshrvalue"]));
                 }
                 // The FO rows are committed before the exercise amounts are merged in.
                 firstTable.AcceptChanges();
@@ -496,14 +496,13 @@ namespace Bradelin
             catch (Exception loEx)
             {
                 int lnEx = 0;
-                // When the stack trace contains a line marker, the text after the marker is parsed
-                // as a number. If that text is not purely numeric, Convert.ToInt32 throws from
-                // inside this catch block.
+                // When the stack trace contains a line marker, the digits after the marker are
+                // parsed as a number.
                 if (System.Text.RegularExpressions.Regex.IsMatch(loEx.StackTrace, @"\\*line *\b\d{1,}"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(loEx.StackTrace, @"\\*line *\b\d{1,}").Index > 0)
                     {
-                        lnEx = Convert.ToInt32(loEx.StackTrace.Substring(loEx.StackTrace.IndexOf("Ab", 0) + 6));
+                        lnEx = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(System.Text.RegularExpressions.Regex.Match(loEx.StackTrace, @"\\*line *\b\d{1,}").Value, @"\d+").Value);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error: " + loEx.Message + Environment.NewLine + "Line Number:" + System.Reflection.MethodBase.GetCurrentMethod().Name + "." + lnEx;
