@@ -746,7 +746,7 @@ namespace Dorvonex
             catch (Exception e)
             {
 
-                int stLinNo = 0;
+                string stLinNo = string.Empty;
 
                 if (writer != null)
                 {
@@ -757,7 +757,7 @@ namespace Dorvonex
                 {
                     if (System.Text.RegularExpressions.Regex.Match(e.StackTrace, ReadText(12078)).Index > 0)
                     {
-                        stLinNo = Convert.ToInt32(e.StackTrace.Substring(e.StackTrace.IndexOf(ReadText(12089), 0) + 6));
+                        stLinNo = Convert.ToString(e.StackTrace.Substring(e.StackTrace.IndexOf(ReadText(12089), 0) + 6));
                     }
                 }
                 loLdcommon.gcErrormessage = ReadText(12102) + e.Message + Environment.NewLine
