@@ -150,7 +150,7 @@ namespace Galbevel
 				{
 					if (Regex.Match(ex.StackTrace, @"line\s[0-9]+").Index > 0)
 					{
-						lnErrorlinenbr = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(@"line ", 0) + 6));
+						lnErrorlinenbr = Convert.ToInt32(Regex.Match(ex.StackTrace, @"line\s[0-9]+").Value.Substring(5));
 					}
 				}
 
@@ -164,7 +164,7 @@ namespace Galbevel
 			}
 			finally
 			{
-				loLdcommon.moDataadapter.Dispose();
+				if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose();
 				loLdcommon.moDataadapter = null;
 
 				loLdcommon.gcConn.Dispose();
@@ -365,6 +365,7 @@ namespace Galbevel
             catch (Exception ex)
             {
                 int lnErrorlinenbr = 0;
+                tblFilename = null;
 
                 if (Regex.IsMatch(ex.StackTrace, @"line\s[0-9]+"))
                 {
@@ -389,7 +390,7 @@ namespace Galbevel
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter = null;
 
                 loLdcommon.gcConn.Dispose();
