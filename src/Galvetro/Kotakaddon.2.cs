@@ -790,7 +790,7 @@ namespace Galvetro
                                 + tcNarrationline1 + StringTable.ReadString(487651) + tcNarrationline2 + StringTable.ReadString(487651) + tcNarrationline3 + StringTable.ReadString(487651) + tcNarrationline4 + StringTable.ReadString(1437054) + segmentno.ToString() + StringTable.ReadString(1437061) + tnApplygst.ToString() + StringTable.ReadString(1437072));
                             if (lnCuroffset != 0)
                                 loSw.WriteLine(lcVoucherno + StringTable.ReadString(487651) + tdJournaldate.ToString(StringTable.ReadString(435)) + StringTable.ReadString(487651) + tcExchcode + StringTable.ReadString(487651) + tnSpecialvallan.ToString() + StringTable.ReadString(487651) + tcSpecialbooktypecode + StringTable.ReadString(487651) + lcPrevNarration + StringTable.ReadString(487651) + tcSpecialjv + StringTable.ReadString(487651)
-                                    + tcOffsetaccount + StringTable.ReadString(487651) + Math.Abs(lnCuroffset).ToString() + StringTable.ReadString(487710)
+                                    + tcOffsetaccount + StringTable.ReadString(487651) + lnCuroffset.ToString() + StringTable.ReadString(487710)
                                     + tcNarrationline1 + StringTable.ReadString(487651) + tcNarrationline2 + StringTable.ReadString(487651) + tcNarrationline3 + StringTable.ReadString(487651) + tcNarrationline4 + StringTable.ReadString(1437054) + segmentno.ToString() + StringTable.ReadString(1437061) + tnApplygst.ToString() + StringTable.ReadString(1437072));
                             // Only the CGST line's trailing tag depends on angle selection. The
                             // other GST lines write tnApplygst.
@@ -976,7 +976,7 @@ namespace Galvetro
             {
                 // This runs on every exit, including the early returns. The caller's gcConn and
                 // moDataadapter end up null.
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter = null;
 
                 loLdcommon.gcConn.Dispose();
