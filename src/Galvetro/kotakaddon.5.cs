@@ -53,8 +53,8 @@ namespace Galvetro
                             {
                                 lcHomebranch = " And comhomebranch.branch_code in (";
                                 // The first entry is always added. The list then stops at the
-                                // first blank entry that follows it, and " ) " is written only at
-                                // that point. For example, {"A","B",""} gives " And
+                                // first blank entry that follows it, and " ) " is written at
+                                // that point or after the last entry. For example, {"A","B",""} gives " And
                                 // comhomebranch.branch_code in ('A'  , 'B'  ) ".
                                 for (i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
                                 {
@@ -70,6 +70,10 @@ namespace Galvetro
                                             lcHomebranch = lcHomebranch + " ) ";
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        lcHomebranch = lcHomebranch + " ) ";
                                     }
                                 }
 
@@ -327,6 +331,10 @@ namespace Galvetro
                                             lcHomebranch = lcHomebranch + " ) ";
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        lcHomebranch = lcHomebranch + " ) ";
                                     }
                                 }
 
