@@ -175,8 +175,8 @@ namespace Galvinia
                 DataTable tblidentifyvoucher;
                 tblidentifyvoucher = new DataTable();
                 lcSqlcommand = StringTable.ReadString(487361) + loLdcommon.gcFirmnumber + StringTable.ReadString(487436);
-                lcSqlcommand = lcSqlcommand + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode
-                    + StringTable.ReadString(487441) + tcSeriestag + StringTable.ReadString(487448);
+                lcSqlcommand = lcSqlcommand + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode.Replace("'", "''")
+                    + StringTable.ReadString(487441) + tcSeriestag.Replace("'", "''") + StringTable.ReadString(487448);
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcommand, loLdcommon.gcConn);
                 int lnFilCount2 = loLdcommon.moDataadapter.Fill(tblidentifyvoucher);
 
@@ -323,8 +323,8 @@ namespace Galvinia
 
                 tblidentifyvoucher.Clear();
                 lcSqlcommand = StringTable.ReadString(1437383) + loLdcommon.gcFirmnumber + StringTable.ReadString(487436);
-                lcSqlcommand = lcSqlcommand + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode
-                    + StringTable.ReadString(487441) + tcSeriestag + StringTable.ReadString(487436) + lnVchno.ToString() + StringTable.ReadString(1437464);
+                lcSqlcommand = lcSqlcommand + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode.Replace("'", "''")
+                    + StringTable.ReadString(487441) + tcSeriestag.Replace("'", "''") + StringTable.ReadString(487436) + lnVchno.ToString() + StringTable.ReadString(1437464);
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcommand, loLdcommon.gcConn);
                 int lnFilCount3 = loLdcommon.moDataadapter.Fill(tblidentifyvoucher);
 
