@@ -285,7 +285,7 @@ namespace Indusindbank
                             }
                             return null;
                         }
-                        if (loLineSplit[12] == "Successful")
+                        if (loLineSplit[11] == "Successful")
                         {
                             try
                             {
@@ -489,7 +489,7 @@ namespace Indusindbank
                                 loDebitRow[StringTable.ReadString(1235798)] = Convert.ToString(loDrcust[0][StringTable.ReadString(1364836)]);
                                 loDebitRow[StringTable.ReadString(619651)] = tcExchange;
                                 loDebitRow[StringTable.ReadString(487654)] = Convert.ToString(loDrLdg[0][StringTable.ReadString(487654)]);
-                                loDebitRow[StringTable.ReadString(619757)] = Convert.ToDouble(loNewTable.Rows[lnRow]["currency_code"]);
+                                loDebitRow[StringTable.ReadString(619757)] = Convert.ToDouble(loNewTable.Rows[lnRow]["trans_amt"]);
                                 loDebitRow[StringTable.ReadString(619805)] = StringTable.ReadString(620056);
                                 loDebitRow[StringTable.ReadString(1235842)] = StringTable.ReadString(619754);
                                 loDebitRow[StringTable.ReadString(486780)] = Convert.ToString(loDrLdg[0][StringTable.ReadString(12925)]);
@@ -517,12 +517,12 @@ namespace Indusindbank
                                 DataRow loCreditRow = loMainDt.NewRow();
                                 loSeqDt.Clear();
 
-                                lcSqlstring = StringTable.ReadString(487361) + loLdcommon.gcFirmnumber + StringTable.ReadString(487441) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + (tcRecSeriescode ?? string.Empty).Replace("'", "''") + StringTable.ReadString(620066);
+                                lcSqlstring = StringTable.ReadString(487361) + loLdcommon.gcFirmnumber + StringTable.ReadString(487441) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + (tcPayseriescode ?? string.Empty).Replace("'", "''") + StringTable.ReadString(620066);
 
                                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstring, loLdcommon.gcConn);
                                 rows_affected = loLdcommon.moDataadapter.Fill(loSeqDt);
 
-                                string lcVoucherNo = StringTable.ReadString(620133) + tcRecSeriescode.PadRight(5, ' ').Substring(0, 5) + Convert.ToString(loSeqDt.Rows[0][StringTable.ReadString(619523)]).ToString().PadLeft(7, '0');
+                                string lcVoucherNo = StringTable.ReadString(620133) + tcPayseriescode.PadRight(5, ' ').Substring(0, 5) + Convert.ToString(loSeqDt.Rows[0][StringTable.ReadString(619523)]).ToString().PadLeft(7, '0');
 
                                 loCreditRow[StringTable.ReadString(619605)] = lcVoucherNo;
                                 loCreditRow[StringTable.ReadString(619626)] = Convert.ToString(loNewTable.Rows[lnRow]["value_date"]);
@@ -531,7 +531,7 @@ namespace Indusindbank
                                 loCreditRow[StringTable.ReadString(619651)] = tcExchange;
                                 loCreditRow[StringTable.ReadString(487654)] = Convert.ToString(loDrLdg[0][StringTable.ReadString(487654)]);
                                 loCreditRow[StringTable.ReadString(1235876)] = StringTable.ReadString(1798411);
-                                loCreditRow[StringTable.ReadString(619757)] = Convert.ToDouble(loNewTable.Rows[lnRow]["currency_code"]);
+                                loCreditRow[StringTable.ReadString(619757)] = Convert.ToDouble(loNewTable.Rows[lnRow]["trans_amt"]);
                                 loCreditRow[StringTable.ReadString(1235842)] = StringTable.ReadString(619754);
                                 loCreditRow[StringTable.ReadString(486780)] = Convert.ToString(loDrLdg[0][StringTable.ReadString(12925)]);
                                 loCreditRow[StringTable.ReadString(619805)] = StringTable.ReadString(619830);
@@ -559,7 +559,7 @@ namespace Indusindbank
                             loUnmatchedRow["cust_acc_number"] = Convert.ToString(loNewTable.Rows[lnRow]["cust_acc_number"]);
                             loUnmatchedRow["value_date"] = Convert.ToString(loNewTable.Rows[lnRow]["value_date"]);
                             loUnmatchedRow[StringTable.ReadString(1795986)] = Convert.ToString(loNewTable.Rows[lnRow][StringTable.ReadString(1795986)]);
-                            loUnmatchedRow["currency_code"] = Convert.ToDouble(loNewTable.Rows[lnRow]["currency_code"]);
+                            loUnmatchedRow["currency_code"] = Convert.ToString(loNewTable.Rows[lnRow]["currency_code"]);
                             loUnmatchedRow["trans_amt"] = Convert.ToString(loNewTable.Rows[lnRow]["trans_amt"]);
                             loUnmatchedRow["cheque_no"] = Convert.ToString(loNewTable.Rows[lnRow]["cheque_no"]);
                             loUnmatchedRow["ifsc_code"] = Convert.ToString(loNewTable.Rows[lnRow]["ifsc_code"]);
@@ -695,7 +695,7 @@ namespace Indusindbank
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
 
                 loLdcommon.gcConn.Dispose();
@@ -1328,7 +1328,7 @@ namespace Indusindbank
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
 
                 loLdcommon.gcConn.Dispose();
