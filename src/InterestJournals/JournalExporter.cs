@@ -190,6 +190,7 @@ namespace InterestJournals {
                     lcSqlstring += Sqlpart(1413084, 1413121, 1413325, 1413467, 449939, 1413121, 1413584, 1413467, 583301, 351347, 449939, 1413997);
                     lcSqlstring += Sqlpart(1413084, 1413121, 1414074, 1414214, 582173, 1414327, 1413121, 1413584, 1413728, 581680, 449939, 351347, 449939, 1414432);
                 } else {
+                    tcServicestate = tcServicestate.Replace("'", "''");
                     lcSqlstring += Sqlpart(1414507, 974886);
                     lcSqlstring = lcSqlstring + StringTable.ReadString(975088) + tcServicestate + StringTable.ReadString(582683);
                     lcSqlstring += Sqlpart(581353, 974886);
@@ -250,7 +251,7 @@ namespace InterestJournals {
                 //Series database - starting
                 loSeriesdata = new DataTable();
                 lcSqlstring = StringTable.ReadString(487361) + loLdcommon.gcFirmnumber + StringTable.ReadString(487436);
-                lcSqlstring = lcSqlstring + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode + StringTable.ReadString(487441) + tcSeriestag + StringTable.ReadString(487448);
+                lcSqlstring = lcSqlstring + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode.Replace("'", "''") + StringTable.ReadString(487441) + tcSeriestag.Replace("'", "''") + StringTable.ReadString(487448);
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstring, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.Fill(loSeriesdata);
                 if (loSeriesdata.Rows.Count == 0) {
@@ -417,7 +418,7 @@ namespace InterestJournals {
 
                 //Updating last series code
                 lcSqlstring = StringTable.ReadString(1437383) + loLdcommon.gcFirmnumber + StringTable.ReadString(487436);
-                lcSqlstring = lcSqlstring + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode + StringTable.ReadString(487441) + tcSeriestag + StringTable.ReadString(487436) + lnLastvoucher.ToString() + StringTable.ReadString(1437464);
+                lcSqlstring = lcSqlstring + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode.Replace("'", "''") + StringTable.ReadString(487441) + tcSeriestag.Replace("'", "''") + StringTable.ReadString(487436) + lnLastvoucher.ToString() + StringTable.ReadString(1437464);
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstring, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.Fill(loSeriesdata);
                 if (loSeriesdata.Rows.Count == 0) {
