@@ -700,7 +700,7 @@ namespace Lanrorex
                 // Both the adapter and the connection are disposed and cleared on every exit. The
                 // caller must supply a fresh open connection for each call, because gcConn is null
                 // afterwards.
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
@@ -896,7 +896,7 @@ namespace Lanrorex
             {
                 // This clears the caller's connection just as the first method does. The
                 // connection cannot be reused after the call.
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
