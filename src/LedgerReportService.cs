@@ -112,6 +112,10 @@ public class LedgerReportService : BllDisposable
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    lhBranchhofirm = lhBranchhofirm + ")";
+                                }
                             }
                         }
                         else
@@ -347,7 +351,7 @@ public class LedgerReportService : BllDisposable
             {
                 if (Regex.Match(loEx.StackTrace, "Line").Index > 0)
                 {
-                    lnline = Convert.ToInt32(loEx.StackTrace.Substring(loEx.StackTrace.IndexOf("Line", 0) + 6));
+                    int.TryParse(Regex.Match(loEx.StackTrace.Substring(Math.Min(loEx.StackTrace.IndexOf("Line", 0) + 6, loEx.StackTrace.Length)), @"^\d+").Value, out lnline);
                 }
             }
             loLdcommon.gcErrormessage = "Failed at------------------- >> " + loEx.Message + Environment.NewLine + "Method ------------------- > " + System.Reflection.MethodBase.GetCurrentMethod().Name + " at line ------------------- > " + lnline.ToString();
