@@ -385,7 +385,7 @@ namespace Lorbevia
 
                 lnSebiFee = System.Math.Round((lnTransactionCharge * 18) / 100, 2);
                 lnStampDuty = System.Math.Round(((tnOrdervalue * Convert.ToDouble(loDatatable.Rows[0][StringTable.ReadString(524998)])) / 100), 2);
-                lnSebiFee = lnSebiFee + System.Math.Round((lnSebiFee * 18) / 100, 2);
+                lnSebiFee = lnSebiFee + System.Math.Round((lnStampDuty * 18) / 100, 2);
 
                 lnPremium = 0;
                 if (tcInstrument.Trim() == StringTable.ReadString(507759) || tcBuysell == StringTable.ReadString(525046))
@@ -407,7 +407,7 @@ namespace Lorbevia
                 }
                 else
                 {
-                    lnGrandTotal = tnOrdervalue + lnTransactionCharge + lnNetamount;
+                    lnGrandTotal = tnOrdervalue - lnTransactionCharge - lnNetamount;
                 }
 
                 loDatatable?.Rows?.Clear();
