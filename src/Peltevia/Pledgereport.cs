@@ -348,7 +348,10 @@ namespace Peltevia
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null)
+                {
+                    loLdcommon.moDataadapter.Dispose();
+                }
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
