@@ -163,6 +163,11 @@ namespace Ralletix
                                         }
                                     }
                                 }
+                                if (lnCnt == loLdcommon.gaSubbranchho.Length)
+                                {
+                                    lcbkoffset = lcbkoffset + " )";
+                                    lcbkoffset1 = lcbkoffset1 + " )";
+                                }
                                 // When several filter flags are set, only the first in this order
                                 // is applied to every entry.
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
@@ -927,7 +932,7 @@ namespace Ralletix
                 {
                     loSw.Dispose();
                 }
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
