@@ -190,7 +190,7 @@ namespace Sydalia {
 				OracleParameter lcStcichar1Para = new OracleParameter("Stcichar1", OracleDbType.Char, 1, ParameterDirection.Input);
 				OracleParameter lcStcichar2Para = new OracleParameter("Stcichar2", OracleDbType.Char, 4, ParameterDirection.Input);
 				OracleParameter lcStcichar3Para = new OracleParameter("Stcichar3", OracleDbType.Char, 12, ParameterDirection.Input);
-				OracleParameter lcUtinamePara = new OracleParameter("Utiname", OracleDbType.Char, 1, ParameterDirection.Input);
+				OracleParameter lcUtinamePara = new OracleParameter("Utiname", OracleDbType.Char, 9, ParameterDirection.Input);
 
 				tcCommand = string.Empty;
 				DataTable tblMatch = new DataTable();
