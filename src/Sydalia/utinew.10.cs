@@ -112,20 +112,24 @@ namespace Sydalia
 									subbranchhowithfirmnumber = StringTable.ReadString(13103);
 									subbranchhowithtrfirmnum = StringTable.ReadString(13103);
 
-									subbranchhowithfirmnumber = subbranchhowithfirmnumber + StringTable.ReadString(364370) + loLdcommon.gaSubbranchho[temCounter] + StringTable.ReadString(375);
-									subbranchhowithtrfirmnum = subbranchhowithtrfirmnum + StringTable.ReadString(364401) + loLdcommon.gaSubbranchho[temCounter] + StringTable.ReadString(375);
-
-									if (temCounter + 1 <= loLdcommon.gaSubbranchho.Length - 1)
+									for (temCounter = 0; temCounter <= loLdcommon.gaSubbranchho.Length - 1; temCounter++)
 									{
-										if (loLdcommon.gaSubbranchho[temCounter + 1].Trim() != string.Empty)
+										subbranchhowithfirmnumber = subbranchhowithfirmnumber + StringTable.ReadString(364370) + loLdcommon.gaSubbranchho[temCounter] + StringTable.ReadString(375);
+										subbranchhowithtrfirmnum = subbranchhowithtrfirmnum + StringTable.ReadString(364401) + loLdcommon.gaSubbranchho[temCounter] + StringTable.ReadString(375);
+
+										if (temCounter + 1 <= loLdcommon.gaSubbranchho.Length - 1)
 										{
-											subbranchhowithfirmnumber += StringTable.ReadString(13149);
-											subbranchhowithtrfirmnum += StringTable.ReadString(13149);
-										}
-										else
-										{
-											subbranchhowithfirmnumber += StringTable.ReadString(13158);
-											subbranchhowithtrfirmnum += StringTable.ReadString(13158);
+											if (loLdcommon.gaSubbranchho[temCounter + 1].Trim() != string.Empty)
+											{
+												subbranchhowithfirmnumber += StringTable.ReadString(13149);
+												subbranchhowithtrfirmnum += StringTable.ReadString(13149);
+											}
+											else
+											{
+												subbranchhowithfirmnumber += StringTable.ReadString(13158);
+												subbranchhowithtrfirmnum += StringTable.ReadString(13158);
+												break;
+											}
 										}
 									}
 								}
