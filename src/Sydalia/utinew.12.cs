@@ -230,6 +230,7 @@ namespace Sydalia
                 lcSql += StringTable.ReadString(435700);
                 lcSql += StringTable.ReadString(435815);
                 lcSql = lcSql + StringTable.ReadString(435942) + loLdcommon.gcFirmnumber + StringTable.ReadString(375);
+                lcSql = lcSql + lcSubbranchhoQry + lcSubbranchQry;
                 if (tnEntireAccOpdate == 0)
                 {
                     lcSql = lcSql + StringTable.ReadString(436007) + tdAccOpdateFrom.ToString(StringTable.ReadString(435)) + StringTable.ReadString(65816);
@@ -278,9 +279,9 @@ namespace Sydalia
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
-                loLdcommon.gcConn.Dispose();
+                loLdcommon.gcConn?.Dispose();
                 loLdcommon.gcConn = null;
             }
         }
