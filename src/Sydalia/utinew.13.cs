@@ -898,8 +898,8 @@ namespace Sydalia
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose(); loLdcommon.moDataadapter = null;
-                loLdcommon.gcConn.Dispose(); loLdcommon.gcConn = null;
+                loLdcommon.moDataadapter?.Dispose(); loLdcommon.moDataadapter = null;
+                loLdcommon.gcConn?.Dispose(); loLdcommon.gcConn = null;
             }
         }
 
