@@ -65,6 +65,11 @@ namespace Sydalia
                 return null;
             }
 
+            tcDepositac = tcDepositac.Replace("'", "''");
+            tcSGSTac = tcSGSTac.Replace("'", "''");
+            tcCGSTac = tcCGSTac.Replace("'", "''");
+            tcIGSTac = tcIGSTac.Replace("'", "''");
+
             string lcSqlcommand = string.Empty;
             try
             {
@@ -233,7 +238,7 @@ namespace Sydalia
                 if (small_id_list.Count > 0)
                 {
                     lcSqlcommand = Resources.StringTable.ReadString(490661);
-                    lcSqlcommand = lcSqlcommand + Resources.StringTable.ReadString(490736) + loLdcommon.gcFirmnumber + Resources.StringTable.ReadString(490771) + tcExchangecode + Resources.StringTable.ReadString(490808) + tdRecorddate.ToString("dd-MMM-yyyy") + Resources.StringTable.ReadString(490865);
+                    lcSqlcommand = lcSqlcommand + Resources.StringTable.ReadString(490736) + loLdcommon.gcFirmnumber + Resources.StringTable.ReadString(490771) + tcExchangecode?.Replace("'", "''") + Resources.StringTable.ReadString(490808) + tdRecorddate.ToString("dd-MMM-yyyy") + Resources.StringTable.ReadString(490865);
                     lcSqlcommand += Resources.StringTable.ReadString(491069);
                     lcSqlcommand += Resources.StringTable.ReadString(491335);
                     lcSqlcommand += Resources.StringTable.ReadString(491374);
@@ -316,7 +321,7 @@ namespace Sydalia
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
 
                 loLdcommon.gcConn.Dispose();
