@@ -175,7 +175,7 @@ namespace Sydalia
                 // :firmnumber is repeated in every select. BindByName lets the single parameter
                 // added below serve all of them.
                 lcSqlstr = lcSqlstr + " and a35025 = :firmnumber ";
-                lcSqlstr = lcSqlstr + " ) ";
+                lcSqlstr = lcSqlstr + lcBranchclause + lcHoname + " ";
                 // Grouping is by branch, sales account, account head, COGS, customer tax number
                 // and nature of supply. One row is produced per distinct combination.
                 lcSqlstr += " group by  A35004, A25004, A25006, a40006 ,E10008, A60011";
@@ -189,7 +189,7 @@ namespace Sydalia
                 // This select takes customers whose state name matches A60024 and that have CGST
                 // or SGST above zero. It also takes A60008 = 6 documents with A60006 below 4.
                 lcSqlstr += " INNER JOIN T25004 H ON A25004=A60007 WHERE A60024  in (select D10010 from t25002 m where m.d10004=E10008)  and  E10008<>'' and ( (t60002.A60008 = 6 and t60002.A60006 < 4)  or E10015 > 0 or E10014 > 0)  and t60005.A60019=H.A25020 and substr(a60031,1,6) <> 'Unreg.' ";
-                lcSqlstr = lcSqlstr + " and a35025 = :firmnumber ";
+                lcSqlstr = lcSqlstr + " and a35025 = :firmnumber " + lcBranchclause + lcHoname;
          
                 lcSqlstr += " group by  A35004, A25004, A25006, a40006  , E10008, A60011";
                 lcSqlstr += " UNION ALL";
@@ -197,7 +197,7 @@ namespace Sydalia
                 // This select reads quantities and values from the A740 columns, not the A40
                 // columns, but returns them under the same aliases.
                 lcSqlstr += " a740006 as \"COGS\", sum(a740004) as \"OutwardQuantity\", sum(a740004*a740005) as \"OutwardAssesableValue\", Sum(e10013) \"OutwardIgstAmount\", Sum(e10014) \"OutwardSgstAmount\", Sum(e10015) \"OutwardCgstAmount\", Sum(a740008) as \"TotalInvoiceValue\",  E10008 \"CustomerGstno\", ";                
-                lcSqlstr += "(select D10025 from t25002 m Where m.d10004=E10008) StateCode,(select D10010 from t25002 m Where m.d10004=E10008) STATENAME,A25004 CODE,A25007 COAHEAD, ";
+                lcSqlstr += "(select D10025 from t25002 m Where m.d10004=E10008) StateCode,(select D10010 from t25002 m Where m.d10004=E10008) STATENAME,A25004 CODE,A25006 COAHEAD, ";
                 lcSqlstr += "case when sum(e10015) + sum(e10014) >0 then sum(e10013) else 0 end  as with_igst,";
                 // MAX is used here to return one NatureofSupply per group. A60011 is already in
                 // the GROUP BY, so MAX returns that same value.
@@ -208,7 +208,7 @@ namespace Sydalia
                 lcSqlstr += " AND a600112/a60005 = 0";
                 lcSqlstr += " and A6002mode like '%Transaction%'  ";
                 lcSqlstr += "  and a70005 between '" + tdStartdate.ToString("MM/dd/yyyy") + "' and '" + tdEnddate.ToString("MM/dd/yyyy") + "'   and a740005 <> 0";
-                lcSqlstr = lcSqlstr + " and a35025 = :firmnumber ";
+                lcSqlstr = lcSqlstr + " and a35025 = :firmnumber " + lcBranchclause + lcHoname;
 
                 // The remaining selects use A60041, A60051 and A60081 for quantity, rate and
                 // invoice value. They exclude documents listed in T60010 with A60024 '41' or '45'.
@@ -218,7 +218,7 @@ namespace Sydalia
                             " FROM T60009 INNER JOIN T60002 ON A60029=A60004 and a60009 = 1 and a60041 <> 0 INNER JOIN T60009 T60009INTERNAL12 on A60111=T60009INTERNAL12.A60004 INNER JOIN T25001 on E10008 = d10004 LEFT JOIN T60012 ON J40005=A60004 LEFT JOIN T60003 ON J40006=A60005 INNER JOIN T60005 ON A60029=A60004 and A60015 BETWEEN '" + tdStartdate.ToString("MM/dd/yyyy") + "' and '" + tdEnddate.ToString("MM/dd/yyyy") + "' INNER JOIN T35001 ON A60006=A35004 " +
                             " INNER JOIN T25001 F ON F.D10004=D10032 INNER JOIN T25001 G ON G.D10004=D10033 " +
                             " INNER JOIN T25004 H ON A25004=A60007 " +
-                            " LEFT JOIN ( SELECT A60081 A80051,A60021  = select A1002 from t1002 where A1002 = A60021,A80091,A60002,a60005,A80181,A19004,A6002MODE " +
+                            " LEFT JOIN ( SELECT A60081 A80051,(select A1002 from t1002 where A1002 = A60021) A60021,A80091,A60002,a60005,A80181,A19004,A6002MODE " +
                             "  from t60008 a INNER JOIN T19004 On A80181=A19004 and a60002 < t19004.a1004 LEFT JOIN T25001 D on A80091=D.D10004 " +
                             " where A80092 != 1)j on j.A60002=T60002.A60002 " +
                             "WHERE (a60021 not in( select a1002 from t1002 where t6005.a600112/t6005.a60005 = 0 and t6002.A60008 = 8) and t60002.A60008 IN (10,12)) and t60002.A60006 >= 4 and a60081>=0 AND (A25004=CASE WHEN A40011<>''" +
@@ -228,7 +228,7 @@ namespace Sydalia
                             " and A25022 = 4 " +
                             "  " +
                             " and a70005 between '" + tdStartdate.ToString("MM/dd/yyyy") + "' and '" + tdEnddate.ToString("MM/dd/yyyy") + "' " + " and a60005  <> 0 and a60004 NOT IN (SELECT a60004 from T60010 where A60024='41' or A60024='45')  " +
-                            " and a35025 = :firmnumber " +
+                            " and a35025 = :firmnumber " + lcBranchclause + lcHoname +
                             " GROUP BY A35004, A25004, A25006,a60161,E10008, A60011 " +
 
                             "UNION ALL " +
@@ -239,7 +239,7 @@ namespace Sydalia
                             "ON J40006=A60005 INNER JOIN T60005 ON A60029=A60004  aND A60015 BETWEEN '" + tdStartdate.ToString("MM/dd/yyyy") + "' and '" + tdEnddate.ToString("MM/dd/yyyy") + "' INNER JOIN T35001 ON A60006=A35004 INNER JOIN T25002 H ON A60024=H.D10010 INNER JOIN T25002 G ON G.D10004=D10034 " +
                             " INNER JOIN T25004 H1 ON A25004=A60007 " +
 
-                            "LEFT JOIN (SELECT A60081 A80051,A60021  = select A1002 from t1002 where A1002 = A60021,A80091,A60002,a60005,A80181,A19004, Tdc.a10032 t10032,a1032,a1034, A6002MODE " +
+                            "LEFT JOIN (SELECT A60081 A80051,(select A1002 from t1002 where A1002 = A60021) A60021,A80091,A60002,a60005,A80181,A19004, Tdc.a10032 t10032,a1032,a1034, A6002MODE " +
                             "from t60008 LEFT JOIN T19004 On A80181=A19004 and a60002 < t19004.a1004 left join t1030 t1034 on  a1034=a1030,t25001 D Where A80091=D.D10004 and A80092 <> 1 )j on j.A60002=T60002.A60002 " +
 
                             "LEFT OUTER JOIN ( SELECT *  from  (select *  from t6011  mm where a600112/a60005 <> 0 UNION ALL SELECT *  from t6008  WHERE a80015/a80002 <> 0 ) JJ where JJ.a600112/JJ.a60005 <> 0 ) Tdc on Tdc.A600111 = T60002.A60004" +
@@ -250,7 +250,7 @@ namespace Sydalia
                             "AND (A25004=CASE WHEN A40011<>'' AND A1034 = 'GODOWN-FINISH-MARGIN MONEY-TDC-' THEN A40011 when A600112 <> 0 THEN  A900112 WHEN A800152<>'' THEN A800152 ELSE A800212 END)  AND t60005.A60019=H1.A25020  and A35031 not like '%Unreg.%' " +
                             " and A25022 = 4 " +
                             " and a70005 between '" + tdStartdate.ToString("MM/dd/yyyy") + "' and '" + tdEnddate.ToString("MM/dd/yyyy") + "' " + "   and a60005 > 0 AND a3602 <> 0  and a60004 NOT IN (SELECT a60004 from T60010 where A60024='41' or A60024='45') " +
-                            " and a35025 = :firmnumber " + " " +
+                            " and a35025 = :firmnumber " + lcBranchclause + lcHoname + " " +
                             " GROUP BY A35004, A25004, A25006, a60161 , E10008, A60011  ";
                 
                 OracleCommand loCommand = new OracleCommand(lcSqlstr, loLdcommon.gcConn);
