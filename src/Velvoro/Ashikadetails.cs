@@ -325,7 +325,7 @@ namespace Velvoro
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
@@ -561,7 +561,7 @@ namespace Velvoro
                 }
                 else
                 {
-                    lnNetvalue = tnOrdervalue + lnBrokerage + lnTotalcharges;
+                    lnNetvalue = tnOrdervalue - lnBrokerage - lnTotalcharges;
                 }
                 LoDt.Rows.Clear();
                 LoDt.Dispose();
@@ -588,7 +588,7 @@ namespace Velvoro
 				return null;
             }
             finally {
-				loLdcommon.moDataadapter.Dispose();
+				loLdcommon.moDataadapter?.Dispose();
 					loLdcommon.moDataadapter = null;
 					loLdcommon.gcConn.Dispose();
 				loLdcommon.gcConn = null;
