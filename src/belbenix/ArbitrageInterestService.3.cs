@@ -516,9 +516,9 @@ namespace belbenix
 
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
-                loLdcommon.gcConn.Dispose();
+                loLdcommon.gcConn?.Dispose();
                 loLdcommon.gcConn = null;
             }
 
