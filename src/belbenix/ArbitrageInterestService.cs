@@ -215,8 +215,9 @@ namespace belbenix
 							lcStringToExecute += StringTable.ReadString(1908251);
 						}
 						if (tnSetoff == 0) {
-							lcStringToExecute += StringTable.ReadString(1908362) + lcExchangecode + StringTable.ReadString(375) + ClientFilter2;
+							lcStringToExecute += StringTable.ReadString(1908362) + lcExchangecode + StringTable.ReadString(375);
 						}
+						lcStringToExecute += ClientFilter2;
 						lcStringToExecute += ReadSql(1911855, 1913008, 1911960, 1912035, 1913123, 395744, 1912223, 378585);
 						lcStringToExecute += StringTable.ReadString(1908458) + lcStartDate + StringTable.ReadString(1906512);
 						lcStringToExecute += StringTable.ReadString(832930) + lcStartDate + StringTable.ReadString(15492);
@@ -285,7 +286,7 @@ namespace belbenix
 				}
 				return null;
 			} finally {
-				loLdcommon.moDataadapter.Dispose();
+				loLdcommon.moDataadapter?.Dispose();
 				loLdcommon.moDataadapter = null;
 				loLdcommon.gcConn.Dispose();
 				loLdcommon.gcConn = null;
