@@ -1096,7 +1096,7 @@ namespace dalvezo
                 // It disposes the shared adapter and connection on loLdcommon and sets both to
                 // null. After one call the caller must create and open a new connection before
                 // calling again.
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
