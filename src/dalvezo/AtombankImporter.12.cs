@@ -168,7 +168,7 @@ namespace dalvezo
                         //Start Get Sidewise Last JV No -------------------------------------------------------------
 
                         lcStringQry = StringTable.ReadString(487361) + loLdcommon.gcFirmnumber + StringTable.ReadString(487436);
-                        lcStringQry = lcStringQry + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode + StringTable.ReadString(487441) + tcSeriestag + StringTable.ReadString(487448);
+                        lcStringQry = lcStringQry + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode?.Replace("'", "''") + StringTable.ReadString(487441) + tcSeriestag?.Replace("'", "''") + StringTable.ReadString(487448);
                         loLdcommon.moDataadapter = new OracleDataAdapter(lcStringQry, loLdcommon.gcConn);
                         var returnLjvvalues = loLdcommon.moDataadapter.Fill(loTbljv);
 
@@ -295,7 +295,7 @@ namespace dalvezo
                         //Start Get Sidewise Last JV No -------------------------------------------------------------
 
                         lcStringQry = StringTable.ReadString(487361) + loLdcommon.gcFirmnumber + StringTable.ReadString(487436);
-                        lcStringQry = lcStringQry + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode + StringTable.ReadString(487441) + tcSeriestag + StringTable.ReadString(487448);
+                        lcStringQry = lcStringQry + StringTable.ReadString(39421) + loLdcommon.gcFinancialyear + StringTable.ReadString(487441) + tcSeriescode?.Replace("'", "''") + StringTable.ReadString(487441) + tcSeriestag?.Replace("'", "''") + StringTable.ReadString(487448);
                         loLdcommon.moDataadapter = new OracleDataAdapter(lcStringQry, loLdcommon.gcConn);
                         var returnLjvvalues = loLdcommon.moDataadapter.Fill(loTbljv);
 
