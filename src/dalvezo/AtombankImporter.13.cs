@@ -69,6 +69,8 @@ namespace dalvezo
                                         }
                                     }
                                 }
+                                if (branchCondition.EndsWith(" or"))
+                                    branchCondition = branchCondition.Substring(0, branchCondition.Length - 3) + " ) ";
                                 if (loLdcommon.gnFamilyfilter == 1 | loLdcommon.gnSubFamilyfilter == 1 | loLdcommon.gnDealerfilter == 1 | loLdcommon.gnTeamleaderfilter == 1 | loLdcommon.gnIntroducerfilter == 1 | loLdcommon.gnRelationshipfilter == 1 | loLdcommon.gnCurDealerfilter == 1 | loLdcommon.gnCrossdealerfilter == 1)
                                 {
                                     listcount = 0;
@@ -171,7 +173,7 @@ namespace dalvezo
                 cSQLCommand = cSQLCommand + " FCL.TBC_ENTRYPERIODS tbcentryperiods,   ";
                 cSQLCommand = cSQLCommand + " FCL.TBC_OUTCONE tbcout";
                 cSQLCommand = cSQLCommand + " WHERE ";
-                cSQLCommand = cSQLCommand + " TBCCUSTOMERINFO.TBCFIRMS_FIRMNUMBER     = TBCOUTCONE.TBCFIRMS_FIRMNO(+)";
+                cSQLCommand = cSQLCommand + " TBCCUSTOMERINFO.TBCFIRMS_FIRMNUMBER     = tbcout.TBCFIRMS_FIRMNO(+)";
                 cSQLCommand = cSQLCommand + " AND TBCENTRYSERIAL.tbcfirms_firmnumber = tbccustomerinfo.tbcfirms_firmnumber   ";
                 cSQLCommand = cSQLCommand + " AND TBCCUSTOMERINFO.TBCCUSTOMERINFO_CUSTOMERCODE=TBCENTRYSERIAL.TBCCUSTOMERINFO_CUSTOMERCODE  ";
                 cSQLCommand = cSQLCommand + " AND TBCRECEIPTINFO.TBCFIRMS_FIRMNUMBER = TBCFIRMS.tbcfirms_firmnumber(+)   ";
@@ -259,7 +261,7 @@ namespace dalvezo
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
 
                 loLdcommon.gcConn.Dispose();
