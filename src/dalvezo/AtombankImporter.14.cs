@@ -268,13 +268,13 @@ namespace dalvezo
                         if (Convert.ToString(lcRecordData[14]).IndexOf(StringTable.ReadString(1125709)) != 0)
                         {
                             int lnStart = Convert.ToString(lcRecordData[14]).IndexOf(StringTable.ReadString(1125709)) + 2;
-                            // The end marker's position minus one. If lnEnd is 0 (end marker at
-                            // index 1), the rest of the string from lnStart is taken. Otherwise
-                            // the length is lnEnd - lnStart; for example, start marker at 4 and
-                            // end at 20 give lnStart 6, lnEnd 19 and a length of 13. A negative
-                            // length throws.
+                            // The end marker's position minus one. If lnEnd is below lnStart (end
+                            // marker absent, at index 1 or too early), the rest of the string from
+                            // lnStart is taken. Otherwise the length is lnEnd - lnStart; for
+                            // example, start marker at 4 and end at 20 give lnStart 6, lnEnd 19
+                            // and a length of 13.
                             int lnEnd = Convert.ToString(lcRecordData[14]).IndexOf(StringTable.ReadString(1125714)) - 1;
-                            if (lnEnd == 0)
+                            if (lnEnd < lnStart)
                             {
                                 loNewRow[StringTable.ReadString(1125717)] = Convert.ToString(lcRecordData[14]).Substring(lnStart);
                                 lcRefNo = Convert.ToString(lcRecordData[14]).Substring(lnStart);
@@ -393,10 +393,9 @@ namespace dalvezo
             }
             finally
             {
-                // This runs even after the "No Data Found", file-format and fee returns. It relies
-                // on moDataadapter having been set by the first Fill, so it must stay after the
-                // first query.
-                loLdcommon.moDataadapter.Dispose();
+                // This runs even after the "No Data Found", file-format and fee returns. The
+                // adapter may still be null when the try returns before the first query.
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 // The connection is disposed and set to null on every path, including the early
                 // returns inside the try. The caller's loLdcommon therefore has no usable
