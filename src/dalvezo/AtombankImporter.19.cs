@@ -83,10 +83,11 @@ namespace dalvezo
 
                                     BranchWhere = BranchWhere + " branch_cd='" + EscapeSql(loLdcommon.gaSubbranchho[I]) + "' ";
                                     BranchWhere = BranchWhere + " or subbroker_cd = '" + EscapeSql(loLdcommon.gaSubbranchcode[I]) + "' ";
+                                    BranchGroupWhere = BranchGroupWhere + " gen.branch_cd='" + EscapeSql(loLdcommon.gaSubbranchho[I]) + "' ";
 
-                                    // The bracket is closed only when a blank entry follows. A
-                                    // blank entry ends the list, and nothing after it is read.
-                                    // Reaching the last array entry adds no " ) ".
+                                    // The bracket is closed when a blank entry follows or the
+                                    // last array entry is reached. A blank entry ends the list,
+                                    // and nothing after it is read.
                                     if ((I + 1) <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
                                         if (loLdcommon.gaSubbranchho[I + 1].Trim() != string.Empty)
@@ -101,6 +102,11 @@ namespace dalvezo
                                             break;
                                         }
 
+                                    }
+                                    else
+                                    {
+                                        BranchWhere = BranchWhere + " ) ";
+                                        BranchGroupWhere = BranchGroupWhere + " ) ";
                                     }
                                 }
 
@@ -153,8 +159,8 @@ namespace dalvezo
                                         #endregion
 
                                         // The same blank-entry rule as the branch list applies
-                                        // here. The group bracket closes only when a blank code
-                                        // follows.
+                                        // here. The group bracket closes when a blank code
+                                        // follows or the last entry is reached.
                                         if ((I + 1) <= loLdcommon.gaSubbranchcode.Length - 1)
                                         {
                                             if (loLdcommon.gaSubbranchcode[I + 1].Trim() != string.Empty)
@@ -167,6 +173,10 @@ namespace dalvezo
                                                 break;
                                             }
 
+                                        }
+                                        else
+                                        {
+                                            Groupwhere = Groupwhere + " ) ";
                                         }
                                     }
                                 }
@@ -230,9 +240,10 @@ namespace dalvezo
                 lcSql += ReadText(1154543, 1154666, 1154781, 1154862, 1154945);
                 lcSql = lcSql + ReadText(1155083) + loLdcommon.gnFinancialyear.ToString() + ReadText(5646);
                 lcSql = lcSql + ReadText(1155172) + tdTransactiondate.ToString("dd/MM/yyyy") + ReadText(65816);
-                // The branch, group and branch-group conditions are appended back to back in this
-                // order. The stored text before them decides how they join the rest of the clause.
-                lcSql = lcSql + ReadText(1155269) + BranchWhere + Groupwhere + BranchGroupWhere;
+                // The branch, group and branch-group conditions are appended in this order, with a
+                // group condition joined by "and" on both sides. The stored text before them
+                // decides how they join the rest of the clause.
+                lcSql = lcSql + ReadText(1155269) + BranchWhere + (Groupwhere != "" ? " and " + Groupwhere + " and " : "") + BranchGroupWhere;
                 // This block repeats the firm, year, date and filter pieces of the previous block
                 // with a different arrangement of stored text. The two must be edited together to
                 // stay consistent.
@@ -243,7 +254,7 @@ namespace dalvezo
                 lcSql = lcSql + ReadText(1155083) + loLdcommon.gnFinancialyear.ToString() + ReadText(5646);
                 lcSql += ReadText(1154781, 1154862);
                 lcSql = lcSql + ReadText(1155172) + tdTransactiondate.ToString("dd/MM/yyyy") + ReadText(65816);
-                lcSql = lcSql + ReadText(1155269) + BranchWhere + Groupwhere + BranchGroupWhere;
+                lcSql = lcSql + ReadText(1155269) + BranchWhere + (Groupwhere != "" ? " and " + Groupwhere + " and " : "") + BranchGroupWhere;
                 lcSql += ReadText(1156092, 530225, 1156228, 1156295, 1156392, 1156491, 1156572, 1156669, 1156762, 1156859,
                     1156956, 1157069, 1157190, 1157307, 1157398, 1157495, 1157586, 1157693, 1157810, 1157915,
                     5887, 1158028, 764890, 1158280, 6469, 1158313, 1158368, 1158413, 1158496, 1158632,
