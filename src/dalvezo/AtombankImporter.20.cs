@@ -84,7 +84,7 @@ namespace dalvezo
 				lcSql += StringTable.ReadString(1170392);
 				loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
 				int loDb = loLdcommon.moDataadapter.Fill(loTbl);
-				if (loTbl.Rows.Count < 0)
+				if (loTbl.Rows.Count == 0)
 				{
 					loLdcommon.gcErrormessage = StringTable.ReadString(1170415);
 					if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -196,9 +196,8 @@ namespace dalvezo
 					if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, StringTable.ReadString(12078)).Index > 0)
 					{
 						// The number is parsed from six characters past the matched marker to the
-						// end of the stack trace; a non-numeric tail would throw inside this catch
-						// block.
-						lcErrorConv = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6));
+						// end of the stack trace; a non-numeric tail leaves it at zero.
+						int.TryParse(ex.StackTrace.Substring(ex.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6), out lcErrorConv);
 					}
 				}
 				loLdcommon.gcErrormessage = StringTable.ReadString(12102) + ex.Message + Environment.NewLine + StringTable.ReadString(12466) + System.Reflection.MethodBase.GetCurrentMethod().Name + StringTable.ReadString(12170) + lcErrorConv;
@@ -213,7 +212,7 @@ namespace dalvezo
 			{
 				// The finally block runs after every return, including the early null returns, so
 				// gcConn is released even when a step fails.
-				loLdcommon.moDataadapter.Dispose();
+				loLdcommon.moDataadapter?.Dispose();
 				loLdcommon.moDataadapter = null;
 				loLdcommon.gcConn.Dispose();
 				loLdcommon.gcConn = null;
