@@ -281,6 +281,7 @@ namespace dalvezo
                 }
                 lcSql += " from vudchbounce";
                 lcSql += " where scode=" + "'" + loLdcommon.gcFirmnumber + "'";
+                lcSql = lcSql + lcBranchcode + lcDealerSubBrokercode;
                 lcSql = lcSql + lcFilter;
                 lcSql = lcSql + lcFilter2;
                 lcSql = lcSql + lcDatefilter;
