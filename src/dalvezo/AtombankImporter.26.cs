@@ -532,11 +532,13 @@ namespace dalvezo
                             dtRecpay.Rows.Add(loNewRow);
 
 
-                            // The flag is read from the payment file at the same index as the
-                            // generated row, so this relies on the file rows and the query rows
-                            // being in the same order and count. A blank value here throws, unlike
-                            // the 0 default used when the lists were filled.
-                            if (Convert.ToInt32(dtPaymentExcel.Rows[lnTableRow][StringTable.ReadString(1226329)]) == 1)
+                            // The flag is taken from the payment file row with the same order
+                            // number, user code and PARTYSLNO as the generated row, using the 0
+                            // default for a blank value as when the lists were filled.
+                            string lcAckOrderno = Convert.ToString(dtAckGenerated.Rows[lnTableRow]["ORDERNO"]).Trim();
+                            string lcAckUsercode = Convert.ToString(dtAckGenerated.Rows[lnTableRow]["USER_CODE"]).Trim();
+                            int lnAckPartyslno = Convert.ToInt32(dtAckGenerated.Rows[lnTableRow]["PARTYSLNO"]);
+                            if (Enumerable.Range(0, lstorderno.Count).Any(lnFileRow => lstorderno[lnFileRow].Trim() == lcAckOrderno && lstusercode[lnFileRow].Trim() == lcAckUsercode && lstpartyslno[lnFileRow] == lnAckPartyslno && lstacyear[lnFileRow] == 1))
                             {
                                 dtVoucherTable.Clear();
                                 // The journal series gets its own number, and both journal lines
