@@ -456,9 +456,6 @@ namespace dalvezo
                 DT_exec?.Rows?.Clear();
                 DT_exec.Dispose();
                 DT_exec = null;
-                loOradatatable?.Rows?.Clear();
-                loOradatatable?.Dispose();
-                loOradatatable = null;
                 return loOradatatable;
             }
             catch (Exception ex)
