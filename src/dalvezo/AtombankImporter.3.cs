@@ -3,6 +3,7 @@ using Oracle.ManagedDataAccess.Client;
 using Resources;
 using System;
 using System.Data;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace dalvezo
@@ -103,10 +104,10 @@ namespace dalvezo
                         }
                         lcCreditQuery = string.Concat(lcCreditQuery, StringTable.ReadString(754456), Convert.ToString(laSettlment.Rows[lnRow][StringTable.ReadString(754497)]), StringTable.ReadString(582912));
                         lcCreditQuery = string.Concat(lcCreditQuery, StringTable.ReadString(754514), Convert.ToString(laSettlment.Rows[lnRow][StringTable.ReadString(754422)]), StringTable.ReadString(582912));
-                        lcCreditQuery = string.Concat(lcCreditQuery, StringTable.ReadString(754549), Convert.ToString(Convert.ToDouble(laSettlment.Rows[lnRow][StringTable.ReadString(754584)])), StringTable.ReadString(5720));
+                        lcCreditQuery = string.Concat(lcCreditQuery, StringTable.ReadString(754549), Convert.ToString(Convert.ToDouble(laSettlment.Rows[lnRow][StringTable.ReadString(754584)]), CultureInfo.InvariantCulture), StringTable.ReadString(5720));
                         lcCreditSubQuery = string.Concat(lcCreditSubQuery, StringTable.ReadString(804147), Convert.ToString(laSettlment.Rows[lnRow][StringTable.ReadString(754497)]), StringTable.ReadString(582912));
                         lcCreditSubQuery = string.Concat(lcCreditSubQuery, StringTable.ReadString(804190), Convert.ToString(laSettlment.Rows[lnRow][StringTable.ReadString(754422)]), StringTable.ReadString(582912));
-                        lcCreditSubQuery = string.Concat(lcCreditSubQuery, StringTable.ReadString(804227), Convert.ToString(Convert.ToDouble(laSettlment.Rows[lnRow][StringTable.ReadString(754584)])), StringTable.ReadString(5720));
+                        lcCreditSubQuery = string.Concat(lcCreditSubQuery, StringTable.ReadString(804227), Convert.ToString(Convert.ToDouble(laSettlment.Rows[lnRow][StringTable.ReadString(754584)]), CultureInfo.InvariantCulture), StringTable.ReadString(5720));
                         bDebit = true;
                     }
                     else
@@ -125,13 +126,13 @@ namespace dalvezo
                         }
                         lcDebitQuery = string.Concat(lcDebitQuery, StringTable.ReadString(754597), Convert.ToString(laSettlment.Rows[lnRow][StringTable.ReadString(754497)]), StringTable.ReadString(582912));
                         lcDebitQuery = string.Concat(lcDebitQuery, StringTable.ReadString(754634), Convert.ToString(laSettlment.Rows[lnRow][StringTable.ReadString(754422)]), StringTable.ReadString(582912));
-                        lcDebitQuery = string.Concat(lcDebitQuery, StringTable.ReadString(754665), Convert.ToString(Convert.ToDouble(laSettlment.Rows[lnRow][StringTable.ReadString(754584)])), StringTable.ReadString(5720));
+                        lcDebitQuery = string.Concat(lcDebitQuery, StringTable.ReadString(754665), Convert.ToString(Convert.ToDouble(laSettlment.Rows[lnRow][StringTable.ReadString(754584)]), CultureInfo.InvariantCulture), StringTable.ReadString(5720));
                         // The debit sub-query opens with 804264 but reuses the 804190 and 804227
                         // fragments of the credit sub-query. Only the first fragment differs
                         // between the two groups.
                         lcDebitSubQuery = string.Concat(lcDebitSubQuery, StringTable.ReadString(804264), Convert.ToString(laSettlment.Rows[lnRow][StringTable.ReadString(754497)]), StringTable.ReadString(582912));
                         lcDebitSubQuery = string.Concat(lcDebitSubQuery, StringTable.ReadString(804190), Convert.ToString(laSettlment.Rows[lnRow][StringTable.ReadString(754422)]), StringTable.ReadString(582912));
-                        lcDebitSubQuery = string.Concat(lcDebitSubQuery, StringTable.ReadString(804227), Convert.ToString(Convert.ToDouble(laSettlment.Rows[lnRow][StringTable.ReadString(754584)])), StringTable.ReadString(5720));
+                        lcDebitSubQuery = string.Concat(lcDebitSubQuery, StringTable.ReadString(804227), Convert.ToString(Convert.ToDouble(laSettlment.Rows[lnRow][StringTable.ReadString(754584)]), CultureInfo.InvariantCulture), StringTable.ReadString(5720));
                         bCredit = true;
                     }
                 }
