@@ -76,21 +76,21 @@ namespace dalvezo
                 string lcSqlfamtty = string.Empty;
                 string lcSqlfamttydir = string.Empty;
 
-                // The branch restriction applies only when the branch id starts with "H" and is
-                // not "BHO". Every other user gets empty fragments and sees all branches.
+                // The branch restriction applies only when the branch id does not start with "H"
+                // and is not "BHO". Every other user gets empty fragments and sees all branches.
                 // Substring(0, 1) throws on an empty gcBranchid, which ends in the catch and
                 // returns null.
-                if (loLdcommon.gcBranchid.Substring(0, 1) == "H")
+                if (loLdcommon.gcBranchid.Substring(0, 1) != "H")
                 {
                     if (loLdcommon.gcBranchid != "BHO")
                     {
                         if (loLdcommon.gnSubho == 1)
                         {
                             int lnv = 0;
-                            lcSqlfamcur = string.Empty;
-                            lcSqlfamcurdir = string.Empty;
+                            lcSqlfamcur = " and (";
+                            lcSqlfamcurdir = " and (";
                           
-                            lcSqlfamttydir = string.Empty;
+                            lcSqlfamttydir = " and (";
                             lnv = 0;
                             // The sub-branch codes are joined with " or ". The loop stops at the
                             // first blank entry after the current one and appends " ) " there.
@@ -490,7 +490,7 @@ namespace dalvezo
                 {
                     if (Regex.Match(ex.StackTrace, @"\\\w+\.cs:line (\d+)$").Index > 0)
                     {
-                        RowCount = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(".cs:line", 0) + 6));
+                        RowCount = Convert.ToInt32(Regex.Match(ex.StackTrace, @"\\\w+\.cs:line (\d+)$").Groups[1].Value);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error:" + ex.Message + Environment.NewLine + "Method Name :" + System.Reflection.MethodBase.GetCurrentMethod().Name + " Line No:" + RowCount.ToString();
