@@ -105,6 +105,12 @@ namespace dalvezo
                                     }
                                 }
                             }
+                            if (lnIndex == loLdcommon.gaSubbranchho.Length)
+                            {
+                                lcClientBranchFilter = lcClientBranchFilter + ")";
+
+                                lcTradingBranchFilter = lcTradingBranchFilter + ")";
+                            }
 
 
                             // The group filter is built only when at least one rights flag is set.
@@ -167,6 +173,10 @@ namespace dalvezo
                                             break;
                                         }
                                     }
+                                }
+                                if (lnIndex == loLdcommon.gaSubbranchcode.Length)
+                                {
+                                    lcGroupFilter = lcGroupFilter + ")";
                                 }
                             }
                         }
@@ -461,7 +471,7 @@ namespace dalvezo
                 {
                     if (Regex.Match(ex.StackTrace, @":line \d+").Index > 0)
                     {
-                        lnErrorLine = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line ", 0) + 6));
+                        lnErrorLine = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value);
                     }
                 }
                 // Builds the message from the exception text, the method name and the extracted
