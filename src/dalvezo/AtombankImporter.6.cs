@@ -474,10 +474,9 @@ namespace dalvezo
                 {
                     if (Regex.Match(loerror.StackTrace, @":line \d+$").Index > 0)
                     {
-                        // IndexOf finds the first ":line" in the trace, which is the innermost
-                        // frame, while the regex only confirmed that the last frame ends with a
-                        // line number.
-                        lineNumber = Convert.ToInt32(loerror.StackTrace.Substring(loerror.StackTrace.IndexOf(":line", 0) + 6));
+                        // LastIndexOf finds the last ":line" in the trace, which is the frame
+                        // the regex confirmed ends with a line number.
+                        lineNumber = Convert.ToInt32(loerror.StackTrace.Substring(loerror.StackTrace.LastIndexOf(":line") + 6));
                     }
                 }
                 loLdcommon.gcErrormessage = "Error:" + loerror.Message + System.Environment.NewLine + "Classmethod:" + System.Reflection.MethodBase.GetCurrentMethod().Name + "Line:" + lineNumber;
