@@ -76,7 +76,7 @@ namespace dalvezo
                                 {
                                     if(loLdcommon.gaSubbranchho[rcnt+1].Trim()!=string.Empty)
                                     {
-                                        lcSubbranches = lcSubbranches + " union select  branchcode from tblbranchmaster where ParentBranchCode =  in (";
+                                        lcSubbranches = lcSubbranches + " union select  branchcode from tblbranchmaster where ParentBranchCode in (";
                                     }
                                     else
                                     {
@@ -157,6 +157,7 @@ namespace dalvezo
                                         }
                                     }
                                 }
+                                lcborconditions = lcborconditions + ")";
                             }
                             
                         }
@@ -270,10 +271,9 @@ namespace dalvezo
                 {
                     if (Regex.Match(ex.StackTrace, "4b55bc02f6733b31b238acf13ad47d8d").Index > 0)
                     {
-                        // This takes everything after "line" plus 6 characters and expects only
-                        // digits there; if it finds anything else, Convert throws from inside this
-                        // catch block.
-                        lnStackcount = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        // This reads the digits that directly follow "line "; if there are none,
+                        // 0 is reported.
+                        int.TryParse(Regex.Match(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5), @"^\d+").Value, out lnStackcount);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error in module: " + ex.Message + System.Environment.NewLine + "at " + MethodBase.GetCurrentMethod().Name + " method at line no : " + lnStackcount;
