@@ -324,7 +324,10 @@ namespace dalvezo
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null)
+                {
+                    loLdcommon.moDataadapter.Dispose();
+                }
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
