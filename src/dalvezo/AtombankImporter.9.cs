@@ -88,6 +88,7 @@ namespace dalvezo
                                     { lccondition = lccondition + ""; break; }
                                 }
                             }
+                            lccondition = lccondition.TrimEnd(',') + ")";
                             //
                             //deaker condition
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
@@ -134,12 +135,13 @@ namespace dalvezo
                                         { lccondition1 = lccondition1 + ""; break; }
                                     }
                                 }
+                                lccondition1 = lccondition1.Substring(0, lccondition1.Length - 4) + "))";
                             }
                         }
                         else
                         {
                             // This is a non-subho branch, which is limited to its own branch code.
-                            lccondition = "and getbranch(user_name) = :branchcode";
+                            lccondition = " and getbranch(user_name) = :branchcode";
                             loCmdselect.Parameters.Add("branchcode", OracleDbType.Char).Value = loLdcommon.gcBranchcode;
                         }
 
@@ -150,9 +152,9 @@ namespace dalvezo
                 tblRoanalysis = new DataTable();
                 //Header Part  
                 lccommand = "SELECT final_query_id, EMAIL, settlementno, to_char(cheque_date,'dd/mm/yyyy') as cheque_date, TO_CHAR(payin_date,'DD/MM/YYYY') as payin_date, inv_no, SEBI, UCC_CDSL ,tranx_ctgry,TO_CHAR(tranx_date,'DD/MM/YYYY') AS tranx_date,TO_CHAR(order_exec_date,'DD/MM/YYYY') AS order_exec_date, order_no, order_nored, Client_CODE, productcode,product_code2, productname,pname, buysell,Trade_NO, PLAN_TYPE, sub_plantype, cash_deriv, qty, AMOUNT,brokcat, brokerage1, brokerage, brokerage2,  brokerage3, details, ac_no,branchcode, firmnumber, TEM_NUM_NO, NSE_SEB_NOT_NO,INTERNAL_REF,exchsegment FROM (8POINTELINT9508) ";
-                // The firm filter is appended first, and the branch and dealer conditions after
-                // it. All of them start with "and".
-                lccommand = lccommand+ " and FIRMNUMBER = :firmnumber";
+                // The firm filter is appended first as the WHERE clause, and the branch and dealer
+                // conditions after it. Those start with "and".
+                lccommand = lccommand+ " where FIRMNUMBER = :firmnumber";
                 loCmdselect.Parameters.Add("firmnumber", OracleDbType.Char).Value = loLdcommon.gcFirmnumber;
                 lccommand = lccommand + lccondition + lccondition1;
                 loCmdselect.CommandText = lccommand;
@@ -310,7 +312,7 @@ namespace dalvezo
                 int lrec = loCmdsp.ExecuteNonQuery();
                 //Error Message
                 if (loCoremark.Value.ToString().Trim().Substring(0, 2) != "OK")
-                { loOratransaction.Rollback(); if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); } }
+                { loOratransaction.Rollback(); loLdcommon.gcErrormessage = loCoremark.Value.ToString().Trim(); if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); } }
                 //Commit Transaction
                 else
                     loOratransaction.Commit();
