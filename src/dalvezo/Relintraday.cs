@@ -157,8 +157,8 @@ namespace dalvezo
                     //Searches the regular strings contains in the given pattern @"line\d+$"
                     if (Regex.Match(ex.StackTrace, @"line \d+$").Index > 0)
                     {
-                        //Converting ex.StackTrace.Substring
-                        lnErrline = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        //Converting the matched line number
+                        lnErrline = Convert.ToInt32(Regex.Match(ex.StackTrace, @"line (\d+)$").Groups[1].Value);
                     }
                 }
                 // Build the error string
@@ -177,7 +177,7 @@ namespace dalvezo
             finally
             {
                 // Objects destruction
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 // Connection Closing
                 loLdcommon.gcConn.Dispose();
@@ -504,6 +504,7 @@ namespace dalvezo
                 List<double> lLcAveragePrice = new List<double>();
                 List<string> lLcScriptnameNext = new List<string>();
                 List<DateTime> lLcAveragedate = new List<DateTime>();
+                List<DateTime> lLcAveragedateNext = new List<DateTime>();
 
                 // Begins the database transaction
                 dtTransaction = loLdcommon.gcConn.BeginTransaction();
@@ -559,6 +560,7 @@ namespace dalvezo
                         lLcclientnoNext.Add(Convert.ToString(dtIntradayPayReq.Rows[loopvar]["CLIENTNO"]));
                         lLcnewrefnoNext.Add(Convert.ToString(dtIntradayPayReq.Rows[loopvar][StringTable.ReadString(1364581)]));
                         lLcScriptnameNext.Add(Convert.ToString(dtIntradayPayReq.Rows[loopvar][StringTable.ReadString(1364596)]));
+                        lLcAveragedateNext.Add(Convert.ToDateTime(dtIntradayPayReq.Rows[loopvar][StringTable.ReadString(1364876)]));
                     }
                     else
                     {
@@ -638,7 +640,7 @@ namespace dalvezo
                     dcommand.Parameters.Add(bind1).Value = lLcnewrefnoNext.ToArray();
                     dcommand.Parameters.Add(bind2).Value = lLnbatchNoarrNext.ToArray();
                     dcommand.Parameters.Add(bind3).Value = lLcScriptnameNext.ToArray();
-                    dcommand.Parameters.Add(bind18).Value = lLcAveragedate.ToArray();
+                    dcommand.Parameters.Add(bind18).Value = lLcAveragedateNext.ToArray();
                     // ArrayBindCount is the number of elements the driver reads from each bound
                     // array. Each bound array must hold at least this many elements.
                     dcommand.ArrayBindCount = lLnbatchNoarrNext.Count();
@@ -861,7 +863,7 @@ namespace dalvezo
             finally
             {
                 // Objects destruction
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 // Connection Closing
                 loLdcommon.gcConn.Dispose();
@@ -1253,7 +1255,7 @@ namespace dalvezo
                 int lnfilecount = lnftscount;
                 // This is the default voucher code. It is used when a bank/branch row has no code
                 // of its own, at line 1266. The assignments at lines 1322 and 1329 change it for
-                // all later clients in the loop.
+                // the current client only; it is reset at the start of each client in the loop.
                 string lctranrefno = Convert.ToString(dtTransfer.Rows[0]["CHARGESACCNO"]);
                 string lcbankaccountno = Convert.ToString(dtTransfer.Rows[0]["FNSSETTLNAME"]);
                 string lcVouchertype = StringTable.ReadString(620133);
@@ -1272,6 +1274,7 @@ namespace dalvezo
                     string lcFixedvalue5 = StringTable.ReadString(503480);
                     int lnFixedvalue = 0;
                     string lcAccountno = lcbankaccountno;
+                    lctranrefno = Convert.ToString(dtTransfer.Rows[0]["CHARGESACCNO"]);
 
                     // Finds the exchange of the client
                     System.Data.DataTable dtExchange = new System.Data.DataTable();
@@ -1618,7 +1621,7 @@ namespace dalvezo
             finally
             {
                 // Objects destruction
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 // Connection Closing
                 loLdcommon.gcConn.Dispose();
