@@ -91,7 +91,7 @@ namespace dalvezo
                 {
                     // Keeps only clients listed in the last-seven-days traded table. This clause
                     // is added only when tbOnlyTradedClient is true.
-                    lcSqlstrdebug += "AND CLIENT_ID IN (SELECT CLIENT_ID FROM RKNET.TB_CLIENT_TRADED_LAST_7_DAYS)  ";
+                    lcSqlstrdebug += "AND A.CLIENT_ID IN (SELECT CLIENT_ID FROM RKNET.TB_CLIENT_TRADED_LAST_7_DAYS)  ";
                 }
                 // The ORDER BY has to stay last in the statement, after every optional filter.
                 lcSqlstrdebug += "ORDER BY A.CLIENT_ID ";
@@ -170,7 +170,10 @@ namespace dalvezo
                 {
                     lcRkConn.Close();
                 }
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null)
+                {
+                    loLdcommon.moDataadapter.Dispose();
+                }
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
@@ -730,7 +733,7 @@ namespace dalvezo
                 lcSqlstrdebug += "LEFT OUTER JOIN RKNET.DEALER_SLAB_TYPE D ON A.SLABID=D.SLABTYPEID ";
                 lcSqlstrdebug += "WHERE A.AKAD > ROUND(SYSDATE-180,0)+0.99999  ";
                 lcSqlstrdebug += lcstringapex;                
-                lcSqlstrdebug += ";";
+                lcSqlstrdebug += " ";
                 OracleDataAdapter loAdapter = new OracleDataAdapter(lcSqlstrdebug, lcRkConn);
                 if (lbBindRkuser)
                 {
@@ -786,20 +789,20 @@ namespace dalvezo
                 lcSqlstrdebug += "LEFT OUTER JOIN RKNET8.CLIENT_MASTER G ON (A.CLIENT_ID = G.TRADING_ID AND G.SHARE_CODE = 'A01') ";
                 lcSqlstrdebug += ",NET_DEALER_POSITION H ";
                 // Only positive close balances are summed per client.
-                lcSqlstrdebug += ",(SELECT GR_CLIENT_CODE,SUM(DECODE(SIGN(GR_CLOSE_BAL),1,GR_CLOSE_BAL,0)) AS GR_CLOSE_BAL FROM CSOSR2.GR_BALRPT_TABLE WHERE GR_INSTRUMENT_TYPE ='EQ' AND GR_BOOK_TYPE =11 GROUP BY GR_CLIENT_CODE) G ";
-                lcSqlstrdebug += ",(SELECT ITRK.udf_sp_Client_holding_LIVE (A.CLIENT_ID) PUR_TRADES FROM AML.KRA_CLIENT_TEMPLATE A GROUP BY A.CLIENT_ID) I ";
+                lcSqlstrdebug += ",(SELECT GR_CLIENT_CODE,SUM(DECODE(SIGN(GR_CLOSE_BAL),1,GR_CLOSE_BAL,0)) AS GR_CLOSE_BAL FROM CSOSR2.GR_BALRPT_TABLE WHERE GR_INSTRUMENT_TYPE ='EQ' AND GR_BOOK_TYPE =11 GROUP BY GR_CLIENT_CODE) GB ";
+                lcSqlstrdebug += ",(SELECT A.CLIENT_ID, ITRK.udf_sp_Client_holding_LIVE (A.CLIENT_ID) PUR_TRADES FROM AML.KRA_CLIENT_TEMPLATE A GROUP BY A.CLIENT_ID) I ";
                 
                 lcSqlstrdebug += ",(SELECT  TRADING_ID, MAX(CLOSE_RATE) MM_CLOSE_RATE FROM (SELECT TRADING_ID,CLOSE_RATE FROM RKNET8.EXCHHOLDING ";
                 lcSqlstrdebug += "WHERE DATE1 = (SELECT MAX(DATE1) DATE1 FROM RKNET8.EXCHHOLDING) AND magarPGA ='026003' ";
                 lcSqlstrdebug += "AND MAP_CODE ='MSCX2090902525' AND trading_id<>'ACBPMPATSPSBO00' GROUP BY TRADING_ID,CLOSE_RATE) GROUP BY TRADING_ID) J   ";
-                // The old-style (+) joins make G, I, H and J optional, the same way the LEFT OUTER
+                // The old-style (+) joins make GB, I, H and J optional, the same way the LEFT OUTER
                 // JOINs above do.
-                lcSqlstrdebug += "WHERE A.CLIENT_ID = G.GR_CLIENT_CODE(+) ";
+                lcSqlstrdebug += "WHERE A.CLIENT_ID = GB.GR_CLIENT_CODE(+) ";
                 lcSqlstrdebug += "AND A.CLIENT_ID = I.CLIENT_ID(+) ";
                 lcSqlstrdebug += "AND A.CLIENT_ID = H.CLIENT_ID(+) ";
                 lcSqlstrdebug += "AND A.CLIENT_ID = J.TRADING_ID(+) ";
                 lcSqlstrdebug += "ORDER BY A.CLIENT_ID ";                
-                lcSqlstrdebug += ";";
+                lcSqlstrdebug += " ";
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstrdebug, lcRkConn);
                 loLdcommon.moDataadapter.Fill(loDt2);
 
@@ -827,7 +830,7 @@ namespace dalvezo
                 lcSqlstrdebug += "IN ( SELECT CLIENT_ID FROM ITRK32.ALL_TRADED_CLIENTS WHERE SHARE_CODE = 'DP' AND POA ='YES' )GROUP BY COMPANY_NAME, A.gr_comp_code )  ";
                 lcSqlstrdebug += "GROUP BY COMPANY_NAME ";
                
-                lcSqlstrdebug += ";";
+                lcSqlstrdebug += " ";
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstrdebug, lcRkConn);
                 loLdcommon.moDataadapter.Fill(loDt3);
 
