@@ -148,7 +148,7 @@ namespace evlalia
 								}
 						finally
 						{
-								 ((IDisposable)loLdcommon.moDataadapter).Dispose();
+								 if (loLdcommon.moDataadapter != null) ((IDisposable)loLdcommon.moDataadapter).Dispose();
 								loLdcommon.moDataadapter=null;
 								((IDisposable)loLdcommon.gcConn).Dispose();
 								loLdcommon.gcConn=null;
