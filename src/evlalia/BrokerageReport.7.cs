@@ -278,7 +278,10 @@ namespace evlalia
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null)
+                {
+                    loLdcommon.moDataadapter.Dispose();
+                }
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
