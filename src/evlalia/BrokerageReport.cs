@@ -50,6 +50,7 @@ namespace evlalia
 
                 if (!(tcFirmfilter.Trim() == string.Empty))
                 {
+                    tcFirmfilter = tcFirmfilter.Replace("'", "''");
                     lcFirmfilter = StringTable.ReadString(641649) + tcFirmfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(641698)) + StringTable.ReadString(31026);
                     lcStkfirmfilter = StringTable.ReadString(769342) + tcFirmfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769395)) + StringTable.ReadString(31026);
                     lcSeznfirmfilter = StringTable.ReadString(769446) + tcFirmfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769509)) + StringTable.ReadString(31026);
@@ -58,6 +59,7 @@ namespace evlalia
 
                 if (!(tcBranchFilter.Trim() == string.Empty))
                 {
+                    tcBranchFilter = tcBranchFilter.Replace("'", "''");
                     lcBranchfilter = StringTable.ReadString(769726) + tcBranchFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769767)) + StringTable.ReadString(31026);
                     lcStkbranchfilter = StringTable.ReadString(769806) + tcBranchFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769851)) + StringTable.ReadString(31026);
                     lcSeznbranchfilter = StringTable.ReadString(769894) + tcBranchFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769957)) + StringTable.ReadString(31026);
@@ -65,6 +67,7 @@ namespace evlalia
 
                 if (!(tcProductFilter.Trim() == string.Empty))
                 {
+                    tcProductFilter = tcProductFilter.Replace("'", "''");
                     lcProductfilter = StringTable.ReadString(395646) + tcProductFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
                     lcStkproductfilter = StringTable.ReadString(650573) + tcProductFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(1437552)) + StringTable.ReadString(5720);
                     lcSeznproductfilter = StringTable.ReadString(1437603) + tcProductFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(1437668)) + StringTable.ReadString(5720);
