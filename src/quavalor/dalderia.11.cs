@@ -91,12 +91,17 @@ namespace quavalor
                                         }
                                         else
                                         {
-                                            buildSubQuery = buildSubQuery + "XX')";
-                                            origBuildsubquery = origBuildsubquery + "XX')";
+                                            buildSubQuery = buildSubQuery + "'XX')";
+                                            origBuildsubquery = origBuildsubquery + "'XX')";
                                             break;
                                         }
                                     }
                                     subCnt++;
+                                }
+                                if (!buildSubQuery.EndsWith(")"))
+                                {
+                                    buildSubQuery = buildSubQuery + "'XX')";
+                                    origBuildsubquery = origBuildsubquery + "'XX')";
                                 }
 
                                 // Only one column is taken per sub-branch code, chosen by the
@@ -106,6 +111,7 @@ namespace quavalor
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
                                 {
                                     subCnt = 0;
+                                    var lcZoneexclusion = string.Empty;
                                     lcBuildsubquery += "and b.fcbranch in (";
                                     subCnt = 0;
                                     while (subCnt <= loLdcommon.gaSubbranchcode.Length - 1)
@@ -130,7 +136,8 @@ namespace quavalor
                                         {
                                             // Cross dealer also excludes rows whose zone equals
                                             // the zone of that sub-branch code.
-                                            lcBuildsubquery = lcBuildsubquery + " ( select a.fcbranchsourm from indtfilter_tab a where a.fcbranch ='" + loLdcommon.gaSubbranchcode[subCnt] + "'" + ") and b.sczone <> ( select a.fczone from indtfilter_tab a where a.fcbranch ='" + loLdcommon.gaSubbranchcode[subCnt] + "'" + ")" + ",";
+                                            lcBuildsubquery = lcBuildsubquery + " ( select a.fcbranchsourm from indtfilter_tab a where a.fcbranch ='" + loLdcommon.gaSubbranchcode[subCnt] + "'" + ")" + ",";
+                                            lcZoneexclusion = lcZoneexclusion + " and b.sczone <> ( select a.fczone from indtfilter_tab a where a.fcbranch ='" + loLdcommon.gaSubbranchcode[subCnt] + "'" + ") ";
 
                                         }
                                         else if (loLdcommon.gnTeamleaderfilter == 1)
@@ -155,12 +162,17 @@ namespace quavalor
                                             }
                                             else
                                             {
-                                                lcBuildsubquery = lcBuildsubquery + "XX')";
+                                                lcBuildsubquery = lcBuildsubquery + "'XX')";
                                                 break;
                                             }
                                         }
                                         subCnt++;
                                     }
+                                    if (!lcBuildsubquery.EndsWith(")"))
+                                    {
+                                        lcBuildsubquery = lcBuildsubquery + "'XX')";
+                                    }
+                                    lcBuildsubquery = lcBuildsubquery + lcZoneexclusion;
                                 }
 
                             }
@@ -168,8 +180,8 @@ namespace quavalor
                             {
                                 // Without sub-branch rights, the user sees only their own branch
                                 // code.
-                                buildSubQuery = "and b.fcbranch in ('" + loLdcommon.gcBranchcode + "'" + ", 'XX') ";
-                                origBuildsubquery = "and b.fcbranch in ('" + loLdcommon.gcBranchcode + "'" + ", 'XX') ";
+                                buildSubQuery = "and indt_det.fcbranch in ('" + loLdcommon.gcBranchcode + "'" + ", 'XX') ";
+                                origBuildsubquery = "and indt_det.fcbranch in ('" + loLdcommon.gcBranchcode + "'" + ", 'XX') ";
                             }
                         }
                     }
@@ -360,7 +372,7 @@ namespace quavalor
                 {
                     if (Regex.Match(loEx.StackTrace, @":line (\d+)$").Index > 0)
                     {
-                        lnLineNumber = Convert.ToInt32(loEx.StackTrace.Substring(loEx.StackTrace.IndexOf(@":line", 0) + 6));
+                        lnLineNumber = Convert.ToInt32(Regex.Match(loEx.StackTrace, @":line (\d+)$").Groups[1].Value);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error Message : " + loEx.Message + Environment.NewLine + "Function: " + System.Reflection.MethodBase.GetCurrentMethod().Name + ", Line: " + lnLineNumber.ToString();
