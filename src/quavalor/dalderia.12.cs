@@ -91,6 +91,8 @@ namespace quavalor
 						lcBranchFilter2 = StringTable.ReadString(365094) + loLdcommon.gcBranchcode + StringTable.ReadString(375);
 					}
 				}
+				tcExchangecode = (tcExchangecode == null) ? null : tcExchangecode.Replace("'", "''");
+				tcProductfilter = (tcProductfilter == null) ? null : tcProductfilter.Replace("'", "''");
 				string lcAlias = StringTable.ReadString(365163);
 				string lcAlias2 = StringTable.ReadString(676332);
 				string lcExchangeFilter = ((tnEntireexchange == 0) ? (StringTable.ReadString(13103) + lcAlias + StringTable.ReadString(365220) + tcExchangecode.Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcAlias + StringTable.ReadString(365220)) + StringTable.ReadString(31026)) : "");
