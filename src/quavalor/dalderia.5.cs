@@ -77,6 +77,10 @@ namespace quavalor
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcSubbranch += ")";
+                                    }
                                 }
 
                                 // Action Customer Filter
@@ -562,7 +566,7 @@ namespace quavalor
                 {
                     if (Regex.Match(loExc.StackTrace, @":line [0-9]*$").Index > 0)
                     {
-                        gDynamicReportId = Convert.ToInt32(loExc.StackTrace.Substring(loExc.StackTrace.IndexOf(":line ", 0) + 6));
+                        int.TryParse(Regex.Match(loExc.StackTrace, @":line [0-9]*$").Value.Substring(6), out gDynamicReportId);
                     }
                 }
 
