@@ -66,19 +66,23 @@ namespace quavalor
                             {
                                 lcShowbro = StringTable.ReadString(13103);
                                 lcShowbro1 = StringTable.ReadString(13103);
-                                lcShowbro = lcShowbro + StringTable.ReadString(364370) + EscapeSqlValue(loLdcommon.gaSubbranchho[puppy]) + StringTable.ReadString(375);
-                                lcShowbro1 = lcShowbro1 + StringTable.ReadString(364401) + EscapeSqlValue(loLdcommon.gaSubbranchho[puppy]) + StringTable.ReadString(375);
-                                if (puppy + 1 <= loLdcommon.gaSubbranchho.Length - 1)
+                                for (puppy = 0; puppy <= loLdcommon.gaSubbranchho.Length - 1; puppy++)
                                 {
-                                    if (loLdcommon.gaSubbranchho[puppy + 1].Trim() != string.Empty)
+                                    lcShowbro = lcShowbro + StringTable.ReadString(364370) + EscapeSqlValue(loLdcommon.gaSubbranchho[puppy]) + StringTable.ReadString(375);
+                                    lcShowbro1 = lcShowbro1 + StringTable.ReadString(364401) + EscapeSqlValue(loLdcommon.gaSubbranchho[puppy]) + StringTable.ReadString(375);
+                                    if (puppy + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
-                                        lcShowbro = lcShowbro + StringTable.ReadString(13149);
-                                        lcShowbro1 = lcShowbro1 + StringTable.ReadString(13149);
-                                    }
-                                    else
-                                    {
-                                        lcShowbro = lcShowbro + StringTable.ReadString(13158);
-                                        lcShowbro1 = lcShowbro1 + StringTable.ReadString(13158);
+                                        if (loLdcommon.gaSubbranchho[puppy + 1].Trim() != string.Empty)
+                                        {
+                                            lcShowbro = lcShowbro + StringTable.ReadString(13149);
+                                            lcShowbro1 = lcShowbro1 + StringTable.ReadString(13149);
+                                        }
+                                        else
+                                        {
+                                            lcShowbro = lcShowbro + StringTable.ReadString(13158);
+                                            lcShowbro1 = lcShowbro1 + StringTable.ReadString(13158);
+                                            break;
+                                        }
                                     }
                                 }
                             }
@@ -361,7 +365,7 @@ namespace quavalor
                 {
                     if (Regex.Match(ex.StackTrace, StringTable.ReadString(12078)).Index > 0)
                     {
-                        LineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6));
+                        int.TryParse(Regex.Match(ex.StackTrace.Substring(ex.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6), @"^\d+").Value, out LineNumber);
                     }
                 }
                 loLdcommon.gcErrormessage = StringTable.ReadString(12102) + ex.Message + Environment.NewLine + StringTable.ReadString(12466) + System.Reflection.MethodBase.GetCurrentMethod().Name + StringTable.ReadString(12170) + LineNumber.ToString();
