@@ -160,9 +160,9 @@ namespace quavalor
                     {
                         // The line number is taken from the text that follows a marker in the
                         // stack trace. It is skipped when the match is at index zero, and it stays
-                        // zero when no match is found. If any other text follows the number,
-                        // Convert.ToInt32 throws inside this handler.
-                        lnError = Convert.ToInt32(Ex.StackTrace.Substring(Ex.StackTrace.IndexOf(Resources.StringTable.ReadString(12089), 0) + 6));
+                        // zero when no match is found. Only the first run of digits in that text
+                        // is used, so any text after the number is ignored.
+                        int.TryParse(Regex.Match(Ex.StackTrace.Substring(Ex.StackTrace.IndexOf(Resources.StringTable.ReadString(12089), 0) + 6), @"\d+").Value, out lnError);
                     }
                 }
                 loLdcommon.gcErrormessage = Resources.StringTable.ReadString(12102) + Ex.Message + Environment.NewLine + Resources.StringTable.ReadString(12466) + MethodBase.GetCurrentMethod().Name + Resources.StringTable.ReadString(12170) + lnError.ToString();
