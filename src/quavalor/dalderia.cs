@@ -73,6 +73,10 @@ namespace quavalor
                                     break;
                                 }
                             }
+                            else
+                            {
+                                lcStr1 = lcStr1 + " ) ";
+                            }
 
                         }
                         // The second group is built only when at least one filter flag equals 1.
@@ -132,6 +136,10 @@ namespace quavalor
                                         lcStr2 = lcStr2 + " ) ";
                                         break;
                                     }
+                                }
+                                else
+                                {
+                                    lcStr2 = lcStr2 + " ) ";
                                 }
 
                             }
