@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using Oracle.ManagedDataAccess.Client;
 using System.Text.RegularExpressions;
 using System.Reflection;
@@ -201,8 +202,8 @@ namespace welvaro
                     1379115, 396235, 1379186, 1379022, 396678, 396715, 1379394, 1379469, 1379512, 1379563,
                     1379606, 1379657, 1379708, 1379767, 1379818, 1379877, 1379980, 1380180, 396235, 1380229,
                     1379022, 396678, 396715, 1380365, 1380434, 1380487, 1380540, 777543);
-                lcSqlstr = lcSqlstr + StringTable.ReadString(796286) + tdStartdate.ToString("dd-MMM-yyyy") + StringTable.ReadString(65816);
-                lcSqlstr = lcSqlstr + StringTable.ReadString(796353) + tdEnddate.ToString("dd-MMM-yyyy") + StringTable.ReadString(65816) + lcFirmfilter + StringTable.ReadString(5646);
+                lcSqlstr = lcSqlstr + StringTable.ReadString(796286) + tdStartdate.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + StringTable.ReadString(65816);
+                lcSqlstr = lcSqlstr + StringTable.ReadString(796353) + tdEnddate.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + StringTable.ReadString(65816) + lcFirmfilter + StringTable.ReadString(5646);
                 lcSqlstr = AppendSqlParts(lcSqlstr, 1380742);
                 lcSqlstr = lcSqlstr + StringTable.ReadString(1380837) + lcSubbranchfilter1 + lcProductfilter + StringTable.ReadString(5646);
                 lcSqlstr = AppendSqlParts(lcSqlstr, 795075, 1380954, 1381073, 794724);
@@ -247,16 +248,16 @@ namespace welvaro
                 }
 
                 lcSqlstr = AppendSqlParts(lcSqlstr, 1391199, 1391248, 1391297, 783880);
-                lcSqlstr = lcSqlstr + StringTable.ReadString(1391491) + tdStartdate.ToString("dd-MMM-yyyy") + StringTable.ReadString(65816);
-                lcSqlstr = lcSqlstr + StringTable.ReadString(1391570) + tdEnddate.ToString("dd-MMM-yyyy") + StringTable.ReadString(65816) + lcMainFirmfilter + StringTable.ReadString(5646);
+                lcSqlstr = lcSqlstr + StringTable.ReadString(1391491) + tdStartdate.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + StringTable.ReadString(65816);
+                lcSqlstr = lcSqlstr + StringTable.ReadString(1391570) + tdEnddate.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + StringTable.ReadString(65816) + lcMainFirmfilter + StringTable.ReadString(5646);
                 lcSqlstr = lcSqlstr + StringTable.ReadString(1391649) + lcSubbranchfilter2 + lcMainProductfilter;
                 lcSqlstr = AppendSqlParts(lcSqlstr, 1391766, 1391891, 1392014, 1392131, 1392252, 1392325);
                 lcSqlstr = lcSqlstr + StringTable.ReadString(1392438) + lcSubIGC;
                 lcSqlstr = AppendSqlParts(lcSqlstr, 1392608, 1392667, 1392722, 1392805, 1392860, 764458, 1393030, 785622, 1393178, 1393291,
                     1393342, 785814, 785901, 785952, 1393393, 1393452, 1393515, 1393558, 1393609, 1393652,
                     786097, 1393705, 786150, 1393766, 786203, 1393827, 786252, 786361, 786414, 786610);
-                lcSqlstr = lcSqlstr + StringTable.ReadString(1393884) + tdStartdate.ToString("dd-MMM-yyyy") + StringTable.ReadString(65816);
-                lcSqlstr = lcSqlstr + StringTable.ReadString(1393965) + tdEnddate.ToString("dd-MMM-yyyy") + StringTable.ReadString(65816);
+                lcSqlstr = lcSqlstr + StringTable.ReadString(1393884) + tdStartdate.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + StringTable.ReadString(65816);
+                lcSqlstr = lcSqlstr + StringTable.ReadString(1393965) + tdEnddate.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + StringTable.ReadString(65816);
                 lcSqlstr = lcSqlstr + lcInconFirmfilter + lcSubbranchfilter3 + lcInconProductfilter + lcSubAGC2 + StringTable.ReadString(5646);
                 lcSqlstr = AppendSqlParts(lcSqlstr, 1394048, 1394117, 1394182, 1394261, 1394324, 766228, 1394510, 788883, 788936, 788995,
                     789060);
