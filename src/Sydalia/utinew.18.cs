@@ -440,9 +440,8 @@ namespace Sydalia
                 lnFetvalue = mat.Round((lnDeliveryvalue * 18) / 100, 2);
                 lnInsurance = mat.Round(tnOrdervalue * Convert.ToDouble(loDatatable.Rows[0][StringTable.ReadString(524998)]) / 100, 2);
 
-                // Adds a further 18 percent of the amount just computed: 9.00 + 1.62 = 10.62.
-                // Changing the order of this step and line 395 changes the result.
-                lnFetvalue = lnFetvalue + mat.Round((lnFetvalue * 18) / 100, 2);
+                // Adds 18 percent of the charge just computed.
+                lnFetvalue = lnFetvalue + mat.Round((lnInsurance * 18) / 100, 2);
 
                 // No STT is charged when the product type does not match and the instrument does
                 // match. Every other combination is charged on the full order value.
@@ -482,15 +481,15 @@ namespace Sydalia
                 double lnTurnover = lnFetvalue + lnInsurance + lnStt + lnRate + lnSebist;
                 double lnTotalamount = 0;
 
-                // Both branches add the same three parts, so the side of the trade does not change
-                // the total today.
+                // The side read at 525103 adds the three parts to the order value; the other side
+                // deducts them.
                 if (tcBuysell.Trim() == StringTable.ReadString(525103))
                 {
                     lnTotalamount = tnOrdervalue + lnDeliveryvalue + lnTurnover;
                 }
                 else
                 {
-                    lnTotalamount = tnOrdervalue + lnDeliveryvalue + lnTurnover;
+                    lnTotalamount = tnOrdervalue - lnDeliveryvalue - lnTurnover;
                 }
 
                 // lcSqlstring is cleared only after every calculation has finished. An exception
