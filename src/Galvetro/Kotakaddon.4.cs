@@ -825,7 +825,7 @@ System.String tcFilepath, System.DateTime tdTransactiondate,  out System.String 
     }
     finally
     {
-        loLdcommon.moDataadapter.Dispose();
+        if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose();
         loLdcommon.moDataadapter = null;
         loLdcommon.gcConn.Dispose();
         loLdcommon.gcConn = null;

@@ -93,7 +93,7 @@ namespace Galvetro
             }
             finally 
             {  
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

@@ -365,7 +365,7 @@ namespace Sydalia
             {
                 // This runs after every return, including the early error returns, so the caller
                 // always gets back a null connection and adapter.
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

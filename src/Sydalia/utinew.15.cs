@@ -165,7 +165,7 @@ namespace Sydalia
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter = null;
 
                 loLdcommon.gcConn.Dispose();

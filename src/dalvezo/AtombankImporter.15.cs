@@ -472,7 +472,7 @@ namespace dalvezo
                 // caller's adapter and connection end up disposed and set to null. The caller must
                 // create a new connection before the next call. The returns at the top of the
                 // method come before the try, so they skip this.
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

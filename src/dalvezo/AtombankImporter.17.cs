@@ -438,7 +438,7 @@ namespace dalvezo
                 // connection and nulls it. Callers must open a new connection before calling
                 // again. If the exception came before any adapter was assigned, moDataadapter may
                 // still be null here.
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

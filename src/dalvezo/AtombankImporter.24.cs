@@ -569,7 +569,7 @@ namespace dalvezo
             {
 
                 // This cleanup runs after every return above, success or failure.
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter = null;
 
                 loLdcommon.gcConn.Dispose();

@@ -295,7 +295,7 @@ namespace dalvezo
             {
                 // Runs on every path, including early returns. Afterwards gcConn and moDataadapter
                 // are null, so callers must set up a new connection before the next call.
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

@@ -351,7 +351,7 @@ namespace dalvezo
             {
                 // This runs on every exit, including the early returns, so the shared connection
                 // is always consumed by this method.
-                loLdcommon.moDataadapter.Dispose(); loLdcommon.moDataadapter=null;//120953 27Mar2023  Added
+                if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose(); loLdcommon.moDataadapter=null;//120953 27Mar2023  Added
                 loLdcommon.gcConn.Dispose(); loLdcommon.gcConn=null; //120953 27Mar2023  Added
 
             }

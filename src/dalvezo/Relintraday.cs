@@ -342,7 +342,7 @@ namespace dalvezo
             finally
             {
                 // Objects destruction
-                loLdcommon.moDataadapter.Dispose();
+                if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter = null;
                 // Connection Closing
                 loLdcommon.gcConn.Dispose();
