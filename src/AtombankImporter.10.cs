@@ -809,7 +809,7 @@ public partial class AtombankImporter : Business.BllDisposable
             {
                 if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line (\d+)$").Index > 0)
                 {
-                    LineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
+                    LineNumber = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line (\d+)$").Groups[1].Value);
                 }
             }
             loLdcommon.gcErrormessage = "Customized:Zenritro(com/mug_DalvezoPaymentMaster.cs) " + ex.Message + System.Environment.NewLine + "Method name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " Line number:" + LineNumber.ToString();

@@ -231,7 +231,7 @@ strsql = strsql + " UNION ALL SELECT FIRM_MAINT_CODE MAINT_CODE,RELATIONSHIP_ID,
 				{
 					if (Regex.Match(ex.StackTrace, "line.").Index > 0)
 					{
-						iLineNo = Convert.ToInt32(ex.StackTrace.Substring((ex.StackTrace.IndexOf("line", 0) + 6)));
+						int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out iLineNo);
 					}
 				}
 				loLdcommon.gcErrormessage = "Error-->" + ex.Message + System.Environment.NewLine + "Method Name-->" + System.Reflection.MethodBase.GetCurrentMethod().Name + " & Line No.-->" + iLineNo.ToString();

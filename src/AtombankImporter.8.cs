@@ -188,7 +188,7 @@ public partial class AtombankImporter : BllDisposable
             {
                 if (Regex.Match(ex.StackTrace, StringTable.ReadString(12078)).Index > 0)
                 {
-                    lnline = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6));
+                    int.TryParse(Regex.Match(ex.StackTrace.Substring(ex.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6), @"^\d+").Value, out lnline);
                 }
             }
             loLdcommon.gcErrormessage = StringTable.ReadString(12102) + ex.Message + Environment.NewLine + StringTable.ReadString(12466) + MethodBase.GetCurrentMethod().Name + StringTable.ReadString(12170) + lnline.ToString();

@@ -120,7 +120,7 @@ namespace Bradelin
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, Resources.StringTable.ReadString(12078)).Index > 0)
                     {
-                        PassLineno = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(Resources.StringTable.ReadString(12089), 0) + 6));
+                        int.TryParse(System.Text.RegularExpressions.Regex.Match(ex.StackTrace.Substring(ex.StackTrace.IndexOf(Resources.StringTable.ReadString(12089), 0) + 6), @"^\d+").Value, out PassLineno);
                     }
                 }
                 loLdcommon.gcErrormessage = Resources.StringTable.ReadString(12102) + ex.Message + System.Environment.NewLine + Resources.StringTable.ReadString(12466) + System.Reflection.MethodBase.GetCurrentMethod().Name + Resources.StringTable.ReadString(12170) + Convert.ToString(PassLineno);

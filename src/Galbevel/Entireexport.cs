@@ -234,7 +234,7 @@ namespace Galbevel
                     // start of the trace is parsed.
                     if (Conversion.Val(Regex.Match(ex.StackTrace, @"line\s[0-9]+").Index) > 0)
                     {
-                        lnErrorlinenbr = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(@"line ", 0) + 6));
+                        lnErrorlinenbr = Convert.ToInt32(Regex.Match(ex.StackTrace, @"line\s[0-9]+").Value.Substring(5));
                     }
                 }
 
@@ -371,7 +371,7 @@ namespace Galbevel
                 {
                     if (Regex.Match(ex.StackTrace, @"line\s[0-9]+").Index > 0)
                     {
-                        lnErrorlinenbr = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(@"line ", 0) + 6));
+                        lnErrorlinenbr = Convert.ToInt32(Regex.Match(ex.StackTrace, @"line\s[0-9]+").Value.Substring(5));
                     }
                 }
 

@@ -75,7 +75,7 @@ namespace Galvetro
                 {
                     if (Regex.Match(excep.StackTrace, @":line (\d)+$").Index > 0) 
                     {
-				        iline = Convert.ToInt32(excep.StackTrace.Substring(excep.StackTrace.IndexOf(":line")+6));
+				        iline = Convert.ToInt32(Regex.Match(excep.StackTrace, @":line (\d+)").Groups[1].Value);
                     } 
                 }
                

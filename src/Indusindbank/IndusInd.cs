@@ -676,7 +676,7 @@ namespace Indusindbank
                 if (Regex.IsMatch(ex.StackTrace, @":line \d+") &&
                     Regex.Match(ex.StackTrace, @":line \d+").Index > 0)
                     
-                    lnLineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(@":line", 0) + 6));
+                    lnLineNumber = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value);
 
                 loLdcommon.gcErrormessage = "Error: " + ex.Message + Environment.NewLine + "Error Stack: "
                     + System.Reflection.MethodBase.GetCurrentMethod().Name + ";Line Number:" + lnLineNumber;
@@ -1287,7 +1287,7 @@ namespace Indusindbank
                 if (Regex.IsMatch(ex.StackTrace, @":line \d+") &&
                     Regex.Match(ex.StackTrace, @":line \d+").Index > 0)
                 {
-                    lnLineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(@":line", 0) + 6));
+                    lnLineNumber = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value);
                 }
                 loLdcommon.gcErrormessage = "Error: " + ex.Message + Environment.NewLine + "Error Stack: "
                     + System.Reflection.MethodBase.GetCurrentMethod().Name + ";Line Number:" + lnLineNumber;

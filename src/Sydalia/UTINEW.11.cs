@@ -455,7 +455,7 @@ namespace Sydalia {
 				// 0.
 				if (Regex.IsMatch(loException.StackTrace, StringTable.ReadString(12078))) {
 					if (Regex.Match(loException.StackTrace, StringTable.ReadString(12078)).Index > 0) {
-						lnLinenumber = Convert.ToInt32(loException.StackTrace.Substring(loException.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6));
+						int.TryParse(Regex.Match(loException.StackTrace.Substring(loException.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6), @"^\d+").Value, out lnLinenumber);
 					}
 				}
 				loLdcommon.gcErrormessage = StringTable.ReadString(12102) + loException.Message + Environment.NewLine + StringTable.ReadString(12466) + MethodBase.GetCurrentMethod().Name + StringTable.ReadString(12170) + lnLinenumber.ToString();

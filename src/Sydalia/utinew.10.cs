@@ -493,7 +493,7 @@ namespace Sydalia
 				{
 					if (System.Text.RegularExpressions.Regex.Match(exc.StackTrace, StringTable.ReadString(12078)).Index > 0)
 					{
-						linenum = Convert.ToInt32(exc.StackTrace.Substring(exc.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6));
+						int.TryParse(System.Text.RegularExpressions.Regex.Match(exc.StackTrace.Substring(exc.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6), @"^\d+").Value, out linenum);
 					}
 				}
 

@@ -270,7 +270,7 @@ namespace Sydalia
                 if (System.Text.RegularExpressions.Regex.IsMatch(loError.StackTrace, StringTable.ReadString(12078)))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(loError.StackTrace, StringTable.ReadString(12078)).Index > 0)
-                        lnLineNo = Convert.ToInt32(loError.StackTrace.Substring(loError.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6));
+                        int.TryParse(System.Text.RegularExpressions.Regex.Match(loError.StackTrace.Substring(loError.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6), @"^\d+").Value, out lnLineNo);
                 }
                 loLdcommon.gcErrormessage = StringTable.ReadString(12102) + loError.Message + System.Environment.NewLine + StringTable.ReadString(12466) + System.Reflection.MethodBase.GetCurrentMethod().Name + StringTable.ReadString(12170) + lnLineNo.ToString();
                 loLdcommon.WriteToErrorLog(System.Reflection.MethodBase.GetCurrentMethod().Name, loError.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, lcSql);

@@ -1046,7 +1046,7 @@ namespace belbenix
                     {
                         if (Regex.Match(lomsgException.StackTrace, StringTable.ReadString(12078)).Index > 0)
                         {
-                            lnlineno = Convert.ToInt32(lomsgException.StackTrace.Substring(lomsgException.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6));
+                            int.TryParse(Regex.Match(lomsgException.StackTrace.Substring(lomsgException.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6), @"^\d+").Value, out lnlineno);
                         }
                     }
                     loLdcommon.gcErrormessage = StringTable.ReadString(12102) + lomsgException.Message + Environment.NewLine + StringTable.ReadString(12466) + MethodBase.GetCurrentMethod().Name + StringTable.ReadString(12170) + lnlineno.ToString();

@@ -78,7 +78,7 @@ namespace dalvezo
                 if (Regex.IsMatch (e.StackTrace, ":line"))
                 { 
 	                    if (Regex.Match(e.StackTrace, ":line").Index > 0)
-                            lnLineno = Convert.ToInt32(e.StackTrace.Substring(e.StackTrace.IndexOf(":line", startIndex: 0) +6));
+                            lnLineno = Convert.ToInt32(Regex.Match(e.StackTrace, @":line (\d+)").Groups[1].Value);
 		        }
                 
                 loLdcommon.gcErrormessage = "Error: " + e.Message + Environment.NewLine + "Method :" + MethodBase.GetCurrentMethod().Name + "  /Line No:" + lnLineno.ToString();

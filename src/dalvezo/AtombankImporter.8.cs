@@ -311,7 +311,7 @@ namespace dalvezo
                 {
                     if (System.Text.RegularExpressions.Regex.Match(exc.StackTrace, StringTable.ReadString(12078)).Index > 0)
                     {
-                        znLineNo = Convert.ToInt32(exc.StackTrace.Substring(exc.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6));
+                        int.TryParse(System.Text.RegularExpressions.Regex.Match(exc.StackTrace.Substring(exc.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6), @"^\d+").Value, out znLineNo);
                     }
                 }
                 loLdcommon.gcErrormessage = StringTable.ReadString(12102) + exc.Message + Environment.NewLine + StringTable.ReadString(12466) + System.Reflection.MethodBase.GetCurrentMethod().Name + StringTable.ReadString(12170) + znLineNo.ToString();

@@ -323,8 +323,8 @@ namespace dalvezo
                     //Searches the regular strings contains in the given pattern @"line\d+$"
                     if (Regex.Match(ex.StackTrace, @"line \d+$").Index > 0)
                     {
-                        //Converting ex.StackTrace.Substring
-                        lnErrline = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        //Converting the matched line number
+                        lnErrline = Convert.ToInt32(Regex.Match(ex.StackTrace, @"line (\d+)$").Groups[1].Value);
                     }
                 }
                 // Build the error string
@@ -835,8 +835,8 @@ namespace dalvezo
                     //Searches the regular strings contains in the given pattern @"line\d+$"
                     if (Regex.Match(ex.StackTrace, @"line \d+$").Index > 0)
                     {
-                        //Converting ex.StackTrace.Substring
-                        lnErrline = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        //Converting the matched line number
+                        lnErrline = Convert.ToInt32(Regex.Match(ex.StackTrace, @"line (\d+)$").Groups[1].Value);
                     }
                 }
                 // Build the error string
@@ -1599,8 +1599,8 @@ namespace dalvezo
                     //Searches the regular strings contains in the given pattern @"line\d+$"
                     if (Regex.Match(ex.StackTrace, @"line \d+$").Index > 0)
                     {
-                        //Converting ex.StackTrace.Substring
-                        lnErrline = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        //Converting the matched line number
+                        lnErrline = Convert.ToInt32(Regex.Match(ex.StackTrace, @"line (\d+)$").Groups[1].Value);
                     }
                 }
                 // Build the error string

@@ -124,7 +124,7 @@ namespace quavalor
                 // when the trace has no line information.
                 if (Regex.IsMatch(ex.StackTrace, @":line \d+")) {
                     if (Regex.Match(ex.StackTrace, @":line \d+").Index > 0) {
-                        lnLineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line ", 0) + 6));
+                        lnLineNumber = Convert.ToInt32(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value);
                     }
                 }
 

@@ -264,7 +264,7 @@ namespace quavalor
                 {
                     if (Regex.Match(ex.StackTrace, Resources.StringTable.ReadString(12078)).Index > 0)
                     {
-                        EventID = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(Resources.StringTable.ReadString(12089), 0) + 6));
+                        int.TryParse(Regex.Match(ex.StackTrace.Substring(ex.StackTrace.IndexOf(Resources.StringTable.ReadString(12089), 0) + 6), @"^\d+").Value, out EventID);
                     }
                 }
                 loLdcommon.gcErrormessage = Resources.StringTable.ReadString(12102) + ex.Message + Environment.NewLine + Resources.StringTable.ReadString(12466) + MethodBase.GetCurrentMethod().Name + Resources.StringTable.ReadString(12170) + EventID.ToString();
@@ -350,7 +350,7 @@ namespace quavalor
                 {
                     if (Regex.Match(ex.StackTrace, Resources.StringTable.ReadString(12078)).Index > 0)
                     {
-                        EventID = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(Resources.StringTable.ReadString(12089), 0) + 6));
+                        int.TryParse(Regex.Match(ex.StackTrace.Substring(ex.StackTrace.IndexOf(Resources.StringTable.ReadString(12089), 0) + 6), @"^\d+").Value, out EventID);
                     }
                 }
                 tcldcommon.gcErrormessage = Resources.StringTable.ReadString(12102) + ex.Message + Environment.NewLine + Resources.StringTable.ReadString(12466) + MethodBase.GetCurrentMethod().Name + Resources.StringTable.ReadString(12170) + EventID.ToString();

@@ -387,7 +387,7 @@ namespace quavalor
                     if (System.Text.RegularExpressions.Regex.Match(excep.StackTrace, @":line (\d+)$").Index > 0)
                     {
                         // Reads the text after ":line " plus the following space.
-                        lnErrLineNo = Convert.ToInt32(excep.StackTrace.Substring(excep.StackTrace.IndexOf(":line", 0) + 6));
+                        lnErrLineNo = Convert.ToInt32(System.Text.RegularExpressions.Regex.Match(excep.StackTrace, @":line (\d+)$").Groups[1].Value);
                     }
                 }
 
