@@ -98,8 +98,7 @@ public partial class ArbitrageInterestService : BllDisposable
                             for (i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
                             {
                                 lcSubho = lcSubho + "'" + EscapeSqlLiteral(loLdcommon.gaSubbranchho[i]) + "'";
-                                // The last entry gets no closing text from this loop, so a list
-                                // with no blank entry relies on the SQL that follows to close it.
+                                // The last entry gets the same closing text.
                                 if (i + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                 {
                                     if (loLdcommon.gaSubbranchho[i + 1].Trim() != string.Empty)
@@ -111,6 +110,10 @@ public partial class ArbitrageInterestService : BllDisposable
                                         lcSubho = lcSubho + StringTable.ReadString(13158);
                                         break;
                                     }
+                                }
+                                else
+                                {
+                                    lcSubho = lcSubho + StringTable.ReadString(13158);
                                 }
                             }
 
@@ -162,6 +165,10 @@ public partial class ArbitrageInterestService : BllDisposable
                                             lcSubhowhere1 = lcSubhowhere1 + StringTable.ReadString(13158);
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        lcSubhowhere1 = lcSubhowhere1 + StringTable.ReadString(13158);
                                     }
                                 }
                             }

@@ -102,6 +102,10 @@ public partial class AtombankImporter : BllDisposable
                                     break;
                                 }
                             }
+                            else
+                            {
+                                lcBranch = lcBranch + StringTable.ReadString(13158);
+                            }
                         }
 
                         if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
@@ -153,6 +157,10 @@ public partial class AtombankImporter : BllDisposable
                                         lcFlags = lcFlags + StringTable.ReadString(13158);
                                         break;
                                     }
+                                }
+                                else
+                                {
+                                    lcFlags = lcFlags + StringTable.ReadString(13158);
                                 }
                             }
                         }

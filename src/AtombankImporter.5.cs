@@ -54,6 +54,10 @@ public partial class AtombankImporter : Business.BllDisposable
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    lcBranchho = lcBranchho + StringTable.ReadString(13158);
+                                }
                             }
 
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
@@ -107,6 +111,10 @@ public partial class AtombankImporter : Business.BllDisposable
                                             lcBranchcodes = lcBranchcodes + StringTable.ReadString(13158);
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        lcBranchcodes = lcBranchcodes + StringTable.ReadString(13158);
                                     }
                                 }
                             }
@@ -356,6 +364,10 @@ public partial class AtombankImporter : Business.BllDisposable
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    lcBranchho = lcBranchho + StringTable.ReadString(13158);
+                                }
                             }
 
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
@@ -409,6 +421,10 @@ public partial class AtombankImporter : Business.BllDisposable
                                             lcBranchcodes = lcBranchcodes + StringTable.ReadString(13158);
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        lcBranchcodes = lcBranchcodes + StringTable.ReadString(13158);
                                     }
                                 }
                             }

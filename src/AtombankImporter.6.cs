@@ -118,6 +118,10 @@ public partial class AtombankImporter : BllDisposable
                   break;
                 }
               }
+              else
+              {
+                  str1 += StringTable.ReadString(13158);
+              }
             }
             // Only one filter kind is applied per code even if several flags are set. The chain
             // below checks family, sub-family, dealer, current dealer, cross dealer, team leader,
@@ -155,6 +159,10 @@ public partial class AtombankImporter : BllDisposable
                     str2 += StringTable.ReadString(13158);
                     break;
                   }
+                }
+                else
+                {
+                    str2 += StringTable.ReadString(13158);
                 }
               }
             }

@@ -65,6 +65,10 @@ public partial class AtombankImporter : Business.BllDisposable
 										   lcInitParameter = lcInitParameter + StringTable.ReadString(13158);
 								  		   break;
 										}
+									}
+									else
+									{
+									    lcInitParameter = lcInitParameter + StringTable.ReadString(13158);
 									} 
 								}
 								
@@ -118,7 +122,11 @@ public partial class AtombankImporter : Business.BllDisposable
                                                 lcRegcodeFilter += StringTable.ReadString(1110951) + EscapeSqlLiteral(tcUserName) + StringTable.ReadString(1104847);
                                         	  break;
 								        	}
-									    }	
+									    }
+										else
+										{
+										    lcRegcodeFilter += StringTable.ReadString(1110951) + EscapeSqlLiteral(tcUserName) + StringTable.ReadString(1104847);
+										}	
 									}
 								}
 							}

@@ -60,6 +60,10 @@ public partial class AtombankImporter : BllDisposable
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    lcBranch = lcBranch + StringTable.ReadString(13158);
+                                }
                             }
 
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
@@ -113,6 +117,10 @@ public partial class AtombankImporter : BllDisposable
                                             lcsubbranch = lcsubbranch + StringTable.ReadString(13158);
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        lcsubbranch = lcsubbranch + StringTable.ReadString(13158);
                                     }
                                 }
                             }

@@ -139,6 +139,11 @@ namespace Bradelin
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        tcSeriestype = tcSeriestype + StringTable.ReadString(13158);
+                                        tcHoinclude = tcHoinclude + StringTable.ReadString(13158);
+                                    }
                                 }
 
                                 if(loLdcommon.gnFamilyfilter  == 1 || loLdcommon.gnSubFamilyfilter  == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
@@ -191,6 +196,10 @@ namespace Bradelin
                                                 tcHofilter = tcHofilter + StringTable.ReadString(13158);
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            tcHofilter = tcHofilter + StringTable.ReadString(13158);
                                         }
                                     }
                                 }

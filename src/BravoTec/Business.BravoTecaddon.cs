@@ -142,6 +142,11 @@ namespace BravoTec
                                                 break;
                                                 }
                                             }
+                                        else
+                                        {
+                                            lcInclude_Branch = lcInclude_Branch + StringTable.ReadString(13158);
+                                            lcInclude_Subbranch = lcInclude_Subbranch + StringTable.ReadString(13158);
+                                        }
 
                                         }
                                     // Only one filter kind is applied, picked in the order of the
@@ -200,6 +205,10 @@ namespace BravoTec
                                                     break;
                                                     }
                                                 }
+                                            else
+                                            {
+                                                lcBranchfilter += StringTable.ReadString(13158);
+                                            }
                                             }
                                         }
                                     }

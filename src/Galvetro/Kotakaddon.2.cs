@@ -145,6 +145,11 @@ namespace Galvetro
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    lcinanglecode += StringTable.ReadString(13158);
+                                    lcAngle += StringTable.ReadString(13158);
+                                }
                             }
 
                             // Identifier filters are built only when at least one filter flag is
@@ -176,6 +181,10 @@ namespace Galvetro
                                     {
                                         if (loLdcommon.gaSubbranchcode[lnIndex + 1].Trim() != string.Empty) lcidentifier += StringTable.ReadString(13149);
                                         else { lcidentifier += StringTable.ReadString(13158); break; }
+                                    }
+                                    else
+                                    {
+                                        lcidentifier += StringTable.ReadString(13158);
                                     }
                                 }
                             }

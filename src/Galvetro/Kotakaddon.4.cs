@@ -93,6 +93,11 @@ System.String tcFilepath, System.DateTime tdTransactiondate,  out System.String 
                                     break;
                                 }//A
                             }
+                            else
+                            {
+                                txnbranchvalues += StringTable.ReadString(13158);
+                                lcStr += StringTable.ReadString(13158);
+                            }
                         }
                         if ((loLdcommon.gnFamilyfilter == 1) || (loLdcommon.gnSubFamilyfilter == 1) || (loLdcommon.gnDealerfilter == 1) || (loLdcommon.gnTeamleaderfilter == 1) || (loLdcommon.gnIntroducerfilter == 1)
                             || (loLdcommon.gnRelationshipfilter == 1) || (loLdcommon.gnCurDealerfilter == 1) || (loLdcommon.gnCrossdealerfilter == 1))
@@ -146,6 +151,10 @@ System.String tcFilepath, System.DateTime tdTransactiondate,  out System.String 
                                         txnsubbranchcodes += StringTable.ReadString(13158);
                                         break;
                                     }//A
+                                }
+                                else
+                                {
+                                    txnsubbranchcodes += StringTable.ReadString(13158);
                                 }
                             }
                         }

@@ -142,6 +142,10 @@ namespace Galvetro
                                                 break;
                                             }
                                         }
+                                        else
+                                        {
+                                            lcHomebranchcode = lcHomebranchcode + " ) ";
+                                        }
                                     }
                                 }
                             }
@@ -396,6 +400,10 @@ namespace Galvetro
                                                 lcHomebranchcode = lcHomebranchcode + " ) ";
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcHomebranchcode = lcHomebranchcode + " ) ";
                                         }
                                     }
                                 }

@@ -96,6 +96,11 @@ namespace InterestJournals {
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcBranchrights = lcBranchrights + StringTable.ReadString(13158);
+                                        lcBranchhocode = lcBranchhocode + StringTable.ReadString(13158);
+                                    }
                                 }
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 ||
                                     loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 ||
@@ -126,6 +131,10 @@ namespace InterestJournals {
                                                 lcFilterrights = lcFilterrights + StringTable.ReadString(13158);
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcFilterrights = lcFilterrights + StringTable.ReadString(13158);
                                         }
                                     }
                                 }

@@ -225,6 +225,10 @@ namespace Ralletix
                                                 break;
                                             }
                                         }
+                                        else
+                                        {
+                                            lcbkoffset2 = lcbkoffset2 + " )";
+                                        }
                                     }
                                 }
                             }

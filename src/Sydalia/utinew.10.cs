@@ -131,6 +131,11 @@ namespace Sydalia
 												break;
 											}
 										}
+										else
+										{
+										    subbranchhowithfirmnumber += StringTable.ReadString(13158);
+										    subbranchhowithtrfirmnum += StringTable.ReadString(13158);
+										}
 									}
 								}
 								else
@@ -199,6 +204,10 @@ namespace Sydalia
 												familyfilterregnandsubbroker += StringTable.ReadString(13158);
 												break;
 											}
+										}
+										else
+										{
+										    familyfilterregnandsubbroker += StringTable.ReadString(13158);
 										}
 									}
 								}

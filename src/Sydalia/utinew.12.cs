@@ -54,6 +54,10 @@ namespace Sydalia
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    lcSubbranchhoQry = lcSubbranchhoQry + StringTable.ReadString(13158);
+                                }
                             }
 
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
@@ -102,6 +106,10 @@ namespace Sydalia
                                             lcSubbranchQry += StringTable.ReadString(13158);
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        lcSubbranchQry += StringTable.ReadString(13158);
                                     }
                                 }
                             }

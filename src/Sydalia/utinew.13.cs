@@ -66,6 +66,10 @@ namespace Sydalia
                                     break;
                                 }
                             }
+                            else
+                            {
+                                lcBranchlist = lcBranchlist + "'')";
+                            }
                         }
 
                         if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
@@ -115,6 +119,10 @@ namespace Sydalia
                                         lcSubbrachlist = lcSubbrachlist + "'')";
                                         break;
                                     }
+                                }
+                                else
+                                {
+                                    lcSubbrachlist = lcSubbrachlist + "'')";
                                 }
                             }
                         }

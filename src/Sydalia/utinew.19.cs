@@ -65,6 +65,10 @@ namespace Sydalia
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        customBranchname = customBranchname + StringTable.ReadString(13158);
+                                    }
                                 }
 
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
@@ -119,6 +123,10 @@ namespace Sydalia
                                                 customBankCode = customBankCode + StringTable.ReadString(13158);
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            customBankCode = customBankCode + StringTable.ReadString(13158);
                                         }
                                     }
                                 }

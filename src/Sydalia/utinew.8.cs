@@ -60,9 +60,8 @@ namespace Sydalia
                             {
                                 br01code = (((br01code + StringTable.ReadString(13116))
                                             + ToSqlLiteral(loLdcommon.gaSubbranchho[lnSno])) + StringTable.ReadString(375));
-                                // A separator or closing text is added only when a further element
-                                // exists. When the last element is reached without a blank one,
-                                // nothing closes the list inside this loop.
+                                // A separator is added when a further element exists; the closing
+                                // text ends the list at the first blank element or the last one.
                                 if (((lnSno + 1)
                                             <= (loLdcommon.gaSubbranchho.Length - 1)))
                                 {
@@ -75,6 +74,10 @@ namespace Sydalia
                                         br01code = (br01code + StringTable.ReadString(13158));
                                         break;
                                     }
+                                }
+                                else
+                                {
+                                    br01code = (br01code + StringTable.ReadString(13158));
                                 }
                                 lnSno = (lnSno + 1);
                             }
@@ -147,6 +150,10 @@ namespace Sydalia
                                             lcSubfilterString = (lcSubfilterString + StringTable.ReadString(13158));
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        lcSubfilterString = (lcSubfilterString + StringTable.ReadString(13158));
                                     }
                                     lnSno = (lnSno + 1);
                                 }

@@ -87,6 +87,10 @@ namespace Sydalia
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcBranchclause += " )";
+                                    }
 
                                 }
                                 // The column is chosen by the first flag set, in this order:
@@ -141,6 +145,10 @@ namespace Sydalia
                                                 lcHoname += " )";
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcHoname += " )";
                                         }
                                     }
                                 }

@@ -101,6 +101,11 @@ namespace Velvoro
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcBranchlink += StringTable.ReadString(13158);
+                                        lcLedbrlink += StringTable.ReadString(13158);
+                                    }
                                 }
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 ||
                                     loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 ||
@@ -149,6 +154,10 @@ namespace Velvoro
                                                 lcFilterlink += StringTable.ReadString(13158);
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcFilterlink += StringTable.ReadString(13158);
                                         }
                                     }
                                 }

@@ -127,6 +127,11 @@ namespace belbenix
                                                 break;
                                             }
                                         }
+                                        else
+                                        {
+                                            lcadviceby += StringTable.ReadString(13158);
+                                            lcaccountingby += StringTable.ReadString(13158);
+                                        }
                                     }
                                     if (loLdcommon.gnFamilyfilter == 1 | loLdcommon.gnSubFamilyfilter == 1 | loLdcommon.gnDealerfilter == 1 | loLdcommon.gnTeamleaderfilter == 1 | loLdcommon.gnIntroducerfilter == 1 | loLdcommon.gnRelationshipfilter == 1 | loLdcommon.gnCurDealerfilter == 1)
                                     {
@@ -174,6 +179,10 @@ namespace belbenix
                                                     lcsubbranchinho += StringTable.ReadString(13158);
                                                     break;
                                                 }
+                                            }
+                                            else
+                                            {
+                                                lcsubbranchinho += StringTable.ReadString(13158);
                                             }
                                         }
                                     }

@@ -98,6 +98,12 @@ namespace belbenix
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcFirmfiltersql1 = lcFirmfiltersql1 + ")";
+                                        lcFirmfiltersql2 = lcFirmfiltersql2 + ")";
+                                        lcFirmfiltersql4 = lcFirmfiltersql4 + ")";
+                                    }
                                 }
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                                 {
@@ -145,6 +151,10 @@ namespace belbenix
                                                 lcFirmfiltersql3 = lcFirmfiltersql3 + ")";
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcFirmfiltersql3 = lcFirmfiltersql3 + ")";
                                         }
                                     }
                                 }

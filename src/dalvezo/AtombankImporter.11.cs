@@ -97,6 +97,11 @@ namespace dalvezo
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcFilter = lcFilter + StringTable.ReadString(13158);
+                                        lcSubfamily = lcSubfamily + StringTable.ReadString(13158);
+                                    }
                                 }
 								
                                 if ((((((((loLdcommon.gnFamilyfilter == 1) || (loLdcommon.gnSubFamilyfilter == 1)) || (loLdcommon.gnDealerfilter == 1)) || (loLdcommon.gnTeamleaderfilter == 1)) || (loLdcommon.gnIntroducerfilter == 1)) || (loLdcommon.gnRelationshipfilter == 1)) || (loLdcommon.gnCurDealerfilter == 1) || (loLdcommon.gnCrossdealerfilter == 1)))
@@ -152,6 +157,10 @@ namespace dalvezo
                                                 lcFilter2 = lcFilter2 + StringTable.ReadString(13158);
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcFilter2 = lcFilter2 + StringTable.ReadString(13158);
                                         }
                                     }
                                     

@@ -122,6 +122,10 @@ namespace dalvezo
                                                 break;
                                             }
                                         }
+                                        else
+                                        {
+                                            corporateScope += "   TBCLEADINFO.tbcleadinfo_sourceuser='" + QuoteSqlValue(tcUserName) + "')";
+                                        }
                                     }
                                 }
                             }

@@ -85,6 +85,10 @@ namespace dalvezo
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    lcBranchcode = lcBranchcode + ")";
+                                }
                             }
 
                             // The first flag found set, in this order, decides which column the
@@ -142,6 +146,10 @@ namespace dalvezo
                                             lcDealerSubBrokercode = lcDealerSubBrokercode + ")";
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        lcDealerSubBrokercode = lcDealerSubBrokercode + ")";
                                     }
                                 }
                             }

@@ -100,9 +100,8 @@ namespace dalvezo
                                 lcSqlfamcur = lcSqlfamcur + " aa.branch_cd = '" + loLdcommon.gaSubbranchho[lnv] + "'";
                                 lcSqlfamcurdir = lcSqlfamcurdir + " aa.sub_broker = '" + loLdcommon.gaSubbranchho[lnv] + "'";
                                 lcSqlfamttydir = lcSqlfamttydir + " aa.sub_broker = '" + loLdcommon.gaSubbranchho[lnv] + "'";
-                                // The last array element gets neither " or " nor " ) ", so the
-                                // closing bracket is written only when a blank entry ends the list
-                                // early.
+                                // The closing bracket is written when a blank entry ends the list
+                                // early or at the last array element.
                                 if ((lnv + 1) <= loLdcommon.gaSubbranchho.Length - 1)
                                 {
                                     if (loLdcommon.gaSubbranchho[lnv + 1].Trim() != string.Empty)
@@ -118,6 +117,12 @@ namespace dalvezo
                                         lcSqlfamttydir = lcSqlfamttydir + " ) ";
                                         break;
                                     }
+                                }
+                                else
+                                {
+                                    lcSqlfamcur = lcSqlfamcur + " ) ";
+                                    lcSqlfamcurdir = lcSqlfamcurdir + " ) ";
+                                    lcSqlfamttydir = lcSqlfamttydir + " ) ";
                                 }
                             }
                             // Only the first flag that is set, in the order of the if/else chain
@@ -182,6 +187,10 @@ namespace dalvezo
                                             lcSqlfamtty = lcSqlfamtty + " ) ";
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        lcSqlfamtty = lcSqlfamtty + " ) ";
                                     }
                                 }
                             }

@@ -91,7 +91,7 @@ namespace dalvezo
                                 // An empty or blank entry after the current one ends the list: it
                                 // is closed with an extra '' value and the loop stops, so later
                                 // entries are ignored. When the array runs out without a blank
-                                // entry, no closing text is added here.
+                                // entry, the last entry closes it the same way.
                                 if (lncondition1 + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                 {
                                     if (loLdcommon.gaSubbranchho[lncondition1 + 1].Trim() != String.Empty)
@@ -107,6 +107,12 @@ namespace dalvezo
                                         lcWHERE_CONDITION3 += " '') ";
                                         break;
                                     }
+                                }
+                                else
+                                {
+                                    lcWHERE_CONDITION1 += " '') ";
+                                    lcWHERE_CONDITION4 += " '') ";
+                                    lcWHERE_CONDITION3 += " '') ";
                                 }
 
                             }
@@ -180,6 +186,10 @@ namespace dalvezo
 
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        lcWHERE_CONDITION2 += " '') ";
                                     }
 
                                 }

@@ -72,6 +72,10 @@ namespace dalvezo
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcBranchsubho += StringTable.ReadString(13158);
+                                    }
                                 }
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 ||loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnCrossdealerfilter == 1)
                                 {
@@ -123,6 +127,10 @@ namespace dalvezo
                                                 lcBranchcode += StringTable.ReadString(13158);
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcBranchcode += StringTable.ReadString(13158);
                                         }
 
                                     }

@@ -408,6 +408,10 @@ namespace evlalia
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    brcode = brcode + StringTable.ReadString(13158);
+                                }
                             }
 
                             // Only one relationship kind is applied, in this priority order:
@@ -460,6 +464,10 @@ namespace evlalia
                                             relfilter = relfilter + StringTable.ReadString(13158);
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        relfilter = relfilter + StringTable.ReadString(13158);
                                     }
                                 }
                             }

@@ -309,6 +309,10 @@ namespace evlalia
                         break;
                     }
                 }
+                else
+                {
+                    lcBranchwhere = lcBranchwhere + StringTable.ReadString(13158);
+                }
             }
 
             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1)
@@ -354,6 +358,10 @@ namespace evlalia
                             lcGroupwhere = lcGroupwhere + StringTable.ReadString(13158);
                             break;
                         }
+                    }
+                    else
+                    {
+                        lcGroupwhere = lcGroupwhere + StringTable.ReadString(13158);
                     }
                 }
             }

@@ -79,6 +79,10 @@ namespace evlalia
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcBranchfilter += ")";
+                                    }
                                 }
 
 
@@ -124,6 +128,10 @@ namespace evlalia
                                                 lcdealerfilter += ")";
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcdealerfilter += ")";
                                         }
                                     }
                                 }

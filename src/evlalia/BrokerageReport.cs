@@ -119,6 +119,10 @@ namespace evlalia
                                             m_str = m_str + StringTable.ReadString(13158);
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        m_str = m_str + StringTable.ReadString(13158);
                                     }                                        
                                 }
 
@@ -172,6 +176,10 @@ namespace evlalia
                                                 n_str = n_str + StringTable.ReadString(13158);
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            n_str = n_str + StringTable.ReadString(13158);
                                         }
                                     }
                                 }
@@ -232,6 +240,10 @@ namespace evlalia
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        loop1str = loop1str + StringTable.ReadString(13158);
+                                    }
                                 }
 
                                 if ((loLdcommon.gnFamilyfilter == 1) || (loLdcommon.gnSubFamilyfilter == 1) || (loLdcommon.gnDealerfilter == 1) || (loLdcommon.gnTeamleaderfilter == 1) || (loLdcommon.gnIntroducerfilter == 1) || (loLdcommon.gnRelationshipfilter == 1) || (loLdcommon.gnCurDealerfilter == 1))
@@ -284,6 +296,10 @@ namespace evlalia
                                                 n_str = n_str + StringTable.ReadString(13158);
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            n_str = n_str + StringTable.ReadString(13158);
                                         }
                                     }
                                 }
@@ -358,6 +374,10 @@ namespace evlalia
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        loop2str = loop2str + StringTable.ReadString(13158);
+                                    }
                                 }
 
                                 if ((loLdcommon.gnFamilyfilter == 1) || (loLdcommon.gnSubFamilyfilter == 1) || (loLdcommon.gnDealerfilter == 1) || (loLdcommon.gnTeamleaderfilter == 1) || (loLdcommon.gnIntroducerfilter == 1) || (loLdcommon.gnRelationshipfilter == 1) || (loLdcommon.gnCurDealerfilter == 1))
@@ -410,6 +430,10 @@ namespace evlalia
                                                 n_str = n_str + StringTable.ReadString(13158);
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            n_str = n_str + StringTable.ReadString(13158);
                                         }
                                     }
                                 }
@@ -476,6 +500,10 @@ namespace evlalia
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        loop3str = loop3str + StringTable.ReadString(13158);
+                                    }
                                 }
 
                                 if ((loLdcommon.gnFamilyfilter == 1) || (loLdcommon.gnSubFamilyfilter == 1) || (loLdcommon.gnDealerfilter == 1) || (loLdcommon.gnTeamleaderfilter == 1) || (loLdcommon.gnIntroducerfilter == 1) || (loLdcommon.gnRelationshipfilter == 1) || (loLdcommon.gnCurDealerfilter == 1))
@@ -528,6 +556,10 @@ namespace evlalia
                                                 n_str = n_str + StringTable.ReadString(13158);
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            n_str = n_str + StringTable.ReadString(13158);
                                         }
                                     }
                                 }

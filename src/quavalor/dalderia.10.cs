@@ -73,6 +73,11 @@ namespace quavalor
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    filterdate_1 = filterdate_1 + StringTable.ReadString(13158);
+                                    filterdate_2 = filterdate_2 + StringTable.ReadString(13158);
+                                }
                             }
 
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1
@@ -141,6 +146,10 @@ namespace quavalor
                                             branchwhere_1 = branchwhere_1 + StringTable.ReadString(13158);
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        branchwhere_1 = branchwhere_1 + StringTable.ReadString(13158);
                                     }
                                 }
                             }

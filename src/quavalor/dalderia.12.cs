@@ -84,6 +84,10 @@ namespace quavalor
 										break;
 									}
 								}
+								else
+								{
+								    lcSubbranchFilter += StringTable.ReadString(13158);
+								}
 							}
 						}
 					} else {

@@ -135,6 +135,10 @@ namespace quavalor
                                                 break;
                                             }
                                         }
+                                        else
+                                        {
+                                            lcSubbranchFilter += ")";
+                                        }
                                     }
 
 

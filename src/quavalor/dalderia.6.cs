@@ -72,6 +72,10 @@ namespace quavalor
                     } 
 
                 }
+                else
+                {
+                    lcSubBranchWhere=lcSubBranchWhere + ")";
+                }
             }
 
                  // This list is used only when at least one hierarchy filter flag is 1. Inside the
@@ -143,6 +147,10 @@ namespace quavalor
                                 lcWhere=lcWhere +")"; break; 
                             }
 
+                        }
+                        else
+                        {
+                            lcWhere=lcWhere +")";
                         } 
                     }
 

@@ -84,6 +84,11 @@ namespace quavalor
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcShowbro = lcShowbro + StringTable.ReadString(13158);
+                                        lcShowbro1 = lcShowbro1 + StringTable.ReadString(13158);
+                                    }
                                 }
                             }
                             else

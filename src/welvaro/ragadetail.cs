@@ -129,6 +129,13 @@ namespace welvaro
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcSubho += " ) ";
+                                        lcSubAGC += " ) ";
+                                        lcSubIGC += " ) ";
+                                        lcSubAGC2 += " ) ";
+                                    }
                                 }
 
                                 if (loLdcommon.gnFamilyfilter == 1 | loLdcommon.gnSubFamilyfilter == 1 | loLdcommon.gnDealerfilter == 1 | loLdcommon.gnTeamleaderfilter == 1 | loLdcommon.gnIntroducerfilter == 1 | loLdcommon.gnRelationshipfilter == 1 | loLdcommon.gnCurDealerfilter == 1)
@@ -179,6 +186,10 @@ namespace welvaro
                                                 lcSubhoFamilyFilter += " ) ";
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcSubhoFamilyFilter += " ) ";
                                         }
                                     }
                                 }
