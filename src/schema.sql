@@ -181,6 +181,21 @@ CREATE TABLE tempnse02 (firmnumber VARCHAR(10), branchcode VARCHAR(20), bcode VA
   assettype VARCHAR(60), cur_prs NUMBER(18,2));
 CREATE TABLE tempbse01 LIKE tempnse02;
 CREATE TABLE tempfo102 LIKE tempnse02;
+-- The branch tree that a sub-HO login's filters read.
+CREATE TABLE tblbranchmaster (branchcode VARCHAR(20), parentbranchcode VARCHAR(20), reportingheadbranchcode VARCHAR(20), branchtype VARCHAR(10));
+
+-- Intermediaries, their sub-branches and activity, their relationships and rebate groups
+-- (dalvezo.AtombankImporter.Outsourcestaticsummarynewformat).
+CREATE TABLE admh (firm_number VARCHAR(10), maint_code NUMBER(12), pro_maint_code NUMBER(12), rebate_model VARCHAR(20), name VARCHAR(60),
+  arn_num VARCHAR(20), firm_maint_code NUMBER(12), super_maint_code NUMBER(12), team_leader VARCHAR(20), introducer VARCHAR(20),
+  sdb_access NUMBER(1), sdb_maint_code VARCHAR(20), del_yn VARCHAR(1), del_eff_dt DATE, super_mode_setup_yn VARCHAR(1));
+CREATE TABLE admsh (firm_number VARCHAR(10), maint_code VARCHAR(20));
+CREATE TABLE pact (firm_number VARCHAR(10), maint_code VARCHAR(20), ft_dt DATE, act_code NUMBER(6));
+CREATE TABLE mccd (firm_number VARCHAR(10), maint_code NUMBER(12), relationship_id NUMBER(12), status_yn VARCHAR(1), eff_dt_from DATE, eff_dt_to DATE);
+CREATE TABLE fitcrh (ir_firm_num VARCHAR(10), ir_maint_code VARCHAR(20), ir_super VARCHAR(1), firm_maint_code NUMBER(12), relationship_id NUMBER(12),
+  rebate_model VARCHAR(20), grp_name VARCHAR(60), firm_arn_num VARCHAR(20), del_yn VARCHAR(1), del_eff_dt DATE, rel_eff_dt_from DATE, rel_eff_dt_to DATE);
+CREATE TABLE fitcrh_super (ir_firm_num VARCHAR(10), firm_maint_code NUMBER(12), relationship_id NUMBER(12), rebate_model VARCHAR(20), grp_name VARCHAR(60),
+  firm_arn_num VARCHAR(20), is_overcome_frm_yn VARCHAR(1), del_yn VARCHAR(1), del_eff_dt DATE, rel_eff_dt_from DATE, rel_eff_dt_to DATE);
 
 -- Electronic funds transfers waiting to be sent (Sydalia.utinew.ExportSCSIBank).
 CREATE TABLE globaleftout (recid NUMBER(12), recv_actnbr VARCHAR(30), recv_proc VARCHAR(20), sndr_chkaba VARCHAR(20), sndr_chkacctno VARCHAR(30),

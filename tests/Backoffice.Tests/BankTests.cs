@@ -52,6 +52,12 @@ namespace Backoffice.Tests
             (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.Chqbouncerequest", "2026-01-01", "2026-12-31", "1", "", "CL9", "", "0", "1", "", "", "-1", "", "", "0");
             Assert.Equal(1, lnCode);
             Assert.Contains("No Matching Record found!!", lcOutput);
+
+            // A branch login sees its own branch's entries, a sub-HO login those of its branches.
+            (lnCode, lcOutput) = Job.RunWith(new[] { ("gcBranchid", "1BR"), ("gcBranchcode", "B9") }, "dalvezo.AtombankImporter.Chqbouncerequest", "2026-01-01", "2026-12-31", "1", "", "CL1", "", "0", "1", "", "", "-1", "", "", "0");
+            Assert.Contains("No Matching Record found!!", lcOutput);
+            (lnCode, lcOutput) = Job.RunWith(new[] { ("gcBranchid", "1BR"), ("gnSubho", "1"), ("gaSubbranchho", "B9,HO") }, "dalvezo.AtombankImporter.Chqbouncerequest", "2026-01-01", "2026-12-31", "1", "", "CL1", "", "0", "1", "", "", "-1", "", "", "0");
+            Assert.Contains("gcErrormessage: Fetched Successfully!!Count-3", lcOutput);
         }
     
         [Fact]

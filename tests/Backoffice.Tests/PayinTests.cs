@@ -47,6 +47,30 @@ namespace Backoffice.Tests
             Assert.DoesNotContain("\tV2\t", lcOutput);
             Assert.Contains("\tV1\t", lcOutput);
             Assert.Contains("\tV3\t", lcOutput);
+
+            // A sub-HO login with the dealer filter takes the rows of its dealer's branches.
+            Job.Sql("UPDATE tempnse02 SET bcode = 'B1'", "DELETE FROM tblbranchmaster", "INSERT INTO tblbranchmaster VALUES ('B1', 'D1', '', 'BR')");
+            (lnCode, lcOutput) = Job.RunWith(new[] { ("gcBranchid", "BR1"), ("gnSubho", "1"), ("gaSubbranchho", "B1"), ("gaSubbranchcode", "D1"), ("gnDealerfilter", "1") },
+                "dalvezo.AtombankImporter.Commodity_Outsourcestaticsummary_newformat", "2026-12-01", "2026-12-31", "1");
+            Assert.Equal(0, lnCode);
+            Assert.Contains("\tV1\t", lcOutput);
+            Assert.DoesNotContain("\tV3\t", lcOutput);
+        }
+
+        [Fact]
+        public void OutsourceSummaryListsTheBranchsIntermediariesWithTheirRelationships()
+        {
+            Job.Sql("DELETE FROM admh", "DELETE FROM admsh", "DELETE FROM mccd", "DELETE FROM fitcrh", "DELETE FROM fitcrh_super",
+                "INSERT INTO admsh VALUES ('1', 'HO')",
+                "INSERT INTO admh (firm_number, maint_code, rebate_model, name, arn_num, firm_maint_code, sdb_access, del_yn, super_mode_setup_yn) VALUES " +
+                "('1', 1000000045, 'R1', 'Asha', 'ARN1', 1000000045, 0, 'n', 'Y'), ('1', 1000000046, 'R2', 'Ravi', 'ARN2', 1000000046, 0, 'n', NULL)",
+                "INSERT INTO mccd VALUES ('1', 1000000045, 1000000002, 'Y', DATE '2026-01-01', DATE '2027-01-01')",
+                "INSERT INTO fitcrh VALUES ('1', 'HO', 'N', 77, 3, 'R3', 'Group', 'ARN3', 'n', NULL, DATE '2026-12-10', DATE '2026-12-20')",
+                "INSERT INTO fitcrh_super VALUES ('1', 1000000045, 5, 'R5', 'Super', 'ARN5', 'N', 'n', NULL, DATE '2026-11-01', DATE '2026-12-05')");
+            var (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.Outsourcestaticsummarynewformat", "2026-12-01", "2026-12-31", "1");
+            Assert.Equal(0, lnCode);
+            Assert.Equal("MAINT_CODE\tRELATIONSHIP_ID\tREBATE_MODEL\tFIRM_MAINT_CODE\tNAME\tARN_NUM\n1000000045\t1000000002\tR1\t1000000045\tAsha\tARN1\n" +
+                "77\t3\tR3\t77\tGroup\tARN3\n1000000045\t5\tR5\t1000000045\tSuper\tARN5\n1000000046\t4\tR2\t1000000046\tRavi\tARN2\ngcErrormessage: Count: 4\n", lcOutput);
         }
 
         [Fact]

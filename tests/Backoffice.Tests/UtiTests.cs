@@ -49,6 +49,15 @@ namespace Backoffice.Tests
         }
 
         [Fact]
+        public void TwoOrThreeInOneDetailsTakeTheFirstPackagesQuantity()
+        {
+            Waves();
+            var (lnCode, lcOutput) = Job.Run("Sydalia.utinew.get2or3inonedetails", "");
+            Assert.Equal(0, lnCode);
+            Assert.StartsWith("Type\tQtyShipC\tQtyShipD\tQtyShipE\tQtyShipI\tQtyShipJ\tQtyShipK\tQtyShipL\nRAB-C\t36\t36\t36\t36\t36\t36\t36\n", lcOutput);
+        }
+
+        [Fact]
         public void WmsBankDetailsTakeTheFirstPackagesQuantity()
         {
             Waves();
