@@ -36,7 +36,6 @@ namespace Sydalia
                 }
                 else
                 {
-                    //080726 - 20879 bitness bug fix
                     if (Environment.Is64BitOperatingSystem)
                     {
                         bool lilob64 = Environment.Is64BitProcess;

@@ -20,7 +20,7 @@ namespace dalvezo
 
 
         /// <summary>
-        /// 100586 9March2022 Method to get Remissier order passon data
+        /// Method to get Remissier order passon data
         /// </summary>
         /// <param name="loLdcommon"></param>
         /// <returns></returns>
@@ -31,7 +31,6 @@ namespace dalvezo
             string lccommand = null;
             try
             {
-                //120565 29Mar2022 Start
                 if (loLdcommon.gcConn.State != ConnectionState.Open) { loLdcommon.gcErrormessage = "MSG1596"; return null;}
                 // A 32-bit process on a 64-bit OS is refused with MSG2045, and the connection is
                 // closed before returning null.
@@ -42,7 +41,6 @@ namespace dalvezo
                         loLdcommon.gcErrormessage = "MSG2045"; if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); } return null;
                     }
                 }
-                //120565 29Mar2022 End
                 //
                 DataTable tblRoanalysis;
                 string lccondition = string.Empty;
@@ -51,7 +49,6 @@ namespace dalvezo
                 // order from where their placeholders appear in the SQL. Without it, Oracle would
                 // bind the values by position.
                 OracleCommand loCmdselect = new OracleCommand { BindByName = true };
-                //100671 12Aug2022 Start added to check subho
                 if (loLdcommon.gcBranchid.Substring(0, 1) == "1")
                 {
                     // Branch 100000 gets no branch or dealer condition, so it sees every row of
@@ -213,7 +210,6 @@ namespace dalvezo
             // the next call. The finally block also assumes moDataadapter is not null on entry.
             try
             {
-                //120565 29Mar2022 Start
                 if (loLdcommon.gcConn.State != ConnectionState.Open) { loLdcommon.gcErrormessage = "MSG1596"; return; }
 
                 if (System.Environment.Is64BitOperatingSystem)
@@ -223,7 +219,6 @@ namespace dalvezo
                         loLdcommon.gcErrormessage = "MSG2045"; if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); } return;
                     }
                 }
-                //120565 29Mar2022 End
 
                 StreamWriter objStreamWriter = null;
                 //Error Messgae
@@ -351,8 +346,8 @@ namespace dalvezo
             {
                 // This runs on every exit, including the early returns, so the shared connection
                 // is always consumed by this method.
-                if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose(); loLdcommon.moDataadapter=null;//120953 27Mar2023  Added
-                loLdcommon.gcConn.Dispose(); loLdcommon.gcConn=null; //120953 27Mar2023  Added
+                if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose(); loLdcommon.moDataadapter=null;
+                loLdcommon.gcConn.Dispose(); loLdcommon.gcConn=null;
 
             }
         }//Method Ends
