@@ -184,16 +184,16 @@ namespace Bradelin
             }
             catch (Exception ex)
             {
-                int lnBeforeivalue = 0;
+                int lnLineNumber = 0;
 
                 if (Regex.IsMatch(ex.StackTrace, @"[0-9]:"))
                 {
                     if ((Regex.Match(ex.StackTrace, @"[0-9]:").Index) > 0)
                     {
-                        lnBeforeivalue = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":", 0) + 6));
+                        lnLineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":", 0) + 6));
                     }
                 }
-                loLdcommon.gcErrormessage = "Error Message : " + ex.Message + Environment.NewLine + "Procedure Name : " + MethodBase.GetCurrentMethod().Name + " (" + lnBeforeivalue.ToString();
+                loLdcommon.gcErrormessage = "Error Message : " + ex.Message + Environment.NewLine + "Procedure Name : " + MethodBase.GetCurrentMethod().Name + " (" + lnLineNumber.ToString();
                 loLdcommon.WriteToErrorLog(StringTable.ReadString(2145809), ex.StackTrace, loLdcommon.gcErrormessage, tcFirmnumber, StringTable.ReadString(5646), queryString);
             }
         }
@@ -309,16 +309,16 @@ namespace Bradelin
             }
             catch (Exception ex)
             {
-                int lnBeforeivalue = 0;
+                int lnLineNumber = 0;
 
                 if (Regex.IsMatch(ex.StackTrace, @"[0-9]:"))
                 {
                     if ((Regex.Match(ex.StackTrace, @"[0-9]:").Index) > 0)
                     {
-                        lnBeforeivalue = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":", 0) + 6));
+                        lnLineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":", 0) + 6));
                     }
                 }
-                loLdcommon.gcErrormessage = "Error Message : " + ex.Message + Environment.NewLine + "Procedure Name : " + MethodBase.GetCurrentMethod().Name + " (" + lnBeforeivalue.ToString();
+                loLdcommon.gcErrormessage = "Error Message : " + ex.Message + Environment.NewLine + "Procedure Name : " + MethodBase.GetCurrentMethod().Name + " (" + lnLineNumber.ToString();
                 loLdcommon.WriteToErrorLog(StringTable.ReadString(2146827), ex.StackTrace, loLdcommon.gcErrormessage, tcFirmnumber, StringTable.ReadString(5646), queryString);
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open)

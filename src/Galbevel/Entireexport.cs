@@ -311,12 +311,12 @@ namespace Galbevel
                 // The query defines the schema of tblFilename. It must return FILENAME and
                 // FILEFLAG columns, or the row added next will throw.
                 int lnRowcnt = loLdcommon.moDataadapter.Fill(tblFilename);
-                DataRow g = tblFilename.NewRow();
-                g["FILENAME"] = name;
+                DataRow loFilerow = tblFilename.NewRow();
+                loFilerow["FILENAME"] = name;
                 // A FILEFLAG of 0 marks the new file. It is appended after any rows the query
                 // already returned.
-                g["FILEFLAG"] = 0 ;
-                tblFilename.Rows.Add(g);
+                loFilerow["FILEFLAG"] = 0 ;
+                tblFilename.Rows.Add(loFilerow);
 
                 // StreamWriter overwrites any existing file with the same name.
                 file = new StreamWriter(name);//For writing

@@ -330,15 +330,15 @@ namespace Peltevia
             }
             catch (System.Exception moError)
             {
-                int lnNumeral = 0;
+                int lnLineNumber = 0;
                 if (Regex.IsMatch(moError.StackTrace, @"Row:\s+(\d+)"))
                 {
                     if (Regex.Match(moError.StackTrace, @"Row:\s+(\d+)").Index > 0)
                     {
-                        lnNumeral = Convert.ToInt32(moError.StackTrace.Substring(moError.StackTrace.IndexOf("Row:", 0) + 6));
+                        lnLineNumber = Convert.ToInt32(moError.StackTrace.Substring(moError.StackTrace.IndexOf("Row:", 0) + 6));
                     }
                 }
-                loLdcommon.gcErrormessage = @" Error : " + moError.Message + StringTable.ReadString(12149) + MethodBase.GetCurrentMethod().Name + @" on Row : " + lnNumeral.ToString();
+                loLdcommon.gcErrormessage = @" Error : " + moError.Message + StringTable.ReadString(12149) + MethodBase.GetCurrentMethod().Name + @" on Row : " + lnLineNumber.ToString();
                 if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();

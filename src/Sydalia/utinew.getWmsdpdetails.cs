@@ -72,12 +72,12 @@ namespace Sydalia
             }
             catch (System.Exception ex)
             {
-                string lcMethod = string.Empty;
+                string lcLineNumber = string.Empty;
                 if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, @"(.+?)(\.Designer\.cs|\.vb|\.frm|\.cs):(line (\d+)|ln (\d+))"))
                     if ((System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @"(.+?)(\.Designer\.cs|\.vb|\.frm|\.cs):(line (\d+)|ln (\d+))").Index) > 0)
-                        lcMethod = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
+                        lcLineNumber = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
 
-                loLdcommon.gcErrormessage = RolUtilities.GetErrorMessage() + ex.Message + System.Environment.NewLine + RolUtilities.GetErrorMessage() + System.Reflection.MethodBase.GetCurrentMethod().Name + " / " + lcMethod;
+                loLdcommon.gcErrormessage = RolUtilities.GetErrorMessage() + ex.Message + System.Environment.NewLine + RolUtilities.GetErrorMessage() + System.Reflection.MethodBase.GetCurrentMethod().Name + " / " + lcLineNumber;
                 loLdcommon.WriteToErrorLog(RolUtilities.GetErrorMessage(), ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, RolUtilities.GetDataAccessErrorModule(), lcSqlcmd);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
@@ -154,12 +154,12 @@ namespace Sydalia
             }
             catch (System.Exception ex)
             {
-                string lcMethod = string.Empty;
+                string lcLineNumber = string.Empty;
                 if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, @"(.+?)(\.Designer\.cs|\.vb|\.frm|\.cs):(line (\d+)|ln (\d+))"))
                     if ((System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @"(.+?)(\.Designer\.cs|\.vb|\.frm|\.cs):(line (\d+)|ln (\d+))").Index) > 0)
-                        lcMethod = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
+                        lcLineNumber = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
 
-                loLdcommon.gcErrormessage = RolUtilities.GetErrorMessage() + ex.Message + System.Environment.NewLine + RolUtilities.GetErrorMessage() + System.Reflection.MethodBase.GetCurrentMethod().Name + " / " + lcMethod;
+                loLdcommon.gcErrormessage = RolUtilities.GetErrorMessage() + ex.Message + System.Environment.NewLine + RolUtilities.GetErrorMessage() + System.Reflection.MethodBase.GetCurrentMethod().Name + " / " + lcLineNumber;
                 loLdcommon.WriteToErrorLog(RolUtilities.GetErrorMessage(), ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, RolUtilities.GetDataAccessErrorModule(), lcSqlcmd);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
@@ -260,12 +260,12 @@ namespace Sydalia
             }
             catch (System.Exception ex)
             {
-                string lcMethod = string.Empty;
+                string lcLineNumber = string.Empty;
                 if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, @"(.+?)(\.Designer\.cs|\.vb|\.frm|\.cs):(line (\d+)|ln (\d+))"))
                     if ((System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @"(.+?)(\.Designer\.cs|\.vb|\.frm|\.cs):(line (\d+)|ln (\d+))").Index) > 0)
-                        lcMethod = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
+                        lcLineNumber = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
 
-                loLdcommon.gcErrormessage = RolUtilities.GetErrorMessage() + ex.Message + System.Environment.NewLine + RolUtilities.GetErrorMessage() + System.Reflection.MethodBase.GetCurrentMethod().Name + " / " + lcMethod;
+                loLdcommon.gcErrormessage = RolUtilities.GetErrorMessage() + ex.Message + System.Environment.NewLine + RolUtilities.GetErrorMessage() + System.Reflection.MethodBase.GetCurrentMethod().Name + " / " + lcLineNumber;
                 loLdcommon.WriteToErrorLog(RolUtilities.GetErrorMessage(), ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, RolUtilities.GetDataAccessErrorModule(), lcSqlcmd);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {

@@ -264,7 +264,7 @@ namespace dalvezo
             }
             catch (Exception ex)
             {
-                int lnStackcount = 0;
+                int lnLineNumber = 0;
                 // The line number is read only when the pattern matches after the start of the
                 // stack trace; otherwise 0 is reported.
                 if (Regex.IsMatch(ex.StackTrace, "4b55bc02f6733b31b238acf13ad47d8d"))
@@ -273,10 +273,10 @@ namespace dalvezo
                     {
                         // This reads the digits that directly follow "line "; if there are none,
                         // 0 is reported.
-                        int.TryParse(Regex.Match(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5), @"^\d+").Value, out lnStackcount);
+                        int.TryParse(Regex.Match(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5), @"^\d+").Value, out lnLineNumber);
                     }
                 }
-                loLdcommon.gcErrormessage = "Error in module: " + ex.Message + System.Environment.NewLine + "at " + MethodBase.GetCurrentMethod().Name + " method at line no : " + lnStackcount;
+                loLdcommon.gcErrormessage = "Error in module: " + ex.Message + System.Environment.NewLine + "at " + MethodBase.GetCurrentMethod().Name + " method at line no : " + lnLineNumber;
                 // The failing SQL text, when there is one, is written with the firm and user so
                 // the log entry can be traced back.
                 loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, lcSquery);

@@ -190,17 +190,17 @@ namespace dalvezo
 			}
 			catch (Exception ex)
 			{
-				int lcErrorConv = 0;
+				int lnLineNumber = 0;
 				if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, StringTable.ReadString(12078)))
 				{
 					if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, StringTable.ReadString(12078)).Index > 0)
 					{
 						// The number is parsed from six characters past the matched marker to the
 						// end of the stack trace; a non-numeric tail leaves it at zero.
-						int.TryParse(ex.StackTrace.Substring(ex.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6), out lcErrorConv);
+						int.TryParse(ex.StackTrace.Substring(ex.StackTrace.IndexOf(StringTable.ReadString(12089), 0) + 6), out lnLineNumber);
 					}
 				}
-				loLdcommon.gcErrormessage = StringTable.ReadString(12102) + ex.Message + Environment.NewLine + StringTable.ReadString(12466) + System.Reflection.MethodBase.GetCurrentMethod().Name + StringTable.ReadString(12170) + lcErrorConv;
+				loLdcommon.gcErrormessage = StringTable.ReadString(12102) + ex.Message + Environment.NewLine + StringTable.ReadString(12466) + System.Reflection.MethodBase.GetCurrentMethod().Name + StringTable.ReadString(12170) + lnLineNumber;
 				if (loLdcommon.gcConn.State == ConnectionState.Open)
 				{
 					loLdcommon.gcConn.Close();

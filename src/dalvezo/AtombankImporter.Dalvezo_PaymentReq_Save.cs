@@ -353,7 +353,7 @@ public partial class AtombankImporter : Business.BllDisposable
                             // "Get_NextID".
                             lcSqlStatement = "SELECT Get_NextID('PAYMENTREQUESTID', 1) AS Get_NextID FROM dual";
                             loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlStatement, loLdcommon.gcConn);
-                            int Z = loLdcommon.moDataadapter.Fill(l_DT);
+                            loLdcommon.moDataadapter.Fill(l_DT);
                             lna_RECORDID.Add(Convert.ToInt32(l_DT.Rows[0]["Get_NextID"]));
                             if (l_DT != null)
                                 l_DT.Dispose();

@@ -212,7 +212,7 @@ strsql = strsql + " UNION ALL SELECT FIRM_MAINT_CODE MAINT_CODE,RELATIONSHIP_ID,
                 loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
 				// The table name CRMDATA is set after Fill, so it is present on the copy that is
 				// returned.
-				int iii = loLdcommon.moDataadapter.Fill(loTable);
+				loLdcommon.moDataadapter.Fill(loTable);
 				loTable.TableName = "CRMDATA";
 				loLdcommon.gcErrormessage = "Count: " + loTable.Rows.Count;
 				

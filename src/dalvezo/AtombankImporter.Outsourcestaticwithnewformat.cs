@@ -492,17 +492,17 @@ namespace dalvezo
 
             catch (Exception ex)
             {
-                int RowCount = 0;
-                // RowCount stays 0 unless the stack trace ends in a "\name.cs:line N" frame, which
+                int lnLineNumber = 0;
+                // lnLineNumber stays 0 unless the stack trace ends in a "\name.cs:line N" frame, which
                 // requires line information to be available.
                 if (Regex.IsMatch(ex.StackTrace, @"\\\w+\.cs:line (\d+)$"))
                 {
                     if (Regex.Match(ex.StackTrace, @"\\\w+\.cs:line (\d+)$").Index > 0)
                     {
-                        RowCount = Convert.ToInt32(Regex.Match(ex.StackTrace, @"\\\w+\.cs:line (\d+)$").Groups[1].Value);
+                        lnLineNumber = Convert.ToInt32(Regex.Match(ex.StackTrace, @"\\\w+\.cs:line (\d+)$").Groups[1].Value);
                     }
                 }
-                loLdcommon.gcErrormessage = "Error:" + ex.Message + Environment.NewLine + "Method Name :" + System.Reflection.MethodBase.GetCurrentMethod().Name + " Line No:" + RowCount.ToString();
+                loLdcommon.gcErrormessage = "Error:" + ex.Message + Environment.NewLine + "Method Name :" + System.Reflection.MethodBase.GetCurrentMethod().Name + " Line No:" + lnLineNumber.ToString();
                 // The SQL text built so far is logged with the error. lcSql can be partial or
                 // empty, depending on where the exception was thrown.
                 loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, lcSql);

@@ -61,18 +61,18 @@ namespace quavalor
                     {
                         if (loLdcommon.gnSubho == 1)
                         {
-                            int puppy = 0;
+                            int lnIndex = 0;
                             if (loLdcommon.gaSubbranchho.Length <= 75 | loLdcommon.gnIndividuallogin == 1)
                             {
                                 lcShowbro = StringTable.ReadString(13103);
                                 lcShowbro1 = StringTable.ReadString(13103);
-                                for (puppy = 0; puppy <= loLdcommon.gaSubbranchho.Length - 1; puppy++)
+                                for (lnIndex = 0; lnIndex <= loLdcommon.gaSubbranchho.Length - 1; lnIndex++)
                                 {
-                                    lcShowbro = lcShowbro + StringTable.ReadString(364370) + EscapeSqlValue(loLdcommon.gaSubbranchho[puppy]) + StringTable.ReadString(375);
-                                    lcShowbro1 = lcShowbro1 + StringTable.ReadString(364401) + EscapeSqlValue(loLdcommon.gaSubbranchho[puppy]) + StringTable.ReadString(375);
-                                    if (puppy + 1 <= loLdcommon.gaSubbranchho.Length - 1)
+                                    lcShowbro = lcShowbro + StringTable.ReadString(364370) + EscapeSqlValue(loLdcommon.gaSubbranchho[lnIndex]) + StringTable.ReadString(375);
+                                    lcShowbro1 = lcShowbro1 + StringTable.ReadString(364401) + EscapeSqlValue(loLdcommon.gaSubbranchho[lnIndex]) + StringTable.ReadString(375);
+                                    if (lnIndex + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
-                                        if (loLdcommon.gaSubbranchho[puppy + 1].Trim() != string.Empty)
+                                        if (loLdcommon.gaSubbranchho[lnIndex + 1].Trim() != string.Empty)
                                         {
                                             lcShowbro = lcShowbro + StringTable.ReadString(13149);
                                             lcShowbro1 = lcShowbro1 + StringTable.ReadString(13149);

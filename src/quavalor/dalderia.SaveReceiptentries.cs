@@ -256,18 +256,18 @@ namespace quavalor
             }
             catch (Exception ex)
             {
-                int EventID = 0;
-                // EventID stays 0 unless the pattern is found past the start of the stack trace.
+                int lnLineNumber = 0;
+                // lnLineNumber stays 0 unless the pattern is found past the start of the stack trace.
                 // Then the text from six characters after the marker onward is converted to the
                 // number.
                 if (Regex.IsMatch(ex.StackTrace, Resources.StringTable.ReadString(12078)))
                 {
                     if (Regex.Match(ex.StackTrace, Resources.StringTable.ReadString(12078)).Index > 0)
                     {
-                        int.TryParse(Regex.Match(ex.StackTrace.Substring(ex.StackTrace.IndexOf(Resources.StringTable.ReadString(12089), 0) + 6), @"^\d+").Value, out EventID);
+                        int.TryParse(Regex.Match(ex.StackTrace.Substring(ex.StackTrace.IndexOf(Resources.StringTable.ReadString(12089), 0) + 6), @"^\d+").Value, out lnLineNumber);
                     }
                 }
-                loLdcommon.gcErrormessage = Resources.StringTable.ReadString(12102) + ex.Message + Environment.NewLine + Resources.StringTable.ReadString(12466) + MethodBase.GetCurrentMethod().Name + Resources.StringTable.ReadString(12170) + EventID.ToString();
+                loLdcommon.gcErrormessage = Resources.StringTable.ReadString(12102) + ex.Message + Environment.NewLine + Resources.StringTable.ReadString(12466) + MethodBase.GetCurrentMethod().Name + Resources.StringTable.ReadString(12170) + lnLineNumber.ToString();
                 // lcSqlStmt still holds the statement being built or run when the error occurred,
                 // so the log shows which step failed.
                 loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, lcSqlStmt);
@@ -345,15 +345,15 @@ namespace quavalor
             }
             catch (Exception ex)
             {
-                int EventID = 0;
+                int lnLineNumber = 0;
                 if (Regex.IsMatch(ex.StackTrace, Resources.StringTable.ReadString(12078)))
                 {
                     if (Regex.Match(ex.StackTrace, Resources.StringTable.ReadString(12078)).Index > 0)
                     {
-                        int.TryParse(Regex.Match(ex.StackTrace.Substring(ex.StackTrace.IndexOf(Resources.StringTable.ReadString(12089), 0) + 6), @"^\d+").Value, out EventID);
+                        int.TryParse(Regex.Match(ex.StackTrace.Substring(ex.StackTrace.IndexOf(Resources.StringTable.ReadString(12089), 0) + 6), @"^\d+").Value, out lnLineNumber);
                     }
                 }
-                tcldcommon.gcErrormessage = Resources.StringTable.ReadString(12102) + ex.Message + Environment.NewLine + Resources.StringTable.ReadString(12466) + MethodBase.GetCurrentMethod().Name + Resources.StringTable.ReadString(12170) + EventID.ToString();
+                tcldcommon.gcErrormessage = Resources.StringTable.ReadString(12102) + ex.Message + Environment.NewLine + Resources.StringTable.ReadString(12466) + MethodBase.GetCurrentMethod().Name + Resources.StringTable.ReadString(12170) + lnLineNumber.ToString();
 
                 // An error here closes the caller's shared connection, so the caller cannot go on
                 // using it.

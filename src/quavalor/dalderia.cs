@@ -320,16 +320,16 @@ namespace quavalor
             {
                 // The line number stays 0 unless the stack trace contains "Line " followed by
                 // digits at a position after its start.
-                int lcLineNumber = 0;
+                int lnLineNumber = 0;
                 if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, @"Line [0-9]+") == true)
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @"Line [0-9]+").Index > 0)
                     {
-                        lcLineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("Line ", 0) + 6));
+                        lnLineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("Line ", 0) + 6));
                     }
                 }
                 // The status text names this method and the parsed line number.
-                loLdcommon.gcErrormessage = "Function Failed!" + ex.Message + Environment.NewLine + " Error at Function " + System.Reflection.MethodBase.GetCurrentMethod().Name + " - " + "Line No: " + lcLineNumber.ToString();
+                loLdcommon.gcErrormessage = "Function Failed!" + ex.Message + Environment.NewLine + " Error at Function " + System.Reflection.MethodBase.GetCurrentMethod().Name + " - " + "Line No: " + lnLineNumber.ToString();
                 // The assembled SQL text is logged together with the firm and user, so the log
                 // shows the exact query that failed. The text is empty if the failure came before
                 // assembly began.

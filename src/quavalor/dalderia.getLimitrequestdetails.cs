@@ -565,16 +565,16 @@ namespace quavalor
 
             catch (System.Exception loExc)
             {
-                int gDynamicReportId = 0;
+                int lnLineNumber = 0;
                 if (Regex.IsMatch(loExc.StackTrace, @":line [0-9]*$"))
                 {
                     if (Regex.Match(loExc.StackTrace, @":line [0-9]*$").Index > 0)
                     {
-                        int.TryParse(Regex.Match(loExc.StackTrace, @":line [0-9]*$").Value.Substring(6), out gDynamicReportId);
+                        int.TryParse(Regex.Match(loExc.StackTrace, @":line [0-9]*$").Value.Substring(6), out lnLineNumber);
                     }
                 }
 
-                loLdcommon.gcErrormessage = "Error loadmastersetup   : " + loExc.Message + Environment.NewLine + "SQL Query = " + MethodBase.GetCurrentMethod().Name + "Line No :: " + gDynamicReportId.ToString();
+                loLdcommon.gcErrormessage = "Error loadmastersetup   : " + loExc.Message + Environment.NewLine + "SQL Query = " + MethodBase.GetCurrentMethod().Name + "Line No :: " + lnLineNumber.ToString();
                 loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, loExc.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, lcStrsql);
 
                 if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
