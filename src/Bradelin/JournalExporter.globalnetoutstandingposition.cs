@@ -438,30 +438,30 @@ namespace Bradelin
 
                     if (Math.Abs(tnAngleselection) == 32)
                     {
-                        if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052344)]) == (double)0)
+                        if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052344)]) == 0)
                         {
                             loDt9.Rows[lnRecno][StringTable.ReadString(2052310)] = Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(421309)]) - Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(421328)]);
                             loDt9.Rows[lnRecno][StringTable.ReadString(2052344)] = Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052264)]) - Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052287)]);
                         }
                     }
 
-                    if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052264)]) > (double)0)
+                    if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052264)]) > 0)
                     {
-                        if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(421309)]) > (double)0)
+                        if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(421309)]) > 0)
                         {
                             loDt9.Rows[lnRecno][StringTable.ReadString(421347)] = Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052264)]) / Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(421309)]);
                         }
                     }
 
-                    if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052287)]) > (double)0)
+                    if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052287)]) > 0)
                     {
-                        if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(421328)]) > (double)0)
+                        if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(421328)]) > 0)
                         {
                             loDt9.Rows[lnRecno][StringTable.ReadString(421366)] = Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052287)]) / Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(421328)]);
                         }
                     }
 
-                    if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]) != (double)0)
+                    if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]) != 0)
                     {
                         loDt9.Rows[lnRecno][StringTable.ReadString(2052325)] = Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052344)]) / Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]);
                     }
@@ -469,7 +469,7 @@ namespace Bradelin
                     int lnIndex = 0;
                     if (Math.Abs(tnAngleselection) == 32)
                     {
-                        if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052195)]) != (double)0)
+                        if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052195)]) != 0)
                         {
                             lnIndex = 1;
                         }
@@ -484,7 +484,7 @@ namespace Bradelin
                         loClosingrow = loDt10.Rows.Find(new object[] { loDt9.Rows[lnRecno][StringTable.ReadString(735649)] });
                     }
 
-                    if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052399)]) == (double)0)
+                    if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052399)]) == 0)
                     {
                         if (loClosingrow != null)
                         {
@@ -494,7 +494,7 @@ namespace Bradelin
                         {
                             if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052399)]) == 0)
                             {
-                                if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]) < (double)0)
+                                if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]) < 0)
                                 {
                                     loDt9.Rows[lnRecno][StringTable.ReadString(2052363)] = Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(421347)]) != 0 ? loDt9.Rows[lnRecno][StringTable.ReadString(421347)] : loDt9.Rows[lnRecno][StringTable.ReadString(421366)];
                                 }
@@ -506,18 +506,18 @@ namespace Bradelin
                         }
                     }
 
-                    if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052363)]) > (double)0)
+                    if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052363)]) > 0)
                     {
                         loDt9.Rows[lnRecno][StringTable.ReadString(2052378)] = Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052363)]) * Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]);
                     }
 
-                    if ((Math.Abs(tnAngleselection) != 11) || ((Math.Abs(tnAngleselection) == 11) && (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052195)]) == (double)0)))
+                    if ((Math.Abs(tnAngleselection) != 11) || ((Math.Abs(tnAngleselection) == 11) && (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052195)]) == 0)))
                     {
-                        if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]) < (double)0)
+                        if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]) < 0)
                         {
                             loDt9.Rows[lnRecno][StringTable.ReadString(2052399)] = Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052378)]) - Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052344)]);
                         }
-                        else if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]) > (double)0)
+                        else if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]) > 0)
                         {
                             loDt9.Rows[lnRecno][StringTable.ReadString(2052399)] = Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052378)]) - Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052344)]);
                         }
@@ -526,7 +526,7 @@ namespace Bradelin
                             loDt9.Rows[lnRecno][StringTable.ReadString(2052399)] = Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052344)]) * -1;
                         }
                     }
-                    else if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]) < (double)0)
+                    else if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]) < 0)
                     {
                         if (loDt9.Rows[lnRecno][StringTable.ReadString(2052220)].ToString() == StringTable.ReadString(2052416) && Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052363)]) > Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052195)]))
                         {
@@ -545,7 +545,7 @@ namespace Bradelin
                             loDt9.Rows[lnRecno][StringTable.ReadString(2052399)] = Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052344)]) * -1;
                         }
                     }
-                    else if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]) > (double)0)
+                    else if (Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052310)]) > 0)
                     {
                         if (loDt9.Rows[lnRecno][StringTable.ReadString(2052220)].ToString() == StringTable.ReadString(2052416) && Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052363)]) > Convert.ToDouble(loDt9.Rows[lnRecno][StringTable.ReadString(2052195)]))
                         {

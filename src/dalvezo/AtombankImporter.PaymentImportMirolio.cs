@@ -274,7 +274,7 @@ namespace dalvezo
                 oraCmd?.Parameters?.Clear();
                 if (oraCmd != null)
                 {
-                    ((IDisposable)oraCmd).Dispose();
+                    oraCmd.Dispose();
                 }
 
                 tcsql = null;
@@ -315,7 +315,7 @@ namespace dalvezo
                 {
                     reader.Close();
                 }
-                ((IDisposable)reader)?.Dispose();
+                reader?.Dispose();
 
                 loLdcommon.gcErrormessage = "Error: " + loerr.Message + Environment.NewLine + "FunctionName:" +  MethodBase.GetCurrentMethod().Name + ":Line No:" + lnErrorLine.ToString();
                 // Logged under the PAYMENTIMPORT tag, with the firm and user, before the
@@ -337,7 +337,7 @@ namespace dalvezo
                 // this method again.
                 loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
-                ((IDisposable)loLdcommon.gcConn)?.Dispose();
+                loLdcommon.gcConn?.Dispose();
                 loLdcommon.gcConn = null;
             }
 

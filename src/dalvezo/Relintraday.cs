@@ -53,10 +53,10 @@ namespace dalvezo
                 {
                     // The switch is on the constant 1, so it always takes case 1. Its only effect
                     // is to set the numbered error message.
-                    switch ((int)1)
+                    switch (1)
                     {
                         // 1.Connection cannot be established to the database
-                        case (int)1:
+                        case 1:
                             {
                                 loLdcommon.gcErrormessage = "Connection cannot be established to the database: 1";
                                 break;
@@ -201,10 +201,10 @@ namespace dalvezo
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
                 {
                     // The switch is on the constant 1, so it always takes case 1.
-                    switch ((int)1)
+                    switch (1)
                     {
                         // 1.Connection cannot be established to the database
-                        case (int)1:
+                        case 1:
                             {
                                 loLdcommon.gcErrormessage = "Connection cannot be established to the database: 1";
                                 break;
@@ -221,9 +221,9 @@ namespace dalvezo
                     // always continues to the query.
                     if (Environment.Is64BitProcess == false)
                     {
-                        switch ((int)1)
+                        switch (1)
                         {
-                            case (int)1:
+                            case 1:
                                 {
                                     loLdcommon.gcErrormessage = "Unable to load one or more of the requested types. Retrieve the LoaderExceptions property for more information: 205";
                                     // Checks the connection state and close the connection
@@ -387,10 +387,10 @@ namespace dalvezo
                 //Connection to be open
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
                 {
-                    switch ((int)1)
+                    switch (1)
                     {
                         // 1.Connection cannot be established to the database
-                        case (int)1:
+                        case 1:
                             {
                                 loLdcommon.gcErrormessage = "Connection cannot be established to the database: 1";
                                 break;
@@ -403,10 +403,10 @@ namespace dalvezo
                 {
                     if (System.Environment.Is64BitProcess == false)
                     {
-                        switch ((int)1)
+                        switch (1)
                         {
                             // 205.DTL loader error 
-                            case (int)1:
+                            case 1:
                                 {
                                     loLdcommon.gcErrormessage = "Unable to load one or more of the requested types. Retrieve the LoaderExceptions property for more information: 205";
                                     // Checks the connection state and close the connection
@@ -898,10 +898,10 @@ namespace dalvezo
                 // Checks the connection state of the Oracle database
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
                 {
-                    switch ((int)1)
+                    switch (1)
                     {
                         // 1.Connection cannot be established to the database
-                        case (int)1:
+                        case 1:
                             {
                                 loLdcommon.gcErrormessage = "Connection cannot be established to the database: 1";
                                 break;
@@ -916,11 +916,11 @@ namespace dalvezo
                 {
                     if (System.Environment.Is64BitProcess == false)
                     {
-                        switch ((int)1)
+                        switch (1)
                         {
 
                             // 205.DTL loader error 
-                            case (int)1:
+                            case 1:
                                 {
                                     loLdcommon.gcErrormessage = "Unable to load one or more of the requested types. Retrieve the LoaderExceptions property for more information: 205";
                                     // Checks the connection state and close the connection

@@ -148,9 +148,9 @@ namespace evlalia
 								}
 						finally
 						{
-								 if (loLdcommon.moDataadapter != null) ((IDisposable)loLdcommon.moDataadapter).Dispose();
+								 if (loLdcommon.moDataadapter != null) loLdcommon.moDataadapter.Dispose();
 								loLdcommon.moDataadapter=null;
-								((IDisposable)loLdcommon.gcConn).Dispose();
+								loLdcommon.gcConn.Dispose();
 								loLdcommon.gcConn=null;
 								}
 
