@@ -158,7 +158,7 @@ namespace quavalor
             }
             else
             {
-                // The "VLIMITTED" branch id restricts results to the user's own branch code
+                // Without sub-head-office rights the user sees only their own branch code
                 // instead of a list.
                 lcSubBranchWhere= " and substr(ladsession.subbranchcode,1,2)='" + EscapeSqlLiteral(loLdcommon.gcBranchcode) + "'";
             }
