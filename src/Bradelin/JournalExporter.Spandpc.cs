@@ -141,7 +141,7 @@ namespace Bradelin
                 lcSqlcmd = lcSqlcmd + StringTable.ReadString(2086432);
                 lcSqlcmd = lcSqlcmd + StringTable.ReadString(2086539);
                 lcSqlcmd = lcSqlcmd + StringTable.ReadString(2086666) + loLdcommon.gcFirmnumber + StringTable.ReadString(375);
-                lcSqlcmd = lcSqlcmd + StringTable.ReadString(2086731) + tcExchangeFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(2086788)) + StringTable.ReadString(31026);
+                lcSqlcmd = lcSqlcmd + StringTable.ReadString(2086731) + EscapeFilterList(tcExchangeFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(2086788)) + StringTable.ReadString(31026);
                 lcSqlcmd = lcSqlcmd + StringTable.ReadString(2086827) + tdStartdate.ToString(StringTable.ReadString(435)) + StringTable.ReadString(2086916);
                 lcSqlcmd = lcSqlcmd + StringTable.ReadString(911042) + tdEnddate.ToString(StringTable.ReadString(435)) + StringTable.ReadString(2086961);
                 lcSqlcmd = lcSqlcmd + StringTable.ReadString(2087006);

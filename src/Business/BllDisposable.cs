@@ -19,5 +19,18 @@ namespace Business
             foreach (string lcColumn in tcColumns.Split(','))
                 if (!toTable.Columns.Contains(lcColumn)) toTable.Columns.Add(lcColumn, typeof(object));
         }
+
+        /// <summary>A caller's filter list ('A~B', or A~B without the outer quotes) with each quote inside it doubled, so that no entry closes its literal.</summary>
+        protected static string EscapeFilterList(string tcList)
+        {
+            string lcList = tcList.Trim();
+            bool llQuoted = lcList.Length >= 2 && lcList.StartsWith("'") && lcList.EndsWith("'");
+            if (llQuoted)
+            {
+                lcList = lcList.Substring(1, lcList.Length - 2);
+            }
+            lcList = lcList.Replace("'", "''");
+            return llQuoted ? "'" + lcList + "'" : lcList;
+        }
     }
 }

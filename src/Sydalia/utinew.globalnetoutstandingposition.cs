@@ -241,12 +241,12 @@ namespace Sydalia
 				lcViewfilter = StringTable.ReadString(365215);
 
 				// Exchange
-				lcExchangewherecondition = tnEntireexchange == 0 ? StringTable.ReadString(13103) + lcTrdscripsettcondition + StringTable.ReadString(365220) + tcExchangecode.Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcTrdscripsettcondition + StringTable.ReadString(365220)) + StringTable.ReadString(31026) : "";
-				lcViewexchangewherecondition = tnEntireexchange == 0 ? StringTable.ReadString(13103) + lcViewname + StringTable.ReadString(365220) + tcExchangecode.Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcViewname + StringTable.ReadString(365220)) + StringTable.ReadString(31026) : "";
+				lcExchangewherecondition = tnEntireexchange == 0 ? StringTable.ReadString(13103) + lcTrdscripsettcondition + StringTable.ReadString(365220) + EscapeFilterList(tcExchangecode).Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcTrdscripsettcondition + StringTable.ReadString(365220)) + StringTable.ReadString(31026) : "";
+				lcViewexchangewherecondition = tnEntireexchange == 0 ? StringTable.ReadString(13103) + lcViewname + StringTable.ReadString(365220) + EscapeFilterList(tcExchangecode).Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcViewname + StringTable.ReadString(365220)) + StringTable.ReadString(31026) : "";
 
 				// Book Type
-				lcBooktypewherecondition = tnEntireexchange == 0 && tnEntirebooktype == 0 ? StringTable.ReadString(13103) + lcTrdscripsettcondition + StringTable.ReadString(365243) + tcBooktypecode.Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcTrdscripsettcondition + StringTable.ReadString(365243)) + StringTable.ReadString(31026) : "";
-				lcViewbooktypewherecondition = tnEntireexchange == 0 && tnEntirebooktype == 0 ? StringTable.ReadString(13103) + lcViewname + StringTable.ReadString(365243) + tcBooktypecode.Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcViewname + StringTable.ReadString(365243)) + StringTable.ReadString(31026) : "";
+				lcBooktypewherecondition = tnEntireexchange == 0 && tnEntirebooktype == 0 ? StringTable.ReadString(13103) + lcTrdscripsettcondition + StringTable.ReadString(365243) + EscapeFilterList(tcBooktypecode).Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcTrdscripsettcondition + StringTable.ReadString(365243)) + StringTable.ReadString(31026) : "";
+				lcViewbooktypewherecondition = tnEntireexchange == 0 && tnEntirebooktype == 0 ? StringTable.ReadString(13103) + lcViewname + StringTable.ReadString(365243) + EscapeFilterList(tcBooktypecode).Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcViewname + StringTable.ReadString(365243)) + StringTable.ReadString(31026) : "";
 
 				// Settlement
 				lcSettlementwherecondition = "";
@@ -267,8 +267,8 @@ namespace Sydalia
 				}
 
 				// Firm
-				lcFirmwherecondition = tnIgnorefirmnumber == 0 ? StringTable.ReadString(365262) + lcTrdscripsettcondition + StringTable.ReadString(365328) + loLdcommon.gcFirmnumber + StringTable.ReadString(39421) : StringTable.ReadString(13103) + lcTrdscripsettcondition + StringTable.ReadString(365328) + tcFirmfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcTrdscripsettcondition + StringTable.ReadString(365328)) + StringTable.ReadString(31026);
-				lcViewfirmwherecondition = tnIgnorefirmnumber == 0 ? StringTable.ReadString(365262) + lcViewname + StringTable.ReadString(365328) + loLdcommon.gcFirmnumber + StringTable.ReadString(39421) : StringTable.ReadString(13103) + lcViewname + StringTable.ReadString(365328) + tcFirmfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcViewname + StringTable.ReadString(365328)) + StringTable.ReadString(31026);
+				lcFirmwherecondition = tnIgnorefirmnumber == 0 ? StringTable.ReadString(365262) + lcTrdscripsettcondition + StringTable.ReadString(365328) + loLdcommon.gcFirmnumber + StringTable.ReadString(39421) : StringTable.ReadString(13103) + lcTrdscripsettcondition + StringTable.ReadString(365328) + EscapeFilterList(tcFirmfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcTrdscripsettcondition + StringTable.ReadString(365328)) + StringTable.ReadString(31026);
+				lcViewfirmwherecondition = tnIgnorefirmnumber == 0 ? StringTable.ReadString(365262) + lcViewname + StringTable.ReadString(365328) + loLdcommon.gcFirmnumber + StringTable.ReadString(39421) : StringTable.ReadString(13103) + lcViewname + StringTable.ReadString(365328) + EscapeFilterList(tcFirmfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcViewname + StringTable.ReadString(365328)) + StringTable.ReadString(31026);
 
 				// Trade date
 				lcDatewherecondition = "";
@@ -423,7 +423,7 @@ namespace Sydalia
 
 				if (!string.IsNullOrEmpty(tcProductfilter))
 				{
-					SQLQuery = SQLQuery + StringTable.ReadString(395646) + tcProductfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
+					SQLQuery = SQLQuery + StringTable.ReadString(395646) + EscapeFilterList(tcProductfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
 				}
 
 				SQLQuery += Joinstringtable(395744, 395763, 395808, 395853, 395910, 395975, 396024, 396077, 396130, 396173);
@@ -447,7 +447,7 @@ namespace Sydalia
 
 				if (!string.IsNullOrEmpty(tcProductfilter))
 				{
-					SQLQuery = SQLQuery + StringTable.ReadString(400866) + tcProductfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(400947)) + StringTable.ReadString(5720);
+					SQLQuery = SQLQuery + StringTable.ReadString(400866) + EscapeFilterList(tcProductfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(400947)) + StringTable.ReadString(5720);
 				}
 
 				SQLQuery += Joinstringtable(395744, 401024, 401099, 401174, 401233, 401300, 395975, 401383, 401438, 160170,

@@ -47,15 +47,15 @@ namespace belbenix
                     string lcderivativeclientfilter = string.Empty;
                     if (Operators.CompareString(tcClientfilter.Trim(), string.Empty, false) != 0)
                     {
-                        lcderivativeclientfilter = lcderivativeclientfilter + StringTable.ReadString(1916364) + tcClientfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(1916413)) + StringTable.ReadString(31026);
-                        lcequityclientfilter = lcequityclientfilter + StringTable.ReadString(1916460) + tcClientfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(1916505)) + StringTable.ReadString(31026);
+                        lcderivativeclientfilter = lcderivativeclientfilter + StringTable.ReadString(1916364) + EscapeFilterList(tcClientfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(1916413)) + StringTable.ReadString(31026);
+                        lcequityclientfilter = lcequityclientfilter + StringTable.ReadString(1916460) + EscapeFilterList(tcClientfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(1916505)) + StringTable.ReadString(31026);
                     }
                     string lcequityscripfilter = string.Empty;
                     string lcderivativescripfilter = string.Empty;
                     if (Operators.CompareString(tcScripfilter.Trim(), string.Empty, false) != 0)
                     {
-                        lcderivativescripfilter = lcderivativescripfilter + StringTable.ReadString(1916548) + tcScripfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(1916597)) + StringTable.ReadString(31026);
-                        lcequityscripfilter = lcequityscripfilter + StringTable.ReadString(1916644) + tcScripfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(1916689)) + StringTable.ReadString(31026);
+                        lcderivativescripfilter = lcderivativescripfilter + StringTable.ReadString(1916548) + EscapeFilterList(tcScripfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(1916597)) + StringTable.ReadString(31026);
+                        lcequityscripfilter = lcequityscripfilter + StringTable.ReadString(1916644) + EscapeFilterList(tcScripfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(1916689)) + StringTable.ReadString(31026);
                     }
                     loDatatable = new DataTable();
                     string lcordertypefoshort = string.Empty;

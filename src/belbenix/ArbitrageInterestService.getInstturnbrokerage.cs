@@ -43,21 +43,21 @@ namespace belbenix
                 if (tcFirmfilter.Trim() != string.Empty)
                 {
                     // Transactions
-                    lcTransactionsFirmfilter = lcTransactionsFirmfilter + " insttype in (" + tcFirmfilter.Replace("'", "''") + ") ";
-                    lcTransactions2Firmfilter = lcTransactions2Firmfilter + " b.insttype in (" + tcFirmfilter.Replace("'", "''") + ") ";
-                    lcPnLFirmfilter = lcPnLFirmfilter + " instcode in (" + tcFirmfilter.Replace("'", "''") + ") ";
+                    lcTransactionsFirmfilter = lcTransactionsFirmfilter + " insttype in (" + EscapeFilterList(tcFirmfilter).Replace("~", "','") + ") ";
+                    lcTransactions2Firmfilter = lcTransactions2Firmfilter + " b.insttype in (" + EscapeFilterList(tcFirmfilter).Replace("~", "','") + ") ";
+                    lcPnLFirmfilter = lcPnLFirmfilter + " instcode in (" + EscapeFilterList(tcFirmfilter).Replace("~", "','") + ") ";
                 }
                 if (tcBranchFilter.Trim() != string.Empty)
                 {
-                    lcFirmfiltersql = lcFirmfiltersql + " grp in (" + tcBranchFilter.Replace("'", "''") + ") ";
-                    lcFirmfiltersql5 = lcFirmfiltersql5 + StringTable.ReadString(769806) + tcBranchFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769851)) + StringTable.ReadString(31026);
-                    lcFirmfiltersql6 = lcFirmfiltersql6 + StringTable.ReadString(1946978) + tcBranchFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(770089)) + StringTable.ReadString(31026);
+                    lcFirmfiltersql = lcFirmfiltersql + " grp in (" + EscapeFilterList(tcBranchFilter).Replace("~", "','") + ") ";
+                    lcFirmfiltersql5 = lcFirmfiltersql5 + StringTable.ReadString(769806) + EscapeFilterList(tcBranchFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(769851)) + StringTable.ReadString(31026);
+                    lcFirmfiltersql6 = lcFirmfiltersql6 + StringTable.ReadString(1946978) + EscapeFilterList(tcBranchFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(770089)) + StringTable.ReadString(31026);
                 }
                 if (tcProductFilter.Trim() != string.Empty)
                 {
-                    lcFirmfiltersql = lcFirmfiltersql + " products in (" + tcProductFilter.Replace("'", "''") + ") ";
-                    lcFirmfiltersql5 = lcFirmfiltersql5 + StringTable.ReadString(770262) + tcProductFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(770319)) + StringTable.ReadString(31026);
-                    lcFirmfiltersql6 = lcFirmfiltersql6 + StringTable.ReadString(770506) + tcProductFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(770587)) + StringTable.ReadString(31026);
+                    lcFirmfiltersql = lcFirmfiltersql + " products in (" + EscapeFilterList(tcProductFilter).Replace("~", "','") + ") ";
+                    lcFirmfiltersql5 = lcFirmfiltersql5 + StringTable.ReadString(770262) + EscapeFilterList(tcProductFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(770319)) + StringTable.ReadString(31026);
+                    lcFirmfiltersql6 = lcFirmfiltersql6 + StringTable.ReadString(770506) + EscapeFilterList(tcProductFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(770587)) + StringTable.ReadString(31026);
                 }
 
 

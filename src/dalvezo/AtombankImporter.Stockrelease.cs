@@ -238,7 +238,7 @@ public partial class AtombankImporter : Business.BllDisposable
 
             if (tnEntirerefno == 0)
             {
-                lcString += StringTable.ReadString(1082030) + tcReferencenumber.Replace(StringTable.ReadString(30982), StringTable.ReadString(1082099)) + StringTable.ReadString(5720);
+                lcString += StringTable.ReadString(1082030) + EscapeFilterList(tcReferencenumber).Replace(StringTable.ReadString(30982), StringTable.ReadString(1082099)) + StringTable.ReadString(5720);
             }
 
             lcString += lcBranchcodes;

@@ -53,24 +53,24 @@ namespace dalvezo
 
                 if ((tcFirmfilter.Trim() != string.Empty))
                 {
-                    did_filter = did_filter + " and cu.firm_id in (" + tcFirmfilter.Replace("'", "') or cu.firm_id in ('") + ")";
-                    fdid_filter = fdid_filter + " and cufd.firm_id in (" + tcFirmfilter.Replace("'", "') or cufd.firm_id in ('") + ")";
-                    did_selfilter = did_selfilter + " and ccu.firm_id in (" + tcFirmfilter.Replace("'", "') or ccu.firm_id in ('") + ")";
-                    fdid_selfilter = fdid_selfilter + " and edp.firm_id in (" + tcFirmfilter.Replace("'", "') or edp.firm_id in ('") + ")";
+                    did_filter = did_filter + " and cu.firm_id in (" + EscapeFilterList(tcFirmfilter).Replace("~", "','") + ")";
+                    fdid_filter = fdid_filter + " and cufd.firm_id in (" + EscapeFilterList(tcFirmfilter).Replace("~", "','") + ")";
+                    did_selfilter = did_selfilter + " and ccu.firm_id in (" + EscapeFilterList(tcFirmfilter).Replace("~", "','") + ")";
+                    fdid_selfilter = fdid_selfilter + " and edp.firm_id in (" + EscapeFilterList(tcFirmfilter).Replace("~", "','") + ")";
                 }
 
                 if ((tcBranchFilter.Trim() != string.Empty))
                 {
-                    branch_code_filter = branch_code_filter + " and cu.branch_code in (" + tcBranchFilter.Replace("'", "') or cu.branch_code in ('") + ")";
-                    branch_code_selfilter = branch_code_selfilter + " and ccu.branch_code in (" + tcBranchFilter.Replace("'", "') or ccu.branch_code in ('") + ")";
-                    fdbranch_code_selfilter = fdbranch_code_selfilter + StringTable.ReadString(789298) + tcBranchFilter.Replace("'", StringTable.ReadString(789351)) + ")";
+                    branch_code_filter = branch_code_filter + " and cu.branch_code in (" + EscapeFilterList(tcBranchFilter).Replace("~", "','") + ")";
+                    branch_code_selfilter = branch_code_selfilter + " and ccu.branch_code in (" + EscapeFilterList(tcBranchFilter).Replace("~", "','") + ")";
+                    fdbranch_code_selfilter = fdbranch_code_selfilter + StringTable.ReadString(789298) + EscapeFilterList(tcBranchFilter).Replace("~", StringTable.ReadString(789351)) + ")";
                 }
 
                 if ((tcProductFilter.Trim() != string.Empty))
                 {
-                    product_filter = product_filter + " and cu.product_code in (" + tcProductFilter.Replace("'", "') or cu.product_code in ('") + ")";
-                    product_selfilter = product_selfilter + " and ccu.product_code in (" + tcProductFilter.Replace("'", "') or ccu.product_code in ('") + ")";
-                    fdproduct_selfilter = fdproduct_selfilter + StringTable.ReadString(789402) + tcProductFilter.Replace("'", StringTable.ReadString(789467)) + ")";
+                    product_filter = product_filter + " and cu.product_code in (" + EscapeFilterList(tcProductFilter).Replace("~", "','") + ")";
+                    product_selfilter = product_selfilter + " and ccu.product_code in (" + EscapeFilterList(tcProductFilter).Replace("~", "','") + ")";
+                    fdproduct_selfilter = fdproduct_selfilter + StringTable.ReadString(789402) + EscapeFilterList(tcProductFilter).Replace("~", StringTable.ReadString(789467)) + ")";
                 }
 
                 cmdtext = "";

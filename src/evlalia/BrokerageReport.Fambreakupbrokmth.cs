@@ -109,23 +109,23 @@ namespace evlalia
 
                 if (tcFirmfilter.Trim() != string.Empty)
                 {
-                    lcFirmwhere = lcFirmwhere + " and firm_cd<>'N999999' and am_firmcd in (" + tcFirmfilter.Replace("''", "'''") + ")";
-                    lcRecfirmwhere = lcRecfirmwhere + " and r.firm_cd<>'N999999' and r.am_firmcd in (" + tcFirmfilter.Replace("''", "'''") + ")";
-                    lcArb_firmwhere = lcArb_firmwhere + " and jn.firmcd<>'N999999' and jn.am_firmcd in (" + tcFirmfilter.Replace("''", "'''") + ")";
+                    lcFirmwhere = lcFirmwhere + " and firm_cd<>'N999999' and am_firmcd in (" + EscapeFilterList(tcFirmfilter).Replace("~", "','") + ")";
+                    lcRecfirmwhere = lcRecfirmwhere + " and r.firm_cd<>'N999999' and r.am_firmcd in (" + EscapeFilterList(tcFirmfilter).Replace("~", "','") + ")";
+                    lcArb_firmwhere = lcArb_firmwhere + " and jn.firmcd<>'N999999' and jn.am_firmcd in (" + EscapeFilterList(tcFirmfilter).Replace("~", "','") + ")";
                 }
 
                 if (tcBranchFilter.Trim() != string.Empty)
                 {
-                    lcSubbranchwhere = lcSubbranchwhere + " and a.parent_code in (" + tcBranchFilter.Replace("''", "'''") + ")";
-                    lcRecsubbranchwhere = lcRecsubbranchwhere + SqlText(769806) + tcBranchFilter.Replace("''", SqlText(769851)) + ")";
-                    lcArb_subbranchwhere = lcArb_subbranchwhere + SqlText(769894) + tcBranchFilter.Replace("''", SqlText(769957)) + ")";
+                    lcSubbranchwhere = lcSubbranchwhere + " and a.parent_code in (" + EscapeFilterList(tcBranchFilter).Replace("~", "','") + ")";
+                    lcRecsubbranchwhere = lcRecsubbranchwhere + SqlText(769806) + EscapeFilterList(tcBranchFilter).Replace("~", SqlText(769851)) + ")";
+                    lcArb_subbranchwhere = lcArb_subbranchwhere + SqlText(769894) + EscapeFilterList(tcBranchFilter).Replace("~", SqlText(769957)) + ")";
                 }
 
                 if (tcProductFilter.Trim() != string.Empty)
                 {
-                    lcproductfilter = lcproductfilter + " and substr3(a.isttype,1,3) in (" + tcProductFilter.Replace("''", "'''") + SqlText(5720);
-                    lcftwproductfilter = lcftwproductfilter + " and substr3(r.isttype,1,3) in (" + tcProductFilter.Replace("''", "'''") + SqlText(5720);
-                    lcpaproductfilter = lcpaproductfilter + " and substr3(b.isttype,1,3) in (" + tcProductFilter.Replace("''", "'''") + SqlText(5720);
+                    lcproductfilter = lcproductfilter + " and substr3(a.isttype,1,3) in (" + EscapeFilterList(tcProductFilter).Replace("~", "','") + SqlText(5720);
+                    lcftwproductfilter = lcftwproductfilter + " and substr3(r.isttype,1,3) in (" + EscapeFilterList(tcProductFilter).Replace("~", "','") + SqlText(5720);
+                    lcpaproductfilter = lcpaproductfilter + " and substr3(b.isttype,1,3) in (" + EscapeFilterList(tcProductFilter).Replace("~", "','") + SqlText(5720);
                 }
 
                 cssql = "";

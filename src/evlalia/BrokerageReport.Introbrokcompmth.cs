@@ -92,22 +92,22 @@ namespace evlalia
 
                 if (tcFirmfilter.Trim() != string.Empty)
                 {
-                    SpaceString1 = SpaceString1 + StringTable.ReadString(641649) + tcFirmfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(641698)) + StringTable.ReadString(31026);
-                    SpaceString2 = SpaceString2 + StringTable.ReadString(769342) + tcFirmfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769395)) + StringTable.ReadString(31026);
-                    SpaceString3 = SpaceString3 + StringTable.ReadString(769446) + tcFirmfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769509)) + StringTable.ReadString(31026);
+                    SpaceString1 = SpaceString1 + StringTable.ReadString(641649) + EscapeFilterList(tcFirmfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(641698)) + StringTable.ReadString(31026);
+                    SpaceString2 = SpaceString2 + StringTable.ReadString(769342) + EscapeFilterList(tcFirmfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(769395)) + StringTable.ReadString(31026);
+                    SpaceString3 = SpaceString3 + StringTable.ReadString(769446) + EscapeFilterList(tcFirmfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(769509)) + StringTable.ReadString(31026);
                 }
                 if (tcBranchFilter.Trim() != string.Empty)
                 {
-                    SpaceString4 = SpaceString4 + StringTable.ReadString(769726) + tcBranchFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769767)) + StringTable.ReadString(31026);
-                    SpaceString5 = SpaceString5 + StringTable.ReadString(769806) + tcBranchFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769851)) + StringTable.ReadString(31026);
-                    SpaceString6 = SpaceString6 + StringTable.ReadString(769894) + tcBranchFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769957)) + StringTable.ReadString(31026);
+                    SpaceString4 = SpaceString4 + StringTable.ReadString(769726) + EscapeFilterList(tcBranchFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(769767)) + StringTable.ReadString(31026);
+                    SpaceString5 = SpaceString5 + StringTable.ReadString(769806) + EscapeFilterList(tcBranchFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(769851)) + StringTable.ReadString(31026);
+                    SpaceString6 = SpaceString6 + StringTable.ReadString(769894) + EscapeFilterList(tcBranchFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(769957)) + StringTable.ReadString(31026);
                 }
 
                 if (tcProductFilter.Trim() != string.Empty)
                 {
-                    SpaceString7 = SpaceString7 + StringTable.ReadString(395646) + tcProductFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
-                    SpaceString8 = SpaceString8 + StringTable.ReadString(650573) + tcProductFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(1437552)) + StringTable.ReadString(5720);
-                    SpaceString9 = SpaceString9 + StringTable.ReadString(1437603) + tcProductFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(1437668)) + StringTable.ReadString(5720);
+                    SpaceString7 = SpaceString7 + StringTable.ReadString(395646) + EscapeFilterList(tcProductFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
+                    SpaceString8 = SpaceString8 + StringTable.ReadString(650573) + EscapeFilterList(tcProductFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(1437552)) + StringTable.ReadString(5720);
+                    SpaceString9 = SpaceString9 + StringTable.ReadString(1437603) + EscapeFilterList(tcProductFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(1437668)) + StringTable.ReadString(5720);
                 }
 
 

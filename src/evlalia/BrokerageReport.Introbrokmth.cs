@@ -156,18 +156,6 @@ namespace evlalia
 
 				}
 
-						private static string EscapeFilterList(string tcList)
-						{
-								string lcList = tcList.Trim();
-								bool llQuoted = lcList.Length >= 2 && lcList.StartsWith("'") && lcList.EndsWith("'");
-								if (llQuoted)
-								{
-										lcList = lcList.Substring(1, lcList.Length - 2);
-								}
-								lcList = lcList.Replace("'", "''");
-								return llQuoted ? "'" + lcList + "'" : lcList;
-						}
-
 						private static string ReadSqlParts(params int[] tnParts)
 						{
 								StringBuilder loBuilder = new StringBuilder();

@@ -51,26 +51,26 @@ namespace evlalia
                 if (!(tcFirmfilter.Trim() == string.Empty))
                 {
                     tcFirmfilter = tcFirmfilter.Replace("'", "''");
-                    lcFirmfilter = StringTable.ReadString(641649) + tcFirmfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(641698)) + StringTable.ReadString(31026);
-                    lcStkfirmfilter = StringTable.ReadString(769342) + tcFirmfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769395)) + StringTable.ReadString(31026);
-                    lcSeznfirmfilter = StringTable.ReadString(769446) + tcFirmfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769509)) + StringTable.ReadString(31026);
-                    lcItemfirmfilter = StringTable.ReadString(653304) + tcFirmfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(653355)) + StringTable.ReadString(31026);
+                    lcFirmfilter = StringTable.ReadString(641649) + EscapeFilterList(tcFirmfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(641698)) + StringTable.ReadString(31026);
+                    lcStkfirmfilter = StringTable.ReadString(769342) + EscapeFilterList(tcFirmfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(769395)) + StringTable.ReadString(31026);
+                    lcSeznfirmfilter = StringTable.ReadString(769446) + EscapeFilterList(tcFirmfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(769509)) + StringTable.ReadString(31026);
+                    lcItemfirmfilter = StringTable.ReadString(653304) + EscapeFilterList(tcFirmfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(653355)) + StringTable.ReadString(31026);
                 }
 
                 if (!(tcBranchFilter.Trim() == string.Empty))
                 {
                     tcBranchFilter = tcBranchFilter.Replace("'", "''");
-                    lcBranchfilter = StringTable.ReadString(769726) + tcBranchFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769767)) + StringTable.ReadString(31026);
-                    lcStkbranchfilter = StringTable.ReadString(769806) + tcBranchFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769851)) + StringTable.ReadString(31026);
-                    lcSeznbranchfilter = StringTable.ReadString(769894) + tcBranchFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(769957)) + StringTable.ReadString(31026);
+                    lcBranchfilter = StringTable.ReadString(769726) + EscapeFilterList(tcBranchFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(769767)) + StringTable.ReadString(31026);
+                    lcStkbranchfilter = StringTable.ReadString(769806) + EscapeFilterList(tcBranchFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(769851)) + StringTable.ReadString(31026);
+                    lcSeznbranchfilter = StringTable.ReadString(769894) + EscapeFilterList(tcBranchFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(769957)) + StringTable.ReadString(31026);
                 }
 
                 if (!(tcProductFilter.Trim() == string.Empty))
                 {
                     tcProductFilter = tcProductFilter.Replace("'", "''");
-                    lcProductfilter = StringTable.ReadString(395646) + tcProductFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
-                    lcStkproductfilter = StringTable.ReadString(650573) + tcProductFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(1437552)) + StringTable.ReadString(5720);
-                    lcSeznproductfilter = StringTable.ReadString(1437603) + tcProductFilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(1437668)) + StringTable.ReadString(5720);
+                    lcProductfilter = StringTable.ReadString(395646) + EscapeFilterList(tcProductFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
+                    lcStkproductfilter = StringTable.ReadString(650573) + EscapeFilterList(tcProductFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(1437552)) + StringTable.ReadString(5720);
+                    lcSeznproductfilter = StringTable.ReadString(1437603) + EscapeFilterList(tcProductFilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(1437668)) + StringTable.ReadString(5720);
                 }
 
                 lcsqlstatement = "";

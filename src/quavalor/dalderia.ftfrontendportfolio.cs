@@ -99,8 +99,8 @@ namespace quavalor
 				tcProductfilter = (tcProductfilter == null) ? null : tcProductfilter.Replace("'", "''");
 				string lcAlias = StringTable.ReadString(365163);
 				string lcAlias2 = StringTable.ReadString(676332);
-				string lcExchangeFilter = ((tnEntireexchange == 0) ? (StringTable.ReadString(13103) + lcAlias + StringTable.ReadString(365220) + tcExchangecode.Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcAlias + StringTable.ReadString(365220)) + StringTable.ReadString(31026)) : "");
-				string lcBooktypeFilter = ((tnEntireexchange == 0 && tnEntirebooktype == 0) ? (StringTable.ReadString(13103) + lcAlias + StringTable.ReadString(365243) + tcBooktypecode.Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcAlias + StringTable.ReadString(365243)) + StringTable.ReadString(31026)) : "");
+				string lcExchangeFilter = ((tnEntireexchange == 0) ? (StringTable.ReadString(13103) + lcAlias + StringTable.ReadString(365220) + EscapeFilterList(tcExchangecode).Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcAlias + StringTable.ReadString(365220)) + StringTable.ReadString(31026)) : "");
+				string lcBooktypeFilter = ((tnEntireexchange == 0 && tnEntirebooktype == 0) ? (StringTable.ReadString(13103) + lcAlias + StringTable.ReadString(365243) + EscapeFilterList(tcBooktypecode).Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcAlias + StringTable.ReadString(365243)) + StringTable.ReadString(31026)) : "");
 				string lcSettlementFilter = "";
 				if (tnEntireexchange == 0) {
 					if (tnStartsettlement == tnEndSettlement) {
@@ -121,10 +121,10 @@ namespace quavalor
 					lcEnddateFilter = StringTable.ReadString(5646) + lcAlias + StringTable.ReadString(365509) + tdEnddate.ToString(StringTable.ReadString(435)) + StringTable.ReadString(365394);
 					lcPeriodFilter = StringTable.ReadString(5646) + lcAlias + StringTable.ReadString(365427) + tdStartdate.ToString(StringTable.ReadString(435)) + StringTable.ReadString(365468) + lcAlias + StringTable.ReadString(676376) + tdEnddate.ToString(StringTable.ReadString(435)) + StringTable.ReadString(365394);
 				}
-				string lcFirmFilter = ((tnIgnorefirmnumber == 0) ? (StringTable.ReadString(365262) + lcAlias + StringTable.ReadString(365328) + loLdcommon.gcFirmnumber + StringTable.ReadString(39421)) : (StringTable.ReadString(13103) + lcAlias + StringTable.ReadString(365328) + tcFirmfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcAlias + StringTable.ReadString(365328)) + StringTable.ReadString(31026)));
+				string lcFirmFilter = ((tnIgnorefirmnumber == 0) ? (StringTable.ReadString(365262) + lcAlias + StringTable.ReadString(365328) + loLdcommon.gcFirmnumber + StringTable.ReadString(39421)) : (StringTable.ReadString(13103) + lcAlias + StringTable.ReadString(365328) + EscapeFilterList(tcFirmfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcAlias + StringTable.ReadString(365328)) + StringTable.ReadString(31026)));
 				lcAlias = StringTable.ReadString(365174);
-				string lcExchangeFilter2 = ((tnEntireexchange == 0) ? (StringTable.ReadString(13103) + lcAlias + StringTable.ReadString(365220) + tcExchangecode.Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcAlias + StringTable.ReadString(365220)) + StringTable.ReadString(31026)) : "");
-				string lcBooktypeFilter2 = ((tnEntireexchange == 0 && tnEntirebooktype == 0) ? (StringTable.ReadString(13103) + lcAlias + StringTable.ReadString(365243) + tcBooktypecode.Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcAlias + StringTable.ReadString(365243)) + StringTable.ReadString(31026)) : "");
+				string lcExchangeFilter2 = ((tnEntireexchange == 0) ? (StringTable.ReadString(13103) + lcAlias + StringTable.ReadString(365220) + EscapeFilterList(tcExchangecode).Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcAlias + StringTable.ReadString(365220)) + StringTable.ReadString(31026)) : "");
+				string lcBooktypeFilter2 = ((tnEntireexchange == 0 && tnEntirebooktype == 0) ? (StringTable.ReadString(13103) + lcAlias + StringTable.ReadString(365243) + EscapeFilterList(tcBooktypecode).Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcAlias + StringTable.ReadString(365243)) + StringTable.ReadString(31026)) : "");
 				string lcSettlementFilter2 = "";
 				if (tnEntireexchange == 0) {
 					if (tnStartsettlement == tnEndSettlement) {
@@ -139,7 +139,7 @@ namespace quavalor
 				} else {
 					lcPeriodFilter2 = StringTable.ReadString(365262) + lcAlias + StringTable.ReadString(365427) + tdStartdate.ToString(StringTable.ReadString(435)) + StringTable.ReadString(365468) + lcAlias + StringTable.ReadString(676376) + tdEnddate.ToString(StringTable.ReadString(435)) + StringTable.ReadString(365394);
 				}
-				string lcFirmFilter2 = ((tnIgnorefirmnumber == 0) ? (StringTable.ReadString(365262) + lcAlias + StringTable.ReadString(365328) + loLdcommon.gcFirmnumber + StringTable.ReadString(39421)) : (StringTable.ReadString(13103) + lcAlias + StringTable.ReadString(365328) + tcFirmfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcAlias + StringTable.ReadString(365328)) + StringTable.ReadString(31026)));
+				string lcFirmFilter2 = ((tnIgnorefirmnumber == 0) ? (StringTable.ReadString(365262) + lcAlias + StringTable.ReadString(365328) + loLdcommon.gcFirmnumber + StringTable.ReadString(39421)) : (StringTable.ReadString(13103) + lcAlias + StringTable.ReadString(365328) + EscapeFilterList(tcFirmfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(274958) + lcAlias + StringTable.ReadString(365328)) + StringTable.ReadString(31026)));
 				string lcAdditionalCondition = string.Empty;
 				string lcSecondaryCondition = string.Empty;
 				string lcExtraFilter = "";
@@ -245,7 +245,7 @@ namespace quavalor
 					lcSql = lcSql + lcPendingFilter + tcSubstring + lcBranchFilter;
 					lcSql += lcAdditionalCondition;
 					if (!string.IsNullOrEmpty(tcProductfilter)) {
-						lcSql = lcSql + StringTable.ReadString(395646) + tcProductfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
+						lcSql = lcSql + StringTable.ReadString(395646) + EscapeFilterList(tcProductfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
 					}
 					lcSql += StringTable.ReadString(687127);
 					lcSql += StringTable.ReadString(687200);
@@ -411,7 +411,7 @@ namespace quavalor
 					lcSql = lcSql + lcPendingFilter + tcSubstring + lcBranchFilter;
 					lcSql += lcAdditionalCondition;
 					if (!string.IsNullOrEmpty(tcProductfilter)) {
-						lcSql = lcSql + StringTable.ReadString(395646) + tcProductfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
+						lcSql = lcSql + StringTable.ReadString(395646) + EscapeFilterList(tcProductfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
 					}
 					lcSql += StringTable.ReadString(687127);
 					lcSql += StringTable.ReadString(687200);
@@ -525,7 +525,7 @@ namespace quavalor
 					lcSql = lcSql + lcPendingFilter + tcSubstring + lcBranchFilter;
 					lcSql += lcAdditionalCondition;
 					if (!string.IsNullOrEmpty(tcProductfilter)) {
-						lcSql = lcSql + StringTable.ReadString(395646) + tcProductfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
+						lcSql = lcSql + StringTable.ReadString(395646) + EscapeFilterList(tcProductfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
 					}
 					lcSql += StringTable.ReadString(687127);
 					lcSql += StringTable.ReadString(702904);
@@ -823,7 +823,7 @@ namespace quavalor
 					lcSql += StringTable.ReadString(731005);
 					lcSql += StringTable.ReadString(731110);
 					if (!string.IsNullOrEmpty(tcProductfilter)) {
-						lcSql = lcSql + StringTable.ReadString(731215) + tcProductfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(400947)) + StringTable.ReadString(5720);
+						lcSql = lcSql + StringTable.ReadString(731215) + EscapeFilterList(tcProductfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(400947)) + StringTable.ReadString(5720);
 					}
 					lcSql += StringTable.ReadString(731314);
 					lcSql += StringTable.ReadString(731347);
@@ -925,7 +925,7 @@ namespace quavalor
 					lcSql = lcSql + lcPendingFilter + tcSubstring + lcBranchFilter;
 					lcSql += lcAdditionalCondition;
 					if (!string.IsNullOrEmpty(tcProductfilter)) {
-						lcSql = lcSql + StringTable.ReadString(395646) + tcProductfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
+						lcSql = lcSql + StringTable.ReadString(395646) + EscapeFilterList(tcProductfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
 					}
 					lcSql += StringTable.ReadString(687127);
 					lcSql += StringTable.ReadString(687200);
@@ -1093,7 +1093,7 @@ namespace quavalor
 					lcSql = lcSql + lcPendingFilter + tcSubstring + lcBranchFilter;
 					lcSql += lcAdditionalCondition;
 					if (!string.IsNullOrEmpty(tcProductfilter)) {
-						lcSql = lcSql + StringTable.ReadString(395646) + tcProductfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
+						lcSql = lcSql + StringTable.ReadString(395646) + EscapeFilterList(tcProductfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
 					}
 					lcSql += StringTable.ReadString(687127);
 					lcSql += StringTable.ReadString(687200);
@@ -1207,7 +1207,7 @@ namespace quavalor
 					lcSql = lcSql + lcPendingFilter + tcSubstring + lcBranchFilter;
 					lcSql += lcAdditionalCondition;
 					if (!string.IsNullOrEmpty(tcProductfilter)) {
-						lcSql = lcSql + StringTable.ReadString(395646) + tcProductfilter.Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
+						lcSql = lcSql + StringTable.ReadString(395646) + EscapeFilterList(tcProductfilter).Replace(StringTable.ReadString(30982), StringTable.ReadString(395697)) + StringTable.ReadString(5720);
 					}
 					lcSql += StringTable.ReadString(687127);
 					lcSql += StringTable.ReadString(702904);
