@@ -334,27 +334,27 @@ System.String tcFilepath, System.DateTime tdTransactiondate,  out System.String 
         else
         {
             lcSql += StringTable.ReadString(1414507) + StringTable.ReadString(974886)
-                + StringTable.ReadString(975088) + tcServicestate + StringTable.ReadString(582683)
+                + StringTable.ReadString(975088) + EscapeSqlLiteral(tcServicestate) + StringTable.ReadString(582683)
                 + StringTable.ReadString(581353) + StringTable.ReadString(974886)
-                + StringTable.ReadString(975230) + tcServicestate + StringTable.ReadString(582912)
+                + StringTable.ReadString(975230) + EscapeSqlLiteral(tcServicestate) + StringTable.ReadString(582912)
                 + StringTable.ReadString(975374) + StringTable.ReadString(954612) + StringTable.ReadString(391553) + StringTable.ReadString(954612)
                 + StringTable.ReadString(1414542);
             lcSql += StringTable.ReadString(1414507) + StringTable.ReadString(974886)
-                + StringTable.ReadString(975088) + tcServicestate + StringTable.ReadString(582912)
+                + StringTable.ReadString(975088) + EscapeSqlLiteral(tcServicestate) + StringTable.ReadString(582912)
                 + StringTable.ReadString(975374) + StringTable.ReadString(975590) + StringTable.ReadString(974886)
-                + StringTable.ReadString(975230) + tcServicestate + StringTable.ReadString(582912)
+                + StringTable.ReadString(975230) + EscapeSqlLiteral(tcServicestate) + StringTable.ReadString(582912)
                 + StringTable.ReadString(975374) + StringTable.ReadString(954612) + StringTable.ReadString(391553) + StringTable.ReadString(954612)
                 + StringTable.ReadString(1414617);
             lcSql += StringTable.ReadString(1414507) + StringTable.ReadString(974886)
-                + StringTable.ReadString(975088) + tcServicestate + StringTable.ReadString(582683)
+                + StringTable.ReadString(975088) + EscapeSqlLiteral(tcServicestate) + StringTable.ReadString(582683)
                 + StringTable.ReadString(954612) + StringTable.ReadString(974886)
-                + StringTable.ReadString(975230) + tcServicestate + StringTable.ReadString(582683)
+                + StringTable.ReadString(975230) + EscapeSqlLiteral(tcServicestate) + StringTable.ReadString(582683)
                 + StringTable.ReadString(975782) + StringTable.ReadString(391553) + StringTable.ReadString(954612)
                 + StringTable.ReadString(1414692);
             lcSql += StringTable.ReadString(1414507) + StringTable.ReadString(974886)
-                + StringTable.ReadString(975974) + tcServicestate + StringTable.ReadString(582912)
+                + StringTable.ReadString(975974) + EscapeSqlLiteral(tcServicestate) + StringTable.ReadString(582912)
                 + StringTable.ReadString(976114) + StringTable.ReadString(976241) + StringTable.ReadString(974886)
-                + StringTable.ReadString(975230) + tcServicestate + StringTable.ReadString(582912)
+                + StringTable.ReadString(975230) + EscapeSqlLiteral(tcServicestate) + StringTable.ReadString(582912)
                 + StringTable.ReadString(975374) + StringTable.ReadString(954612) + StringTable.ReadString(391553) + StringTable.ReadString(954612)
                 + StringTable.ReadString(1414767);
         }

@@ -65,6 +65,10 @@ namespace Velvoro
                     }
                     return null;
                 }
+                tcSecurityFirmnumber = tcSecurityFirmnumber.Replace("'", "''");
+                tcNbfcFirmnumber = tcNbfcFirmnumber.Replace("'", "''");
+                tcIncludeMarginaccount = tcIncludeMarginaccount?.Replace("'", "''");
+                tcClearbalance = tcClearbalance?.Replace("'", "''");
                 DataTable LoDtSecurity = new DataTable();
 
                 DataTable LoDtNbfc = new DataTable();
@@ -404,7 +408,7 @@ namespace Velvoro
 				if (tcProducttype.Trim() != "MIS") {
 					lcSqlstrquery += StringTable.ReadString(507905);
 				}
-                lcSqlstrquery += StringTable.ReadString(507934) + tcUccCode + StringTable.ReadString(375) +
+                lcSqlstrquery += StringTable.ReadString(507934) + tcUccCode?.Replace("'", "''") + StringTable.ReadString(375) +
                                 StringTable.ReadString(507999) + StringTable.ReadString(508032) + StringTable.ReadString(508093) + StringTable.ReadString(508214) +
                                 StringTable.ReadString(508339) + StringTable.ReadString(508452) + StringTable.ReadString(508565) + StringTable.ReadString(508628) +
                                 StringTable.ReadString(508741) + StringTable.ReadString(2009709) + StringTable.ReadString(2009897) + StringTable.ReadString(2010012) +
@@ -447,7 +451,7 @@ namespace Velvoro
 				if (tcProducttype.Trim() == "MIS") {
 					lcSqlstrquery += StringTable.ReadString(507905);
 				}
-                lcSqlstrquery += StringTable.ReadString(507934) + tcUccCode + StringTable.ReadString(375) +
+                lcSqlstrquery += StringTable.ReadString(507934) + tcUccCode?.Replace("'", "''") + StringTable.ReadString(375) +
                                 StringTable.ReadString(514855) + StringTable.ReadString(514874) + StringTable.ReadString(514935) + StringTable.ReadString(515056) +
                                 StringTable.ReadString(515181) + StringTable.ReadString(515294) + StringTable.ReadString(515407) + StringTable.ReadString(515470) +
                                 StringTable.ReadString(508741) + StringTable.ReadString(2011660) + StringTable.ReadString(2011860) + StringTable.ReadString(2011975) +
