@@ -139,6 +139,7 @@ namespace Bradelin
                 switch (lnAngleselection)
                 {
                     case 1:
+                    case 11:
                         if (Math.Abs(tnAngleselection) == 1)
                         {
                             filtervch = StringTable.ReadString(365580) + cJoinkey1 + StringTable.ReadString(365621) + cJoinkey2 + StringTable.ReadString(365621) + cJoinkey3 + StringTable.ReadString(375);
