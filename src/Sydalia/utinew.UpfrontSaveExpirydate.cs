@@ -288,8 +288,8 @@ namespace Sydalia {
                 {
                     odt.Clear();
                     // When STNOSERRUNS is 'A', the number comes back left-padded to 10 digits with
-                    // zeros. The Convert.ToInt32 below strips that padding again. Nothing here
-                    // advances the series, so every row in one run gets the same number.
+                    // zeros. The Convert.ToInt32 below strips that padding again, and each row
+                    // adds its index, so the rows of one run take consecutive numbers.
                     tcSql = "Select DECODE(SFITSRCBKS.STNOSERRUNS,'A',lpad(to_char(SFITSRCBKS.STFIRSTNO),10,'0'),to_char(SFITSRCBKS.STFIRSTNO) ) stfirstno";
                     tcSql = tcSql + "\n" + " from SFITSRCBKS";
                     tcSql = tcSql + "\n" + " where firm=:inFirm";
@@ -321,7 +321,7 @@ namespace Sydalia {
                         return null;
                     }
                     int lnLastnumber;
-                    lnLastnumber = Convert.ToInt32(odt.Rows[0]["stfirstno"]);
+                    lnLastnumber = Convert.ToInt32(odt.Rows[0]["stfirstno"]) + lnCols;
                     string tcLastBillnumber = lnLastnumber.ToString().Trim();
 
                     // The voucher key is "2", then the series code padded to 5 characters, then

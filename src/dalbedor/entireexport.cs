@@ -351,8 +351,8 @@ namespace dalbedor
         }
 
         /// <summary>
-        /// Returns the allocation lines whose voucher date equals one of the range bounds. The days
-        /// between the bounds are not included.
+        /// Returns the allocation lines whose voucher date falls within the range, both bound
+        /// dates included whole.
         /// </summary>
         public DataTable getJournalvoucher(DateTime tdStartdate, DateTime tdEnddate, int tnDatasessionid, ldclasslibrary loLdcommon)
         {
@@ -382,15 +382,10 @@ namespace dalbedor
                 lotto = new DataTable();
 
                 string ltrans = string.Empty;
-                // Adding 0.99999 of a day (about 86,399 seconds) moves each date to 23:59:59. For
-                // example, 05-Mar becomes 05-Mar 23:59:59. IN then matches only vouchers stamped
-                // at exactly that time. Repeating the start and end dates in the list does not add
-                // rows.
-                ltrans = "SELECT TO_DATE('" + tdStartdate.ToString("dd-MMM-yyyy") + "') +0.99999 FROM DUAL";
-                ltrans += @"
-                    UNION ALL " + "SELECT TO_DATE('" + tdEnddate.ToString("dd-MMM-yyyy") + "') +0.99999 FROM DUAL" + @"
-                    UNION ALL " + "SELECT TO_DATE('" + tdStartdate.ToString("dd-MMM-yyyy") + "') + 0.99999 FROM DUAL" + @"
-                    UNION ALL " + "SELECT TO_DATE('" + tdEnddate.ToString("dd-MMM-yyyy") + "') +0.99999 FROM DUAL";
+                // Adding 0.99999 of a day (about 86,399 seconds) moves the end date to 23:59:59,
+                // so vouchers at any time of the last day are within the range. For example,
+                // 05-Mar becomes 05-Mar 23:59:59.
+                ltrans = "TO_DATE('" + tdStartdate.ToString("dd-MMM-yyyy") + "') AND TO_DATE('" + tdEnddate.ToString("dd-MMM-yyyy") + "') +0.99999";
 
                 // MA_SPECIFIC is selected without NVL here, so a null flag makes Convert.ToInt32
                 // throw in the loop below. The alloc and rec joins match on the reference numbers
@@ -400,7 +395,7 @@ namespace dalbedor
                                 FROM   MFINTRANS
                                 JOIN MFINTRANSALLOC ON MA_INTRANSNUMBER=MF_INTRANSNUMBER
                                 JOIN MFINTRANSREC ON MR_INTRANSREFNUMBER=MA_INTRANSREFNUMBER
-                                WHERE MF_VOUCHERDATE IN (" + ltrans + @")
+                                WHERE MF_VOUCHERDATE BETWEEN " + ltrans + @"
                                 AND MF_FIRMNUMBER=:tcFirmnumber AND MF_FINYEAR=:tnFinancialyear";
 
                 var loCommand = new OracleCommand(lcStringCommand, loLdcommon.gcConn) { BindByName = true };

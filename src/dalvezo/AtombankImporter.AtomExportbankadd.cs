@@ -252,10 +252,9 @@ namespace dalvezo
                         }
                         else
                         {
-                            // The new serial is SERNO + 1. The counter is read but never written
-                            // back here, so every row in one run computes the same serial unless
-                            // something else advances SERNO.
-                            string lnserialno = Convert.ToString((Convert.ToInt32(dtmstrrecords.Rows[0]["SERNO"]) + 1)).Trim();
+                            // The new serial is SERNO + 1, plus one for each voucher built before
+                            // it in this run. The counter is read but never written back here.
+                            string lnserialno = Convert.ToString((Convert.ToInt32(dtmstrrecords.Rows[0]["SERNO"]) + 1 + lnTotalsucessrecsend)).Trim();
                             // Layout is "PV", then the series code padded right to 5 characters,
                             // then the serial zero-padded to 7 digits. For example, series "AB"
                             // with SERNO 41 gives "PVAB   0000042". A series code longer than 5

@@ -203,10 +203,11 @@ namespace dalvezo
                             }
                             return null;
                         }
-                        // The voucher number is one below the series' LASTNUMBER. For example, a
-                        // LASTNUMBER of 125 gives "124". This relies on the caller having already
-                        // booked the series before the import.
-                        string lcVouchernumber = (Convert.ToInt32(ldtTemp.Rows[0]["LASTNUMBER"]) - 1).ToString().Trim();
+                        // The first voucher number is one below the series' LASTNUMBER, and each
+                        // voucher imported before it in this run adds one. For example, a
+                        // LASTNUMBER of 125 gives "124", then "125". This relies on the caller
+                        // having already booked the series before the import.
+                        string lcVouchernumber = (Convert.ToInt32(ldtTemp.Rows[0]["LASTNUMBER"]) - 1 + lnImpecords).ToString().Trim();
 
                         string lcSeriescode = "";
                         // The result is "USI", then the series code padded right to 5, then the
@@ -236,10 +237,11 @@ namespace dalvezo
                         loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("EXCHANGECODE", tcExchangecode));
                         var flt1 = loLdcommon.moDataadapter.Fill(ldtExchacde);
                         string lcExchangecodematch = tcExchangecode;
-                        // A BALANCEMATCH of 0 (NVL also maps null to 0) falls back to any exchange
-                        // for this account code and takes the first row's code. If that lookup
-                        // finds nothing, the requested exchange code is kept.
-                        if (Convert.ToInt16(ldtExchacde.Rows[0]["BALANCEMATCH"]) == 0)
+                        // No row for the requested exchange, or a BALANCEMATCH of 0 (NVL also maps
+                        // null to 0), falls back to any exchange for this account code and takes
+                        // the first row's code. If that lookup finds nothing, the requested
+                        // exchange code is kept.
+                        if (ldtExchacde.Rows.Count == 0 || Convert.ToInt16(ldtExchacde.Rows[0]["BALANCEMATCH"]) == 0)
                         {
                             // The table is cleared before the second lookup so that row 0 comes
                             // from the fallback query and not the first one.

@@ -296,12 +296,11 @@ namespace quavalor
 
                                 DataRow loDatarow = loTempdatatabledreections.NewRow();
 
-                                // The cheque number is used unchanged only when file row 0 is the
-                                // matched row. Every other matched row adds one to the running
-                                // value. Starting from "1000", matches at rows 0, 3 and 5 give
-                                // 1000, 1001 and 1002. If the first match is at row 2, it gets
-                                // 1001. A value that is not numeric makes Convert.ToInt64 throw.
-                                tcChequenumber = (cnt == 0 ? tcChequenumber : System.Convert.ToString(System.Convert.ToInt64(tcChequenumber) + 1L));
+                                // The first redirected row takes the cheque number unchanged, and
+                                // every later one adds one to the running value. Starting from
+                                // "1000", matches at rows 2, 3 and 5 give 1000, 1001 and 1002. A
+                                // value that is not numeric makes Convert.ToInt64 throw.
+                                tcChequenumber = (loTempdatatabledreections.Rows.Count == 0 ? tcChequenumber : System.Convert.ToString(System.Convert.ToInt64(tcChequenumber) + 1L));
 
                                 loDatarow["VoucherNo"] = lcVoucherno;
                                 loDatarow["VoucherDate"] = tdJvdate;

@@ -86,20 +86,22 @@ namespace Backoffice.Tests
         {
             Job.Sql("DELETE FROM setupfirmribbon", "DELETE FROM setuplastno", "DELETE FROM setupexchange", "DELETE FROM control", "DELETE FROM rawyesbank", "DELETE FROM expressexportmaster", "DELETE FROM LD_PERIOD_LOCKS",
                 "INSERT INTO setupfirmribbon VALUES ('Import', 'USERIMP')", "INSERT INTO setuplastno VALUES ('USI', 'USI', 41)",
-                "INSERT INTO setupexchange VALUES ('1', 'REF1', 'NSE', 1), ('1', 'REF2', 'NSE', 0), ('1', 'REF2', 'BSE', 1)", "INSERT INTO control VALUES (DATE '2026-12-10')",
+                "INSERT INTO setupexchange VALUES ('1', 'REF1', 'NSE', 1), ('1', 'REF2', 'NSE', 0), ('1', 'REF2', 'BSE', 1), ('1', 'REF3', 'BSE', 1)", "INSERT INTO control VALUES (DATE '2026-12-10')",
                 "INSERT INTO rawyesbank VALUES ('1', '2026', 'YB', 'USI', 101, 'CB', 'REF1', DATE '2026-12-09', DATE '2026-12-10', 1000, 'C1', 'n1', 'n2', 'n3', 'n4', 'BANK1', 'BPV', 'NSE', 'REF1'), " +
                 "('1', '2026', 'YB', 'USI', 101, 'CB', 'REF2', DATE '2026-12-09', DATE '2026-12-10', 250, 'C2', 'm1', 'm2', 'm3', 'm4', 'BANK1', 'BPV', 'NSE', 'REF2')");
             string lcXml = Job.XmlTable("VOUCHERNUMBER,YBLREFNO,AMOUNT,TransactionDate,BeneficiaryAccountName,BeneficiaryAccount",
-                "REF1|YBL1|1000|09/12/2026|Asha|111", "REF2|YBL2|250|09/12/2026|Ravi|222", "|YBL3|5|09/12/2026|None|333");
+                "REF1|YBL1|1000|09/12/2026|Asha|111", "REF2|YBL2|250|09/12/2026|Ravi|222", "|YBL3|5|09/12/2026|None|333", "REF3|YBL4|75|09/12/2026|Mira|444");
             string[] laArguments = { "dalvezo.AtombankImporter.Yesbankadd", lcXml, "2026-12-11", "YB", "USI", "L1", "L2", "L3", "L4", "BANK1", "NSE", Job.Folder(), "2026-12-09", "0", "1" };
             Directory.CreateDirectory(laArguments[11]);
             var (lnCode, lcOutput) = Job.Run(laArguments);
             Assert.Equal(0, lnCode);
             Assert.Contains("\t\tUSIYB   0000100\t10-Dec-2026\tBANK1\tNSE\tYBL1\tN\t.\t1000\tBPV\t", lcOutput);
-            Assert.Contains("\t\tUSIYB   0000100\t10-Dec-2026\tBANK1\tNSE\tYBL2\tN\t.\t250\tBPV\t", lcOutput);
+            // Each voucher takes the next number; a reference without a row for the exchange takes its own exchange.
+            Assert.Contains("\t\tUSIYB   0000101\t10-Dec-2026\tBANK1\tNSE\tYBL2\tN\t.\t250\tBPV\t", lcOutput);
+            Assert.Contains("\t\tUSIYB   0000102\t10-Dec-2026\tBANK1\tBSE\tYBL4\tN\t.\t75\tBPV\t", lcOutput);
             Assert.Equal("REF1:1000.00:C1:2026-12-11 00:00:00,REF2:250.00:C2:2026-12-11 00:00:00",
                 Job.Scalar("SELECT GROUP_CONCAT(vouchernumber || ':' || amount || ':' || partycode || ':' || voucherdate ORDER BY 1) FROM expressexportmaster"));
-            Assert.Equal("3:2", Job.Scalar("SELECT total_records || ':' || imported_records FROM LD_IMPORT_FILES WHERE file_type = 'YESBNK'"));
+            Assert.Equal("4:3", Job.Scalar("SELECT total_records || ':' || imported_records FROM LD_IMPORT_FILES WHERE file_type = 'YESBNK'"));
             Assert.Single(Directory.GetFiles(laArguments[11], "BANK1_*.txt"));
 
             Job.Run(laArguments);
@@ -130,7 +132,7 @@ namespace Backoffice.Tests
             Assert.StartsWith("V1\t2026-12-11\tBK\tSB\tCH9\t2026-12-11\tnarr\t", laLines[1]);
             // A series of type 0 takes its exchange from the series header.
             Assert.StartsWith("PVAT   0000042\t2026-12-11\tBANK1\tNSE\tC100\t2026-12-11\tL1\tL2\tL3\tL4\t0\t11000001\t500\t", laLines[2]);
-            Assert.StartsWith("PVAT   0000042\t2026-12-11\tBANK1\tBSE\tC101\t", laLines[3]);
+            Assert.StartsWith("PVAT   0000043\t2026-12-11\tBANK1\tBSE\tC101\t", laLines[3]);
             Assert.Contains("\tCL2\t", laLines[3]);
             Assert.Single(Directory.GetFiles(laArguments[11], "RELBANK_*.csv"));
 

@@ -34,10 +34,10 @@ namespace Backoffice.Tests
             // A reversed bank payment gives a pair of BP voucher rows, against the given and the entry's debit account.
             Assert.EndsWith("\tBPJV1  0000077\t2026-12-13\t0\t/\tBP001\tOverdraft Construction Bank\tDA\t150\tBP\tN1\tN2\tN3\tCHQ 1 REVERSEDN4\t10\t0\t0\t0\t1\t0", laLines[1]);
             Assert.Contains("\tD1\t150\tBP\tN1\tN2\tN3\tCHQ 1 REVERSED/N4\t", laLines[2]);
-            // A reversed receipt is redirected with the next cheque number.
+            // A reversed receipt is redirected, the first with the given cheque number.
             Assert.StartsWith("FIRMNUMBER\tFINYEAR\tvoucherno", laLines[3]);
             Assert.StartsWith("\t\tCPRC1  0000088\t2026-12-13\t\t720000\t75\t", laLines[4]);
-            Assert.Contains("\tNEFT REVERSED/N4\t1001\t", laLines[4]);
+            Assert.Contains("\tNEFT REVERSED/N4\t1000\t", laLines[4]);
             Assert.Equal("gcErrormessage: OK|Total Reversal Records Updated: 2", laLines[5]);
 
             laArguments[1] = Job.XmlTable("led_code,Narration,RECAMT_NEW,DebitAccount,AccountCode", "BP002|CHQ 2 PAID|10|D2|A2");
@@ -81,7 +81,7 @@ namespace Backoffice.Tests
         }
     
         [Fact]
-        public void JournalVouchersAreThoseAtTheCloseOfTheFirstAndLastDay()
+        public void JournalVouchersAreThoseOfEveryDayOfTheRange()
         {
             Job.Sql("DELETE FROM mfintrans", "DELETE FROM mfintransalloc", "DELETE FROM mfintransrec",
                 "INSERT INTO mfintrans VALUES ('1', 2026, 201, 601, 'Z201', '2026-03-01 23:59:59', 'EL1', 'EC1', 'R1', 'C1', NULL, 'Start'), ('1', 2026, 202, 601, 'Z202', '2026-03-31 23:59:59', 'EL2', 'EC2', 'R2', 'C2', NULL, 'End'), " +
@@ -91,9 +91,11 @@ namespace Backoffice.Tests
             var (lnCode, lcOutput) = Job.Run("dalbedor.Entireexport.getJournalvoucher", "2026-03-01", "2026-03-31", "1");
             Assert.Equal(0, lnCode);
             var laLines = lcOutput.TrimEnd().Split('\n');
-            Assert.Equal(3, laLines.Length);
-            Assert.EndsWith("\t01/03/2026\t-10.00\tEL1\tEC1\t0A\tSb\tCC\tLc\tR1\tStart\t11.00\t1", laLines[1]);
-            Assert.EndsWith("\t31/03/2026\t20.00\tEL2\tEC2\t0A\tSb\tCC\tLc\tR2\tEnd\t20.00\t1", laLines[2]);
+            Assert.Equal(5, laLines.Length);
+            Assert.Contains("\t01/03/2026\t-10.00\tEL1\tEC1\t0A\tSb\tCC\tLc\tR1\tStart\t11.00\t1", lcOutput);
+            Assert.Contains("\t31/03/2026\t20.00\tEL2\tEC2\t0A\tSb\tCC\tLc\tR2\tEnd\t20.00\t1", lcOutput);
+            Assert.Contains("\tR3\tMid\t", lcOutput);
+            Assert.Contains("\tR4\tMidnight\t", lcOutput);
         }
     }
 }
