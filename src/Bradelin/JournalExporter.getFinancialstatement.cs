@@ -5,6 +5,8 @@ using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Reflection;
+using System.Text.Encodings.Web;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using Business;
 using LdAddon;
@@ -475,14 +477,15 @@ namespace Bradelin
                         for (int j = 0; j < myDataSet.Tables[0].Columns.Count; j++)
                         {
                             // Every column except the last is closed with the separator held in
-                            // the string table. The last column gets only its closing quote.
+                            // the string table. The last column gets only its closing quote. Each
+                            // value has its quotes, backslashes and control characters escaped.
                             if (j < myDataSet.Tables[0].Columns.Count - 1)
                             {
-                                JsonString.Append("\"" + myDataSet.Tables[0].Columns[j].ColumnName.ToString().Trim() + "\":" + "\"" + myDataSet.Tables[0].Rows[i][j].ToString().Trim() + Resources.StringTable.ReadString(502836));
+                                JsonString.Append("\"" + myDataSet.Tables[0].Columns[j].ColumnName.ToString().Trim() + "\":" + "\"" + JsonEncodedText.Encode(myDataSet.Tables[0].Rows[i][j].ToString().Trim(), JavaScriptEncoder.UnsafeRelaxedJsonEscaping).Value + Resources.StringTable.ReadString(502836));
                             }
                             else if (j == myDataSet.Tables[0].Columns.Count - 1)
                             {
-                                JsonString.Append("\"" + myDataSet.Tables[0].Columns[j].ColumnName.ToString().Trim() + "\":" + "\"" + myDataSet.Tables[0].Rows[i][j].ToString().Trim() + "\"");
+                                JsonString.Append("\"" + myDataSet.Tables[0].Columns[j].ColumnName.ToString().Trim() + "\":" + "\"" + JsonEncodedText.Encode(myDataSet.Tables[0].Rows[i][j].ToString().Trim(), JavaScriptEncoder.UnsafeRelaxedJsonEscaping).Value + "\"");
                             }
                         }
 

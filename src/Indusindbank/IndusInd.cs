@@ -244,7 +244,7 @@ namespace Indusindbank
                         lcLine = loSw.ReadLine();
                         loLineSplit = lcLine.Split('|');
 
-                        if (loLineSplit.Length > 19)
+                        if (loLineSplit.Length > 19 || loLineSplit.Length < 18)
                         {
                             loSw.Close();
                             loLdcommon.gcErrormessage = "File Format is not proper \n Please Check the given file";

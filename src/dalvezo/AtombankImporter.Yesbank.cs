@@ -262,10 +262,9 @@ namespace dalvezo
                         loNewRow[StringTable.ReadString(1125682)] = lcRecordData[14];
 
                         string lcRefNo = string.Empty;
-                        // IndexOf gives -1 when the marker is absent, and that still enters this
-                        // branch. lnStart then becomes 1, so the text from the second character on
-                        // is used. The else branch runs only when the marker sits at position 0.
-                        if (Convert.ToString(lcRecordData[14]).IndexOf(StringTable.ReadString(1125709)) != 0)
+                        // IndexOf gives -1 when the marker is absent, and the else branch then
+                        // takes the default reference.
+                        if (Convert.ToString(lcRecordData[14]).IndexOf(StringTable.ReadString(1125709)) != -1)
                         {
                             int lnStart = Convert.ToString(lcRecordData[14]).IndexOf(StringTable.ReadString(1125709)) + 2;
                             // The end marker's position minus one. If lnEnd is below lnStart (end

@@ -23,6 +23,7 @@ namespace quavalor
         public DataTable ftfrontendPortfolioexport(ldclasslibrary loLdcommon, string tcXmlfile, out string tcOutputfile,
                                                    string tcFilepath) {
             tcOutputfile = string.Empty;
+            StreamWriter loData = null;
 
             try {
                 // The connection must already be open; this method never opens it, but closes it
@@ -78,8 +79,6 @@ namespace quavalor
 
                 loDtableData.ReadXml(tcXmlfile);
 
-                StreamWriter loData = null;
-
 
                 // The date format uses "/", which DateTime.ToString replaces with the culture's
                 // date separator; under a culture using "/" the name would contain path
@@ -89,7 +88,7 @@ namespace quavalor
 
 
                 // Every listed column must exist in the XML, otherwise the indexer throws and the
-                // catch returns null. DBNull values become empty fields.
+                // catch closes the file and returns null. DBNull values become empty fields.
                 for (int lnI = 0; lnI <= loDtableData.Rows.Count - 1; lnI++) {
                     loData.WriteLine(
                         Convert.ToString(loDtableData.Rows[lnI]["fundname"]).Trim() + ";" +
@@ -131,6 +130,9 @@ namespace quavalor
                 loLdcommon.gcErrormessage = "Something went wrong..!" + ex.Message + Environment.NewLine +
                                             "  Location is [ " + MethodBase.GetCurrentMethod().Name + " ] and line number [ " + lnLineNumber.ToString();
 
+                if (loData != null) {
+                    loData.Close();
+                }
                 loLdcommon.WriteToErrorLog("Data Not Exported..Contact support@vendor.example", ex.StackTrace,
                     loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "", "");
                 if (loLdcommon.gcConn.State == ConnectionState.Open) {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Backoffice.Tests
@@ -30,6 +31,11 @@ namespace Backoffice.Tests
             (lnCode, lcOutput) = Job.Run("quavalor.dalderia.ftfrontendPortfolioexport", lcXml + ".missing", lcFolder);
             Assert.Equal(1, lnCode);
             Assert.Contains("Does not exist", lcOutput);
+
+            // A file lacking a column fails the export, and the output file is closed again.
+            (lnCode, lcOutput) = Job.Run("quavalor.dalderia.ftfrontendPortfolioexport", Job.XmlTable("fundname", "Gamma Fund"), lcFolder);
+            Assert.Equal(1, lnCode);
+            Assert.DoesNotContain(lcFile, Directory.GetFiles("/proc/self/fd").Select(lcFd => new FileInfo(lcFd).LinkTarget));
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace Backoffice.Tests
         public void FinancialStatementWritesTheRowsOfTheFilterAndRecordsTheFile()
         {
             Job.Sql("DELETE FROM LD_CLIENT_STATEMENT", "DELETE FROM LD_IMPORT_FILES",
-                "INSERT INTO LD_CLIENT_STATEMENT VALUES ('1', 'C1', 'P1', 'NSE', DATE '2026-02-01', 'Opening', 100), ('1', 'C1', 'P1', 'NSE', DATE '2026-02-05', 'Bill', -40), ('1', 'C2', 'P1', 'NSE', DATE '2026-02-05', 'Other', 5)");
+                "INSERT INTO LD_CLIENT_STATEMENT VALUES ('1', 'C1', 'P1', 'NSE', DATE '2026-02-01', 'Opening', 100), ('1', 'C1', 'P1', 'NSE', DATE '2026-02-05', 'Bill \"Feb\"', -40), ('1', 'C2', 'P1', 'NSE', DATE '2026-02-05', 'Other', 5)");
             string lcFolder = Job.Folder();
             var (lnCode, lcOutput) = Job.Run("Bradelin.JournalExporter.getFinancialstatement", "C1", "2026-01-01", "2026-12-31", "0", "", "1", "", lcFolder, "0", " AND CLIENT_CODE = 'C1'");
             Assert.Equal(0, lnCode);
@@ -40,6 +40,8 @@ namespace Backoffice.Tests
             string lcFile = Path.Combine(lcFolder, "C1 01Jan2026ldstmt_obj.txt");
             string lcText = File.ReadAllText(lcFile);
             Assert.Contains("Opening", lcText);
+            // A quote in a value is escaped, as JSON asks.
+            Assert.Contains("\"Bill \\\"Feb\\\"\"", lcText);
             Assert.Equal(new FileInfo(lcFile).Length.ToString(), Job.Scalar("SELECT file_size FROM LD_IMPORT_FILES WHERE file_type = 'ldstmt_obj.txt'"));
             Assert.DoesNotContain("Other", lcText);
 
