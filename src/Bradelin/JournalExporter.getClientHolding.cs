@@ -60,9 +60,8 @@ namespace Bradelin
                 // no row the run stops before any transaction starts.
                 if (loDatatable != null && loDatatable.Rows.Count > 0)
                 {
-                    // Both import fields must be non-empty, or the run stops here. The values read
-                    // inside this branch are local and are not used further; the procedure calls
-                    // get lcfinalImportconsider, which stays empty.
+                    // Both import fields must be non-empty, or the run stops here. The final import
+                    // setting becomes lcfinalImportconsider, which the procedure calls get.
                     if (!string.IsNullOrEmpty(loDatatable.Rows[0][StringTable.ReadString(2067661)].ToString()) && !string.IsNullOrEmpty(loDatatable.Rows[0][StringTable.ReadString(2067680)].ToString()))
                     {
                         string lcstring1Import = loDatatable.Rows[0][StringTable.ReadString(2067661)].ToString();
@@ -70,7 +69,7 @@ namespace Bradelin
                         // Convert.ToInt32 throws on a DBNull value, and that throw ends in the
                         // catch block.
                         int lnmaximumConsideration = Convert.ToInt32(loDatatable.Rows[0][StringTable.ReadString(2067701)]);
-                        string lcfinalImport = loDatatable.Rows[0][StringTable.ReadString(2067724)].ToString();
+                        lcfinalImportconsider = loDatatable.Rows[0][StringTable.ReadString(2067724)].ToString();
                     }
                     else
                     {

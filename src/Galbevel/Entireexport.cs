@@ -40,9 +40,9 @@ namespace Galbevel
 				}
 				string lcDatecondition = "";
 				string lcFinlstcompo = loLdcommon.gcFinancialsorting.Trim();
-                // substr keeps the first gcFirmnumber characters of marketnature. Comparing that
-                // to the single character '1' only matches when the cut leaves exactly "1".
-                string lcMarketotc = " and substr(s.marketnature,1," + loLdcommon.gcFirmnumber + ")='1' ";
+                // marketnature holds one character a firm: the one at the firm number's position
+                // must be '1'.
+                string lcMarketotc = " and substr(s.marketnature," + loLdcommon.gcFirmnumber + ",1)='1' ";
 				DataTable dt = new DataTable();
 
 				// Both dates go through the same format string, 435. The file export uses that

@@ -116,10 +116,11 @@ namespace Sydalia
                         // The attorney condition follows both SELECTs of the UNION ALL. The archive
                         // takes the live table's name as its alias, so the condition reads in both.
                         lcSqlStatement += "SELECT * FROM " + loLdcommon.gcFirmnumber + ".usukarch " + lcTable + " " + lcCondition;
-                        // Dates go into the text as dd-MMM-yyyy literals, for example 05-Mar-2024.
-                        // The month abbreviation comes from the current thread culture.
+                        // Dates go into the text as dd-MMM-yyyy literals, for example 05-Mar-2024,
+                        // the end date at 23:59:59 so that the whole last day is in. The month
+                        // abbreviation comes from the current thread culture.
                         lcSqlStatement += ") AS Z WHERE ((CAST(Z.TR_DATE AS DATETIME) + CAST(Z.TR_TIME AS DATETIME ))BETWEEN '" + tdStartdate.ToString("dd-MMM-yyyy") + "'";
-                        lcSqlStatement += " AND '" + tdEnddate.ToString("dd-MMM-yyyy") + "'";
+                        lcSqlStatement += " AND '" + tdEnddate.ToString("dd-MMM-yyyy") + " 23:59:59'";
                         lcSqlStatement += ") ";
                         // Grouping on every selected column folds identical rows from the live and
                         // archive branches into one row.
@@ -151,7 +152,7 @@ namespace Sydalia
                         lcSqlStatement += "UNION ALL ";
                         lcSqlStatement += "SELECT * FROM " + loLdcommon.gcFirmnumber + ".usukarch " + lcTable + " " + lcCondition;
                         lcSqlStatement += ") AS Z WHERE ((CAST(Z.TR_DATE AS DATETIME) + CAST(Z.TR_TIME AS DATETIME ))BETWEEN '" + tdStartdate.ToString("dd-MMM-yyyy") + "'";
-                        lcSqlStatement += " AND '" + tdEnddate.ToString("dd-MMM-yyyy") + "'";
+                        lcSqlStatement += " AND '" + tdEnddate.ToString("dd-MMM-yyyy") + " 23:59:59'";
                         lcSqlStatement += ") ";
                         lcSqlStatement += "GROUP BY Z.ATTORNEY_ID,Z.MATTER_NUMBER_ID, Z.CHANGE_OP, Z.CHANGE_ATTNO, Z.DESCRIPTION, Z.FIELD_NAME, Z.OLD_VALUE, Z.OLD_VALUE_I, Z.OLD_MEMO,Z.NEW_VALUE, Z.NEW_VALUE_I,  Z.NEW_MEMO,Z.WORK_HRS,Z.CHARGE_RATE,Z.CONS_ADV, Z.TOKEN_ID, Z.TR_DATE, Z.TR_TIME ";
                         lcSqlStatement += "ORDER BY  Z.ATTORNEY_ID, Z.MATTER_NUMBER_ID, Z.TR_DATE, Z.TR_TIME ";
@@ -181,7 +182,7 @@ namespace Sydalia
                         lcSqlStatement += "UNION ALL " + "\n";
                         lcSqlStatement += "SELECT * FROM " + loLdcommon.gcFirmnumber + ".usukarch " + lcTable + " " + lcCondition;
                         lcSqlStatement += ") AS Z \nWHERE ((CAST(Z.TR_DATE AS DATETIME) + CAST(Z.TR_TIME AS DATETIME ))BETWEEN '" + tdStartdate.ToString("dd-MMM-yyyy") + "'";
-                        lcSqlStatement += " AND '" + tdEnddate.ToString("dd-MMM-yyyy") + "'";
+                        lcSqlStatement += " AND '" + tdEnddate.ToString("dd-MMM-yyyy") + " 23:59:59'";
                         lcSqlStatement += ") ";
                         lcSqlStatement += "GROUP BY Z.ATTORNEY_ID,Z.MATTER_NUMBER_ID, Z.CHANGE_OP, Z.CHANGE_ATTNO, Z.DESCRIPTION, Z.FIELD_NAME, Z.OLD_VALUE, Z.OLD_VALUE_I, Z.OLD_MEMO,Z.NEW_VALUE, Z.NEW_VALUE_I,  Z.NEW_MEMO,Z.WORK_HRS,Z.CHARGE_RATE,Z.CONS_ADV, Z.TOKEN_ID, Z.TR_DATE, Z.TR_TIME" + "\n";
                         lcSqlStatement += "ORDER BY  Z.ATTORNEY_ID, Z.MATTER_NUMBER_ID, Z.TR_DATE, Z.TR_TIME " + "\n";

@@ -253,7 +253,7 @@ namespace Sydalia
                             "LEFT OUTER JOIN ( SELECT *  from  (select *  from t6011  mm where a600112/a60005 <> 0 UNION ALL SELECT *  from t6008  WHERE a80015/a80002 <> 0 ) JJ where JJ.a600112/JJ.a60005 <> 0 ) Tdc on Tdc.A600111 = T60002.A60004" +
 
                             " WHERE t60002.A600181 NOT IN(1002,939) and " +
-                            "(((a60024 <> H1.D10010 AND a60024 <> ' ') or  (G.d10025 <> having.D10025) OR (a35005 <>  substr(E10008,1,2)  and D.d10025  = G.D10025))  and a60002 = a60005) AND t60002.A60008 =12 " +
+                            "(((a60024 <> H1.D10010 AND a60024 <> ' ') or  (G.d10025 <> E.D10025) OR (a35005 <>  substr(E10008,1,2)  and D.d10025  = G.D10025))  and a60002 = a60005) AND t60002.A60008 =12 " +
                             " AND a600112/a60005 = 0 AND t60002.A60006 >= 4 " +
                             "AND (A25004=CASE WHEN A40011<>'' AND A1034 = 'GODOWN-FINISH-MARGIN MONEY-TDC-' THEN A40011 when A600112 <> 0 THEN  A900112 WHEN A800152<>'' THEN A800152 ELSE A800212 END)  AND t60005.A60019=H1.A25020  and A35031 not like '%Unreg.%' " +
                             " and A25022 = 4 " +

@@ -153,7 +153,7 @@ strsql += " SELECT ADMH.MAINT_CODE,MCCD.RELATIONSHIP_ID,ADMH.REBATE_MODEL,FIRM_M
 " LEFT OUTER JOIN (SELECT TO_NUMBER(MAINT_CODE)-:pluscode AS BROKER  FROM PACT WHERE FIRM_NUMBER =:firmnumber "+
 " AND FT_DT BETWEEN TO_DATE('"+tdTransactiondate.ToString("MM/dd/yyyy") +"','MM/DD/YYYY')  AND TO_DATE('"+tdTranlessdate.ToString("MM/dd/yyyy")+"','MM/DD/YYYY')  AND PACT.ACT_CODE=1002) "+
 " ADR ON ADMH.MAINT_CODE = ADR.BROKER WHERE ((ADMSH.MAINT_CODE IN (" + tcbranchcodes + ")" + tcbranchcodes1 + ") OR ADMH.INTRODUCER IN (" + tcbranchcodes2 + ")) "+
-" AND ADMH.FIRM_NUMBER =:firmnumber AND ADMH.MAINT_CODE > 1000000000  AND (DEL_YN = 'n' OR (DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('"+tdTransactiondate.ToString("MM/dd/yyyy") +"','MM/DD/YYYY')))"+
+" AND ADMH.FIRM_NUMBER =:firmnumber AND ADMH.MAINT_CODE > 1000000000  AND (DEL_YN = 'N' OR (DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('"+tdTransactiondate.ToString("MM/dd/yyyy") +"','MM/DD/YYYY')))"+
 
 " AND (SUPER_MODE_SETUP_YN = 'Y')"+
 " UNION ALL"+
@@ -163,7 +163,7 @@ strsql += " SELECT ADMH.MAINT_CODE,MCCD.RELATIONSHIP_ID,ADMH.REBATE_MODEL,FIRM_M
 " AND FT_DT BETWEEN TO_DATE('"+tdTransactiondate.ToString("MM/dd/yyyy") +"','MM/DD/YYYY')  AND TO_DATE('"+tdTranlessdate.ToString("MM/dd/yyyy")+"','MM/DD/YYYY')"+
 "  AND PACT.ACT_CODE=1002) ADR ON ADMH.MAINT_CODE = ADR.BROKER"+
 " WHERE ((ADMSH.MAINT_CODE IN (" + tcbranchcodes + ")" + tcbranchcodes1 + ") OR ADMH.INTRODUCER IN (" + tcbranchcodes2 + ")) "+
-" AND ADMH.FIRM_NUMBER =:firmnumber AND ADMH.MAINT_CODE > 1000000000  AND (DEL_YN = 'n' OR (DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY')))"+
+" AND ADMH.FIRM_NUMBER =:firmnumber AND ADMH.MAINT_CODE > 1000000000  AND (DEL_YN = 'N' OR (DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY')))"+
 " AND (SUPER_MODE_SETUP_YN = 'N' OR ADMH.SUPER_MODE_SETUP_YN IS NULL)) ADMH"+
 
 " INNER JOIN MCCD ON MCCD.FIRM_NUMBER =ADMH.FIRM_NUMBER AND MCCD.MAINT_CODE = ADMH.FIRM_MAINT_CODE AND MCCD.STATUS_YN ='Y' AND MCCD.EFF_DT_TO >="+
@@ -171,17 +171,17 @@ strsql += " SELECT ADMH.MAINT_CODE,MCCD.RELATIONSHIP_ID,ADMH.REBATE_MODEL,FIRM_M
 
 
 strsql = strsql + " UNION ALL SELECT FIRM_MAINT_CODE MAINT_CODE,RELATIONSHIP_ID,REBATE_MODEL,FIRM_MAINT_CODE FIRM_MAINT_CODE,GRP_NAME NAME,FIRM_ARN_NUM ARN FROM FITCRH WHERE IR_FIRM_NUM= :firmnumber AND IR_MAINT_CODE IN (" + tcbranchcodes2 + ") AND IR_SUPER = 'N'"+
-" AND (DEL_YN = 'n' OR (DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('"+tdTransactiondate.ToString("MM/dd/yyyy") +"','MM/DD/YYYY')))"+
+" AND (DEL_YN = 'N' OR (DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('"+tdTransactiondate.ToString("MM/dd/yyyy") +"','MM/DD/YYYY')))"+
 
 " AND ((TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY') BETWEEN rel_eff_dt_from AND rel_eff_dt_to) OR(TO_DATE('" + tdTranlessdate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY') BETWEEN rel_eff_dt_from AND rel_eff_dt_to) OR" +
 " (rel_eff_dt_from BETWEEN TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY') AND TO_DATE('" + tdTranlessdate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY')"+
 " OR rel_eff_dt_to BETWEEN TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY') AND TO_DATE('" + tdTranlessdate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY')))"+
 
 " UNION ALL SELECT FIRM_MAINT_CODE MAINT_CODE,RELATIONSHIP_ID,REBATE_MODEL,FIRM_MAINT_CODE FIRM_MAINT_CODE,GRP_NAME NAME,FIRM_ARN_NUM ARN FROM FITCRH_SUPER"+
-" WHERE(FIRM_MAINT_CODE IN (SELECT ADMH.MAINT_CODE FROM ADMH INNER JOIN ADMSH ON ADMH.FIRM_NUMBER=ADMSH.FIRM_NUMBER WHERE ADMH.FIRM_NUMBER = :firmnumber AND (DEL_YN = 'n' OR (DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY'))) AND ADMSH.MAINT_CODE IN (" + tcbranchcodes + ")" + tcbranchcodes1 +
+" WHERE(FIRM_MAINT_CODE IN (SELECT ADMH.MAINT_CODE FROM ADMH INNER JOIN ADMSH ON ADMH.FIRM_NUMBER=ADMSH.FIRM_NUMBER WHERE ADMH.FIRM_NUMBER = :firmnumber AND (DEL_YN = 'N' OR (DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY'))) AND ADMSH.MAINT_CODE IN (" + tcbranchcodes + ")" + tcbranchcodes1 +
 " and ADMH.SUPER_MODE_SETUP_YN = 'Y'))  AND IR_FIRM_NUM = :firmnumber   AND IS_OVERCOME_FRM_YN = 'N'"+
 
-" AND (DEL_YN = 'n' OR (DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('"+tdTransactiondate.ToString("MM/dd/yyyy") +"','MM/DD/YYYY')))"+
+" AND (DEL_YN = 'N' OR (DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('"+tdTransactiondate.ToString("MM/dd/yyyy") +"','MM/DD/YYYY')))"+
 
 " AND ((TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY') BETWEEN rel_eff_dt_from AND rel_eff_dt_to) OR(TO_DATE('" + tdTranlessdate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY') BETWEEN rel_eff_dt_from AND rel_eff_dt_to) OR"+
 " (rel_eff_dt_from BETWEEN TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY') AND TO_DATE('" + tdTranlessdate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY')"+
@@ -192,7 +192,7 @@ strsql = strsql + " UNION ALL SELECT FIRM_MAINT_CODE MAINT_CODE,RELATIONSHIP_ID,
                    // their own code standing as the firm code.
                    strsql = strsql + " UNION ALL SELECT ADMH.MAINT_CODE,4 RELATIONSHIP_ID,ADMH.REBATE_MODEL,ADMH.MAINT_CODE FIRM_MAINT_CODE,ADMH.NAME,ADMH.ARN_NUM ARN FROM ADMH INNER JOIN ADMSH ON ADMH.FIRM_NUMBER = ADMSH.FIRM_NUMBER AND(ADMH.SDB_ACCESS = 0 OR(ADMH.SDB_ACCESS = 1 AND ADMH.SDB_MAINT_CODE = :branchcode)) WHERE ADMSH.MAINT_CODE IN (" + tcbranchcodes + ")" + tcbranchcodes1 +
 
-" AND ADMH.FIRM_NUMBER = :firmnumber   AND(DEL_YN = 'n' OR(DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY')))  AND (SUPER_MODE_SETUP_YN = 'Y' OR ADMH.SUPER_MODE_SETUP_YN IS NULL) AND" +
+" AND ADMH.FIRM_NUMBER = :firmnumber   AND(DEL_YN = 'N' OR(DEL_YN = 'Y' AND DEL_EFF_DT >= TO_DATE('" + tdTransactiondate.ToString("MM/dd/yyyy") + "','MM/DD/YYYY')))  AND (SUPER_MODE_SETUP_YN = 'Y' OR ADMH.SUPER_MODE_SETUP_YN IS NULL) AND" +
    " ADMH.MAINT_CODE NOT IN ( SELECT FIRM_MAINT_CODE FROM FITCRH_SUPER WHERE IR_FIRM_NUM=:firmnumber)";
 
                 OracleCommand loCommand = new OracleCommand(strsql, loLdcommon.gcConn);

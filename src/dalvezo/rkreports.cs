@@ -894,7 +894,7 @@ namespace dalvezo
         /// </summary>
         public string stringapex()
         {
-            return "Z,Z,A,B,C,D,E,F,G,H,I,J,K,L,M,N,O,P,Q,R,S,T,U,V,W,X,Y,Z1".Split(new string[] { "," }, StringSplitOptions.None).GetValue(DateTime.Now.Day).ToString();
+            return "Z,Z,A,B,C,D,E,F,G,H,I,J,K,L,M,N,O,P,Q,R,S,T,U,V,W,X,Y,Z1,Z2,Z3,Z4,Z5".Split(new string[] { "," }, StringSplitOptions.None).GetValue(DateTime.Now.Day).ToString();
         }
     }
 }

@@ -63,10 +63,10 @@ namespace Backoffice.Tests
             Job.Sql("DELETE FROM admh", "DELETE FROM admsh", "DELETE FROM mccd", "DELETE FROM fitcrh", "DELETE FROM fitcrh_super",
                 "INSERT INTO admsh VALUES ('1', 'HO')",
                 "INSERT INTO admh (firm_number, maint_code, rebate_model, name, arn_num, firm_maint_code, sdb_access, del_yn, super_mode_setup_yn) VALUES " +
-                "('1', 1000000045, 'R1', 'Asha', 'ARN1', 1000000045, 0, 'n', 'Y'), ('1', 1000000046, 'R2', 'Ravi', 'ARN2', 1000000046, 0, 'n', NULL)",
+                "('1', 1000000045, 'R1', 'Asha', 'ARN1', 1000000045, 0, 'N', 'Y'), ('1', 1000000046, 'R2', 'Ravi', 'ARN2', 1000000046, 0, 'N', NULL)",
                 "INSERT INTO mccd VALUES ('1', 1000000045, 1000000002, 'Y', DATE '2026-01-01', DATE '2027-01-01')",
-                "INSERT INTO fitcrh VALUES ('1', 'HO', 'N', 77, 3, 'R3', 'Group', 'ARN3', 'n', NULL, DATE '2026-12-10', DATE '2026-12-20')",
-                "INSERT INTO fitcrh_super VALUES ('1', 1000000045, 5, 'R5', 'Super', 'ARN5', 'N', 'n', NULL, DATE '2026-11-01', DATE '2026-12-05')");
+                "INSERT INTO fitcrh VALUES ('1', 'HO', 'N', 77, 3, 'R3', 'Group', 'ARN3', 'N', NULL, DATE '2026-12-10', DATE '2026-12-20')",
+                "INSERT INTO fitcrh_super VALUES ('1', 1000000045, 5, 'R5', 'Super', 'ARN5', 'N', 'N', NULL, DATE '2026-11-01', DATE '2026-12-05')");
             var (lnCode, lcOutput) = Job.Run("dalvezo.AtombankImporter.Outsourcestaticsummarynewformat", "2026-12-01", "2026-12-31", "1");
             Assert.Equal(0, lnCode);
             Assert.Equal("MAINT_CODE\tRELATIONSHIP_ID\tREBATE_MODEL\tFIRM_MAINT_CODE\tNAME\tARN_NUM\n1000000045\t1000000002\tR1\t1000000045\tAsha\tARN1\n" +

@@ -58,12 +58,8 @@ namespace Backoffice.Tests
         {
             int lnDay = DateTime.Now.Day;
             var (lnCode, lcOutput) = Job.Run("dalvezo.rkreports.stringapex");
-            if (lnDay > 27)
-            {
-                Assert.Equal(1, lnCode);
-                return;
-            }
-            Assert.Equal(lnDay == 1 ? "Z" : lnDay == 27 ? "Z1" : ((char)('A' + lnDay - 2)).ToString(), lcOutput.Trim());
+            Assert.Equal(0, lnCode);
+            Assert.Equal(lnDay == 1 ? "Z" : lnDay >= 27 ? "Z" + (lnDay - 26) : ((char)('A' + lnDay - 2)).ToString(), lcOutput.Trim());
         }
     }
 }
