@@ -179,9 +179,10 @@ namespace quavalor
 
                                 // Voucher number is "BP", then the series code padded or cut to
                                 // five characters, then the serial padded to seven digits. For
-                                // example, series "JV" with serial 42 gives "BPJV   0000042".
+                                // example, series "JV" with serial 42 gives "BPJV   0000042", and
+                                // each pair built before it in this run adds one to the serial.
                                 // Rows[0] throws if the series has no history row.
-                                lcVoucherno = "BP" + tcJvseriescode.PadRight(5, ' ').Substring(0, 5) + System.Convert.ToString(loDatatabledata.Rows[0]["serialno"]).ToString().PadLeft(7, '0');
+                                lcVoucherno = "BP" + tcJvseriescode.PadRight(5, ' ').Substring(0, 5) + System.Convert.ToString(System.Convert.ToInt64(loDatatabledata.Rows[0]["serialno"]) + loTempdatatable.Rows.Count / 2).PadLeft(7, '0');
                                 // Any earlier session message that does not start with "OK" stops
                                 // the import. A message shorter than two characters makes
                                 // Substring throw instead.
@@ -279,8 +280,8 @@ namespace quavalor
 
                                 // Same layout as the BP number but with a "CP" prefix and
                                 // tcReceiptseries. For example, series "R1" with serial 7 gives
-                                // "CPR1   0000007".
-                                lcVoucherno = "CP" + tcReceiptseries.PadRight(5, ' ').Substring(0, 5) + System.Convert.ToString(loDatatabledata.Rows[0]["serialno"]).ToString().PadLeft(7, '0');
+                                // "CPR1   0000007", and each row redirected before it adds one.
+                                lcVoucherno = "CP" + tcReceiptseries.PadRight(5, ' ').Substring(0, 5) + System.Convert.ToString(System.Convert.ToInt64(loDatatabledata.Rows[0]["serialno"]) + loTempdatatabledreections.Rows.Count).PadLeft(7, '0');
                                 if (loLdcommon.gcErrormessage != null)
                                 {
                                     if (loLdcommon.gcErrormessage.Substring(0, 2) != "OK")

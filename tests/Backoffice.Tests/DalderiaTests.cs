@@ -26,7 +26,7 @@ namespace Backoffice.Tests
         public void ReversedStatementEntriesBecomeVouchers()
         {
             Job.Sql("DELETE FROM voucherserieshistory", "INSERT INTO voucherserieshistory VALUES ('1', '2026', 'JV1', 77), ('1', '2026', 'RC1', 88)");
-            string lcXml = Job.XmlTable("led_code,Narration,RECAMT_NEW,DebitAccount,AccountCode", "BP001|CHQ 1 REVERSED|-150|D1|A1", "BP002|CHQ 2 PAID|10|D2|A2", "62001|NEFT REVERSED|75|D3|A3");
+            string lcXml = Job.XmlTable("led_code,Narration,RECAMT_NEW,DebitAccount,AccountCode", "BP001|CHQ 1 REVERSED|-150|D1|A1", "BP002|CHQ 2 PAID|10|D2|A2", "62001|NEFT REVERSED|75|D3|A3", "BP003|CHQ 3 REVERSED|20|D5|A5", "62002|RTGS REVERSED|30|D4|A4");
             string[] laArguments = { "quavalor.dalderia.UpdateReverseBankentries", lcXml, Job.Folder(), "JV1", "DA", "N1", "N2", "N3", "N4", "2026-12-13", "RC1", "BK", "1000" };
             var (lnCode, lcOutput) = Job.Run(laArguments);
             Assert.Equal(0, lnCode);
@@ -34,11 +34,14 @@ namespace Backoffice.Tests
             // A reversed bank payment gives a pair of BP voucher rows, against the given and the entry's debit account.
             Assert.EndsWith("\tBPJV1  0000077\t2026-12-13\t0\t/\tBP001\tOverdraft Construction Bank\tDA\t150\tBP\tN1\tN2\tN3\tCHQ 1 REVERSEDN4\t10\t0\t0\t0\t1\t0", laLines[1]);
             Assert.Contains("\tD1\t150\tBP\tN1\tN2\tN3\tCHQ 1 REVERSED/N4\t", laLines[2]);
-            // A reversed receipt is redirected, the first with the given cheque number.
-            Assert.StartsWith("FIRMNUMBER\tFINYEAR\tvoucherno", laLines[3]);
-            Assert.StartsWith("\t\tCPRC1  0000088\t2026-12-13\t\t720000\t75\t", laLines[4]);
-            Assert.Contains("\tNEFT REVERSED/N4\t1000\t", laLines[4]);
-            Assert.Equal("gcErrormessage: OK|Total Reversal Records Updated: 2", laLines[5]);
+            // Each pair, and each redirected receipt, takes the next number of its series; the first receipt takes the given cheque number.
+            Assert.Contains("\tBPJV1  0000078\t", laLines[3]);
+            Assert.StartsWith("FIRMNUMBER\tFINYEAR\tvoucherno", laLines[5]);
+            Assert.StartsWith("\t\tCPRC1  0000088\t2026-12-13\t\t720000\t75\t", laLines[6]);
+            Assert.Contains("\tNEFT REVERSED/N4\t1000\t", laLines[6]);
+            Assert.StartsWith("\t\tCPRC1  0000089\t", laLines[7]);
+            Assert.Contains("\tRTGS REVERSED/N4\t1001\t", laLines[7]);
+            Assert.Equal("gcErrormessage: OK|Total Reversal Records Updated: 4", laLines[8]);
 
             laArguments[1] = Job.XmlTable("led_code,Narration,RECAMT_NEW,DebitAccount,AccountCode", "BP002|CHQ 2 PAID|10|D2|A2");
             (lnCode, lcOutput) = Job.Run(laArguments);
