@@ -479,13 +479,14 @@ namespace Bradelin
                             // Every column except the last is closed with the separator held in
                             // the string table. The last column gets only its closing quote. Each
                             // value has its quotes, backslashes and control characters escaped.
+                            string lcValue = JsonEncodedText.Encode(myDataSet.Tables[0].Rows[i][j].ToString().Trim(), JavaScriptEncoder.UnsafeRelaxedJsonEscaping).Value;
                             if (j < myDataSet.Tables[0].Columns.Count - 1)
                             {
-                                JsonString.Append("\"" + myDataSet.Tables[0].Columns[j].ColumnName.ToString().Trim() + "\":" + "\"" + JsonEncodedText.Encode(myDataSet.Tables[0].Rows[i][j].ToString().Trim(), JavaScriptEncoder.UnsafeRelaxedJsonEscaping).Value + Resources.StringTable.ReadString(502836));
+                                JsonString.Append("\"" + myDataSet.Tables[0].Columns[j].ColumnName.ToString().Trim() + "\":" + "\"" + lcValue + Resources.StringTable.ReadString(502836));
                             }
                             else if (j == myDataSet.Tables[0].Columns.Count - 1)
                             {
-                                JsonString.Append("\"" + myDataSet.Tables[0].Columns[j].ColumnName.ToString().Trim() + "\":" + "\"" + JsonEncodedText.Encode(myDataSet.Tables[0].Rows[i][j].ToString().Trim(), JavaScriptEncoder.UnsafeRelaxedJsonEscaping).Value + "\"");
+                                JsonString.Append("\"" + myDataSet.Tables[0].Columns[j].ColumnName.ToString().Trim() + "\":" + "\"" + lcValue + "\"");
                             }
                         }
 
